@@ -1,0 +1,6 @@
+/// <summary>
+/// Pause panel for the daily puzzle; it uses the base exit with no stage-select event.
+/// </summary>
+public class PanelPauseDailyPuzzle : PanelPauseBase
+{
+}

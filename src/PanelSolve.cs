@@ -1,0 +1,6 @@
+/// <summary>
+/// Popup with no behaviour of its own beyond PopupBase.
+/// </summary>
+public class PanelSolve : PopupBase
+{
+}

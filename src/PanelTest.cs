@@ -1,0 +1,12 @@
+using DG.Tweening;
+using UnityEngine;
+using Qualetro.Enum;
+using Qualetro;
+
+/// <summary>
+/// Popup with no behaviour beyond PopupBase.
+/// </summary>
+public class PanelTest : PopupBase {
+    public PanelTest () {
+    }
+}

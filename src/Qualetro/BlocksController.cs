@@ -1,0 +1,10 @@
+using UnityEngine;
+
+
+using Qualetro.EventBusSystem;
+
+using DG.Tweening;
+
+namespace Qualetro
+{
+}
