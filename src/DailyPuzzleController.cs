@@ -30,7 +30,7 @@ public class DailyPuzzleController : GameControllerBase {
         // The previous stage type is saved before being overwritten so Exit can restore it; normal
         // stage navigation depends on it afterwards.
         stageTypeSource = (Qualetro.ModeType)UserStorage.CurStageType;
-        UserStorage.CurStageType = (int)Qualetro.ModeType.DAILY_PUZZLE;
+        UserStorage.CurStageType = (int)Qualetro.ModeType.daily;
         SetTheme();
         // ClearStage runs before SetPuzzle so the new board never mixes with pieces left from an
         // earlier game.
@@ -67,8 +67,8 @@ public class DailyPuzzleController : GameControllerBase {
         // 보상 보여주기
         var day = GetDay();
         var curPuzzle = GetPuzzleIndex();
-        var rewardType = Qualetro.SingletonMB<TablePuzzle>.instance.GetDailyPuzzleRewardType(day, curPuzzle);
-        var rewardNum = Qualetro.SingletonMB<TablePuzzle>.instance.GetDailyPuzzleRewardNum(day, curPuzzle);
+        var rewardType = SingletonMB<TablePuzzle>.instance.GetDailyPuzzleRewardType(day, curPuzzle);
+        var rewardNum = SingletonMB<TablePuzzle>.instance.GetDailyPuzzleRewardNum(day, curPuzzle);
         var hintReward = GameManager.instance.OpenPopup(Qualetro.PopupType.hintStageReward, ()=> _onEnd.Invoke()) as PanelHintStageReward;
         if(null == hintReward) {
             return;
@@ -82,7 +82,7 @@ public class DailyPuzzleController : GameControllerBase {
         UserStorage.CurDailyIndex++;
         
         // 오늘 퍼즐 완료! 보상도 다 받음
-        var todayPuzzleNum = Qualetro.SingletonMB<TablePuzzle>.instance.GetDailyPuzzleCount(day);
+        var todayPuzzleNum = SingletonMB<TablePuzzle>.instance.GetDailyPuzzleCount(day);
         // With CurDailyIndex starting at 1, it passes the day's count only after the last puzzle
         // is cleared, e.g. count 3 closes the mode once the index reaches 4.
         if(todayPuzzleNum < UserStorage.CurDailyIndex) {
@@ -122,7 +122,7 @@ public class DailyPuzzleController : GameControllerBase {
     protected override Board GetPuzzle() {
         var day = GetDay();
         var curPuzzle = GetPuzzleIndex();
-        return Qualetro.SingletonMB<Qualetro.TablePuzzle>.instance.GetDailyPuzzle(day, curPuzzle);
+        return SingletonMB<TablePuzzle>.instance.GetDailyPuzzle(day, curPuzzle);
     }
     
     protected override void HandleClearStage(Qualetro.GameClearResult _gameResult) {

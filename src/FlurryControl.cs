@@ -64,7 +64,7 @@ public class FlurryControl : SingletonMB<FlurryControl>
         }
         LogEvent("PLAY_GAME", _param);
 
-        // Example: in classic stages 1-5 the threshold is 1, so START_STAGE goes with every
+        // Example: in beginner stages 1-5 the threshold is 1, so START_STAGE goes with every
         // PLAY_GAME; elsewhere it goes on every 5th play. The counter is shared across modes, so
         // changing mode mid-count carries the count over.
         if (GetBasePlayCount() <= playCount)
@@ -77,7 +77,7 @@ public class FlurryControl : SingletonMB<FlurryControl>
     private int GetBasePlayCount()
     {
         // Stage IDs 1 to 5 are inclusive at both ends.
-        if(GlobalData.CurStageType == ModeType.classic && (1 <= GlobalData.CurStageID && GlobalData.CurStageID <= 5))
+        if(GlobalData.CurStageType == ModeType.beginner && (1 <= GlobalData.CurStageID && GlobalData.CurStageID <= 5))
         {
             return 1;
         }

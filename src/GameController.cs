@@ -177,11 +177,11 @@ public class GameController : GameControllerBase {
     }
 
     protected override int GetStageMinMove() {
-        return Qualetro.SingletonMB<Qualetro.TablePuzzle>.instance.GetMinMove(GlobalData.CurStageType, GlobalData.CurStageID);
+        return SingletonMB<TablePuzzle>.instance.GetMinMove(GlobalData.CurStageType, GlobalData.CurStageID);
     }
 
     protected override Board GetPuzzle() {
-        return Qualetro.SingletonMB<Qualetro.TablePuzzle>.instance.GetPuzzle(GlobalData.CurStageType, GlobalData.CurStageID);
+        return SingletonMB<TablePuzzle>.instance.GetPuzzle(GlobalData.CurStageType, GlobalData.CurStageID);
     }
     
     protected override void HandleClearStage(Qualetro.GameClearResult _gameResult) {
@@ -197,14 +197,14 @@ public class GameController : GameControllerBase {
         // toward rewards; replaying with an equal or lower result adds 0.
         int lastStar = UserStorage.TotalStar;
 
-        Qualetro.SingletonMB<TableStage>.instance.SetStageClear(GlobalData.CurStageType, GlobalData.CurStageID, clearStarNum, TotalMove, clearResult);
+        SingletonMB<TableStage>.instance.SetStageClear(GlobalData.CurStageType, GlobalData.CurStageID, clearStarNum, TotalMove, clearResult);
 
         addedStarNum = UserStorage.TotalStar - lastStar;
         UserStorage.StarForReward += addedStarNum;
     }
 
     protected override bool IsFirstStageInFirstLevel() {
-        return Qualetro.ModeType.mode1 == GlobalData.CurStageType && 1 == GlobalData.CurStageID;
+        return Qualetro.ModeType.beginner == GlobalData.CurStageType && 1 == GlobalData.CurStageID;
     }
 
     int ConvertClearResultToStarNum(Qualetro.GameClearResult _clearResult) {
@@ -244,7 +244,7 @@ public class GameController : GameControllerBase {
     }
 
     private bool IsSecondStageInFirstLevel() {
-        return Qualetro.ModeType.mode1 == GlobalData.CurStageType && 2 == GlobalData.CurStageID;
+        return Qualetro.ModeType.beginner == GlobalData.CurStageType && 2 == GlobalData.CurStageID;
     }
 
     private bool IsMaxLevel(ModeType _stageType) {
@@ -292,10 +292,10 @@ public class GameController : GameControllerBase {
         var stageStartId = SingletonMB<TablePuzzle>.instance.GetStartStageId(GlobalData.CurStageType);
         if(stageStartId == curStageID) {
             // At a mode's first stage, Back moves to the previous level only when that level's
-            // last stage is unlocked; mode1 and modes that are not levels have nothing before
+            // last stage is unlocked; beginner and modes that are not levels have nothing before
             // them.
             if(EnumUtil.IsLevel(GlobalData.CurStageType)) {
-                if((int)Qualetro.ModeType.mode1 == (int)GlobalData.CurStageType) {
+                if((int)Qualetro.ModeType.beginner == (int)GlobalData.CurStageType) {
                     isDisabled = true;
                 } else {
                     var prevLevel = (ModeType)((int)GlobalData.CurStageType - 1);
@@ -348,6 +348,7 @@ public class GameController : GameControllerBase {
                 // Moves forward by enum value; this relies on the next level coming right after in
                 // the enum.
                 GlobalData.CurStageType = (ModeType)((int)GlobalData.CurStageType + 1);
+                UserStorage.CurStageType = (int)GlobalData.CurStageType;
                 curStageID = SingletonMB<TablePuzzle>.instance.GetStartStageId(GlobalData.CurStageType);
                 SetNewLevel();
             }
@@ -365,12 +366,13 @@ public class GameController : GameControllerBase {
                 SetNewLevel();
             };
         }
-        else if((int)Qualetro.ModeType.mode1 != (int)GlobalData.CurStageType)
+        else if((int)Qualetro.ModeType.beginner != (int)GlobalData.CurStageType)
         {
             _stageMover = () =>
             {
                 GlobalData.CurStageType = (Qualetro.ModeType)((int)GlobalData.CurStageType - 1);
-                curStageID = Qualetro.SingletonMB<Qualetro.TablePuzzle>.instance.GetEndStageID(GlobalData.CurStageType);
+                UserStorage.CurStageType = (int)GlobalData.CurStageType;
+                curStageID = SingletonMB<TablePuzzle>.instance.GetEndStageID(GlobalData.CurStageType);
                 SetNewLevel();
             };
         }
@@ -400,7 +402,7 @@ public class GameController : GameControllerBase {
             _stageMover = () => {
                 // Lock state is checked when the move runs, which can be after the confirm popup,
                 // not when the button is clicked.
-                var isLocked = Qualetro.SingletonMB<Qualetro.TableStage>.instance.IsLocked(GlobalData.CurStageType, curStageID + 1);
+                var isLocked = SingletonMB<TableStage>.instance.IsLocked(GlobalData.CurStageType, curStageID + 1);
                 if(isLocked) {
                     return;
                 }
@@ -419,6 +421,7 @@ public class GameController : GameControllerBase {
                     }
 
                     GlobalData.CurStageType = nextLevel;
+                    UserStorage.CurStageType = (int)GlobalData.CurStageType;
                     curStageID = nextLevelStartStageId;
                     SetNewLevel();
                 };

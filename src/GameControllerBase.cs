@@ -1,11 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Message;
-using MiniJSON;
 using Qualetro;
 using Qualetro.EventBusSystem;
-using Qualetro.MessageSystem;
 using UnityEngine;
 
 /// <summary>

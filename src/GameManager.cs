@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Qualetro;
-using GooglePlayGames.BasicApi;
 using UnityEngine.Purchasing;
 using Qualetro.EventBusSystem;
 using System.Collections;
@@ -959,15 +958,16 @@ public class GameManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Polls every 0.1 s until network time is synchronized. It then records the run year and day
-	/// and starts the next-day checker once, and the coroutine ends.
+	/// Polls every 0.1 s until network time is synchronized. It then starts the next-day checker
+	/// once, which compares the stored run date with today, records the run year and day, and the
+	/// coroutine ends.
 	/// </summary>
 	IEnumerator CheckDateSynchronized() {
 		while (true) {
 			if (SingletonMB<NtpDateTime>.instance.DateSynchronized) {
+				SingletonMB<NextDayChecker>.instance.Init();
 				UserStorage.RunTimeYear = TimeUtil.Now.Year;
 				UserStorage.RunTimeDay = TimeUtil.Now.DayOfYear;
-				SingletonMB<NextDayChecker>.instance.Init();
 				break;
 			}
 			yield return new WaitForSeconds(0.1f);

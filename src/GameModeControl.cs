@@ -38,13 +38,6 @@ public class GameModeControl : MonoBehaviour
     {
         EventBus.Subscribe<GameEventType>(OnGameEvent);
 
-		// A stored weekly stage type is reset to normal before SetMode, so weekly is never
-		// restored at startup.
-		if( UserStorage.CurStageType == (int)ModeType.weekly )
-		{
-			UserStorage.CurStageType = (int)ModeType.normal;
-		}
-
         // 모드에 맞는 스테이지 테마 정보 초기화.
         stageThemeInfos = new Dictionary<int, Dictionary<int, BlockTheme>>();
 
@@ -131,9 +124,9 @@ public class GameModeControl : MonoBehaviour
 
 	public bool IsLevelMode(ModeType _modeType)
 	{
-		// Counts as a level mode every value from 0 up to event_c inclusive, so it depends on the
+		// Counts as a level mode every value from 0 up to ultimate inclusive, so it depends on the
 		// enum's declaration order.
-		return (0 <= (int)_modeType) && ((int)_modeType <= (int)ModeType.event_c);
+		return (0 <= (int)_modeType) && ((int)_modeType <= (int)ModeType.ultimate);
 	}
 
     bool IsFirstStage(ModeType _modeType, int _stageID)

@@ -136,13 +136,13 @@ public class HintChecker : MonoBehaviour
     }
 
     /// <summary>
-    /// Stage mode only; stages outside 1 to 100 and other modes keep the default of 3.
+    /// Beginner mode only; stages outside 1 to 100 and other modes keep the default of 3.
     /// </summary>
     int GetHintRemainCount()
     {
         var count = 3;
 
-        if (GlobalData.CurStageType == Qualetro.ModeType.stage)
+        if (GlobalData.CurStageType == Qualetro.ModeType.beginner)
         {
             {
                 if (IsStageBetween(1, 12)) // 1-1
@@ -240,7 +240,7 @@ public class HintChecker : MonoBehaviour
     {
         var time = 5.0f;
 
-        if (GlobalData.CurStageType == Qualetro.ModeType.stage)
+        if (GlobalData.CurStageType == Qualetro.ModeType.beginner)
         {
             {
                 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Qualetro;
 using Qualetro.EventBusSystem;
-using Qualetro.MessageSystem;
 using UnityEngine;
 
 public class IngameCoinControl : MonoBehaviour {

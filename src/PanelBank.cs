@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Qualetro;
 using Qualetro.EventBusSystem;
-using DG.Tweening;
 
 public class PanelBank : PopupBase
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Qualetro;
 
-using U = UnityWrapper;
 
 /// <summary>
 /// Popup that grants a hint or coin reward, then flies up to one icon per reward into a target

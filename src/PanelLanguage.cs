@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Qualetro;
 using UnityEngine;
 
-using U = UnityWrapper;
 
 /// <summary>
 /// Language picker; the select mark is reparented under the button of the stored language.

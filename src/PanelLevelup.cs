@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-
-using U = UnityWrapper;
+using Qualetro;
 
 /// <summary>
 /// Shows which mode level was opened.

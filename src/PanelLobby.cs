@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using U = UnityWrapper;
 
 /// <summary>
 /// Lobby buttons; each handler only logs the click.

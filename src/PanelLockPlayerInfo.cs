@@ -2,7 +2,6 @@ using Qualetro.EventBusSystem;
 using Qualetro;
 using UnityEngine;
 
-using U = UnityWrapper;
 
 /// <summary>
 /// Locked character: progress toward unlocking, and for coin-only characters a buy button and coin

@@ -1,7 +1,6 @@
 using Qualetro;
 using UnityEngine;
 
-using U = UnityWrapper;
 
 /// <summary>
 /// Confirms a bought mode and records it in UserStorage as soon as it is set.

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Qualetro;
 
-using U = UnityWrapper;
 
 public class PanelMoveReward : PopupBase
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Qualetro;
 
-using U = UnityWrapper;
 
 /// <summary>
 /// Shown after the no-ads purchase; only closes itself.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Qualetro;
 
-using U = UnityWrapper;
 
 /// <summary>
 /// Shows a plain message set by the caller.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Qualetro;
 
-using U = UnityWrapper;
 
 /// <summary>
 /// Asks for notification consent and passes the answer to the callback from Set.

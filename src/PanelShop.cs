@@ -87,7 +87,7 @@ public class PanelShop : PopupBase
         base.Init(_popupType);
 
         // Subscribed once in Init, so ad-removal refreshes reach the panel while it is closed too.
-        EventBusSystem.EventBus.Subscribe(OnGameEvent);
+        EventBusSystem.EventBus.Subscribe<GameEventType>(OnGameEvent);
 
         InitScrollViews();
 
@@ -366,7 +366,7 @@ public class PanelShop : PopupBase
         // Only the ad-removal refresh is handled; other events are ignored.
         switch (_e)
         {
-            case GameEventType.RefreshAdsButton:
+            case GameEventType.ChangeNoAds:
                 SetNoAdsButton();
                 break;
         }

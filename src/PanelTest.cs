@@ -1,6 +1,4 @@
-using DG.Tweening;
 using UnityEngine;
-using Qualetro.Enum;
 using Qualetro;
 
 /// <summary>

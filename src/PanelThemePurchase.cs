@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using Qualetro;
-using Qualetro.Enum;
 using Qualetro.EventBusSystem;
 
 public class PanelThemePurchase : PopupBase

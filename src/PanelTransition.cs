@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 using Qualetro;
-using Qualetro.Enum;
 
 public class PanelTransition : PopupBase
 {

@@ -13,7 +13,7 @@ public abstract class TutorialBase : MonoBehaviour
     /// </summary>
     public static bool IsTutorialStage()
     {
-        return (GameMode.Beginner == GlobalData.CurStageType) && ((1 <= GlobalData.CurStageID) && (3 >= GlobalData.CurStageID));
+        return (Qualetro.ModeType.beginner == GlobalData.CurStageType) && ((1 <= GlobalData.CurStageID) && (3 >= GlobalData.CurStageID));
     }
 
     public virtual void Init()

@@ -49,6 +49,6 @@ public class TutorialCoin : TutorialBase
 
     bool IsCoinTutorialStage()
     {
-        return (GameMode.Beginner == GlobalData.CurStageType) && (3 == GlobalData.CurStageID);
+        return (Qualetro.ModeType.beginner == GlobalData.CurStageType) && (3 == GlobalData.CurStageID);
     }
 }

@@ -3,7 +3,6 @@ using UnityEngine;
 
 using Qualetro.EventBusSystem;
 
-using DG.Tweening;
 
 namespace Qualetro
 {
