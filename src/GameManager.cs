@@ -716,6 +716,9 @@ public class GameManager : MonoBehaviour {
 		this.sceneChanger.Init();
 		SingletonMB<AchievementControl>.instance.Init();
 		SingletonMB<FlurryControl>.instance.Init();
+		SingletonMB<AppsFlyerControl>.instance.Init();
+		SingletonMB<HeyzapControl>.instance.Init();
+		G.InitUnitySetting();
 		InitDailyPuzzle();
 		this.bannerCheck.Init();
 		SingletonMB<NotificationControl>.instance.Init();

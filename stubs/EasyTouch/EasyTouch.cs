@@ -1,0 +1,65 @@
+// Stand-in for HedgehogTeam's EasyTouch: the one-finger gesture events, raised by host calls that
+// move a finger (Input.mousePosition) over frames.
+using UnityEngine;
+
+public class Gesture
+{
+    /// <summary>The object under the finger where the gesture began; the same for all its events.</summary>
+    public GameObject pickObject;
+}
+
+public class EasyTouch : MonoBehaviour
+{
+    public delegate void TouchStartHandler(Gesture gesture);
+    public delegate void TouchDownHandler(Gesture gesture);
+    public delegate void TouchUpHandler(Gesture gesture);
+    public delegate void DragStartHandler(Gesture gesture);
+    public delegate void DragEndHandler(Gesture gesture);
+
+    public static event TouchStartHandler On_TouchStart;
+    public static event TouchDownHandler On_TouchDown;
+    public static event TouchUpHandler On_TouchUp;
+    public static event DragStartHandler On_DragStart;
+    public static event DragEndHandler On_DragEnd;
+
+    /// <summary>
+    /// Host call: a finger put on pick, held one frame and lifted.
+    /// </summary>
+    public static void Tap(GameObject pick)
+    {
+        Gesture _gesture = Press(pick);
+        EngineHost.RunFrame();
+        On_TouchUp?.Invoke(_gesture);
+    }
+
+    /// <summary>
+    /// Host call: a finger put on pick, held one frame, then dragged in equal steps to toWorld over
+    /// moveFrames frames (a touch down each frame) and lifted there: drag end, then touch up.
+    /// </summary>
+    public static void Drag(GameObject pick, Vector3 toWorld, int moveFrames)
+    {
+        Gesture _gesture = Press(pick);
+        Vector3 _from = Input.mousePosition;
+        Vector3 _to = new Vector3(toWorld.x, toWorld.y, 0f);
+        EngineHost.RunFrame();
+        On_DragStart?.Invoke(_gesture);
+        for (int i = 1; i <= moveFrames; ++i)
+        {
+            Input.mousePosition = Vector3.Lerp(_from, _to, (float)i / moveFrames);
+            On_TouchDown?.Invoke(_gesture);
+            EngineHost.RunFrame();
+        }
+        On_DragEnd?.Invoke(_gesture);
+        On_TouchUp?.Invoke(_gesture);
+    }
+
+    private static Gesture Press(GameObject pick)
+    {
+        Vector3 _pos = pick.transform.position;
+        Input.mousePosition = new Vector3(_pos.x, _pos.y, 0f);
+        Gesture _gesture = new Gesture();
+        _gesture.pickObject = pick;
+        On_TouchStart?.Invoke(_gesture);
+        return _gesture;
+    }
+}

@@ -1,0 +1,148 @@
+// Stands in for Unity (UnityEngine): GameObject with its components, activation, tags and messages.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> components = new List<Component>();
+        internal bool m_Active = true;
+        /// <summary>True while the object belongs to the scene (prefabs and objects being loaded do not).</summary>
+        internal bool inScene;
+        internal bool destroyPending;
+        readonly Transform tr;
+
+        public GameObject() : this("New Game Object") { }
+        public GameObject(string name) : this(name, true) { }
+        public GameObject(string name, params Type[] components) : this(name, true)
+        {
+            foreach (Type t in components) AddComponent(t);
+        }
+        internal GameObject(string name, bool scene)
+        {
+            this.name = name;
+            tr = new Transform { go = this };
+            components.Add(tr);
+            if (scene) { inScene = true; EngineHost.roots.Add(this); }
+        }
+
+        public Transform transform => tr;
+        public GameObject gameObject => this;
+        public string tag { get; set; } = "Untagged";
+        public int layer { get; set; }
+        public bool activeSelf => m_Active;
+        public bool activeInHierarchy => m_Active && inScene && !destroyed && (tr.parent == null || tr.parent.go.activeInHierarchy);
+        /// <summary>Active along the parents, whether or not the object is in the scene.</summary>
+        internal bool ActiveChain => m_Active && (tr.parent == null || tr.parent.go.ActiveChain);
+        public bool CompareTag(string t) => tag == t;
+
+        /// <summary>Runs Awake/OnEnable or OnDisable for the subtree when activeInHierarchy changes.</summary>
+        public void SetActive(bool value)
+        {
+            if (m_Active == value || destroyed) return;
+            EngineHost.ChangeHierarchy(this, () => m_Active = value);
+        }
+
+        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+        /// <summary>Adds the RequireComponent types first; Awake/OnEnable run at once on an active object.</summary>
+        public Component AddComponent(Type type)
+        {
+            Component c = AddRaw(type, null);
+            if (activeInHierarchy)
+                foreach (Component r in components.ToArray()) if (!r.awoken) EngineHost.Wake(r);
+            return c;
+        }
+        internal Component AddRaw(Type type, HashSet<Component> auto)
+        {
+            foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
+                foreach (Type req in rc.Types())
+                    if (GetComponent(req) == null) auto?.Add(AddRaw(req, auto));
+            if (type == typeof(Transform)) return tr;
+            var c = (Component)Activator.CreateInstance(type, true);
+            c.go = this;
+            components.Add(c);
+            return c;
+        }
+
+        public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
+        public Component GetComponent(Type type)
+        {
+            foreach (Component c in components) if (type.IsInstanceOfType(c) && !c.destroyed) return c;
+            return null;
+        }
+        public T[] GetComponents<T>() => components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray();
+        public T GetComponentInChildren<T>(bool includeInactive = false)
+        {
+            T[] all = GetComponentsInChildren<T>(includeInactive);
+            return all.Length > 0 ? all[0] : default;
+        }
+        /// <summary>Depth first, this object first; inactive objects only with includeInactive.</summary>
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+        {
+            var list = new List<T>();
+            if (includeInactive || ActiveChain) Collect(this, list, includeInactive);
+            return list.ToArray();
+        }
+        static void Collect<T>(GameObject g, List<T> list, bool includeInactive)
+        {
+            foreach (Component c in g.components) if (c is T t && !c.destroyed) list.Add(t);
+            foreach (Transform ch in g.tr.children)
+                if (includeInactive || ch.go.m_Active) Collect(ch.go, list, includeInactive);
+        }
+        public T GetComponentInParent<T>()
+        {
+            for (Transform t = tr; t != null; t = t.parent)
+            {
+                if (!t.go.ActiveChain) continue;
+                object c = t.go.GetComponent(typeof(T));
+                if (c != null) return (T)c;
+            }
+            return default;
+        }
+
+        public static GameObject[] FindGameObjectsWithTag(string tag) => EngineHost.FindAll(typeof(GameObject)).Cast<GameObject>().Where(g => g.tag == tag).ToArray();
+        public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
+        /// <summary>An active scene object by name, or by path "a/b/c" (leading "/" from a root).</summary>
+        public static GameObject Find(string name)
+        {
+            string[] parts = name.TrimStart('/').Split('/');
+            foreach (GameObject g in EngineHost.FindAll(typeof(GameObject)).Cast<GameObject>())
+            {
+                if (g.name != parts[parts.Length - 1]) continue;
+                Transform t = g.tr;
+                int i = parts.Length - 1;
+                while (i > 0 && t.parent != null && t.parent.name == parts[i - 1]) { t = t.parent; i--; }
+                if (i == 0 && (!name.StartsWith("/") || t.parent == null)) return g;
+            }
+            return null;
+        }
+
+        /// <summary>Calls the method by name (private too) on every component of an active object.</summary>
+        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            if (!activeInHierarchy) return;
+            foreach (Component c in components.ToArray())
+            {
+                if (c.destroyed) continue;
+                MethodInfo m = EngineHost.FindMethod(c.GetType(), methodName, true);
+                if (m == null) continue;
+                object[] args = null;
+                if (m.GetParameters().Length == 1)
+                {
+                    Type pt = m.GetParameters()[0].ParameterType;
+                    args = new[] { value ?? (pt.IsValueType ? Activator.CreateInstance(pt) : null) };
+                }
+                EngineHost.Invoke(m, c, args);
+            }
+        }
+        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
+        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            SendMessage(methodName, value, options);
+            foreach (Transform ch in tr.children.ToArray()) ch.go.BroadcastMessage(methodName, value, options);
+        }
+    }
+}

@@ -1,0 +1,134 @@
+// Stands in for Unity (UnityEngine): Object (with Unity's fake null), Component, Behaviour and the
+// serialization attributes.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Object
+    {
+        internal bool destroyed;
+        string objName;
+
+        public virtual string name { get => objName; set => objName = value; }
+
+        // Unity's fake null: a destroyed object compares equal to null.
+        static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
+        public static bool operator ==(Object a, Object b) => IsNull(a) || IsNull(b) ? IsNull(a) && IsNull(b) : ReferenceEquals(a, b);
+        public static bool operator !=(Object a, Object b) => !(a == b);
+        public static implicit operator bool(Object o) => !IsNull(o);
+        public override bool Equals(object o) => o is Object u ? this == u : o == null && destroyed;
+        public override int GetHashCode() => base.GetHashCode();
+        public override string ToString() => name + " (" + GetType().FullName + ")";
+
+        public static T Instantiate<T>(T original) where T : Object => (T)Serializer.Instantiate(original, null, false);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Serializer.Instantiate(original, parent, false);
+        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object => (T)Serializer.Instantiate(original, parent, instantiateInWorldSpace);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
+        {
+            T copy = Instantiate(original);
+            Transform t = copy is GameObject g ? g.transform : (copy as Component)?.transform;
+            if (t != null) { t.position = position; t.localRotation = rotation; }
+            return copy;
+        }
+        public static Object Instantiate(Object original) => Serializer.Instantiate(original, null, false);
+
+        /// <summary>Runs OnDisable/OnDestroy and detaches at the end of the frame.</summary>
+        public static void Destroy(Object obj) => EngineHost.DestroyLater(obj, 0);
+        public static void Destroy(Object obj, float t) => EngineHost.DestroyLater(obj, t);
+        public static void DestroyImmediate(Object obj) => EngineHost.DestroyNow(obj);
+        public static void DontDestroyOnLoad(Object target) { }
+
+        /// <summary>Scene objects active in the hierarchy (prefabs are not in the scene).</summary>
+        public static T FindObjectOfType<T>() where T : Object
+        {
+            foreach (Object o in EngineHost.FindAll(typeof(T))) return (T)o;
+            return null;
+        }
+        public static T[] FindObjectsOfType<T>() where T : Object => EngineHost.FindAll(typeof(T)).ConvertAll(o => (T)o).ToArray();
+        public static Object FindObjectOfType(Type type) { var l = EngineHost.FindAll(type); return l.Count > 0 ? l[0] : null; }
+        public static Object[] FindObjectsOfType(Type type) => EngineHost.FindAll(type).ToArray();
+    }
+
+    public class Component : Object
+    {
+        internal GameObject go;
+        internal bool awoken, enableCalled, started;
+
+        public GameObject gameObject => go;
+        public Transform transform => go?.transform;
+        public string tag { get => go.tag; set => go.tag = value; }
+        public override string name { get => go?.name; set { if (go != null) go.name = value; } }
+        internal virtual bool IsEnabled => true;
+
+        public bool CompareTag(string t) => go.tag == t;
+        public T GetComponent<T>() => go.GetComponent<T>();
+        public Component GetComponent(Type type) => go.GetComponent(type);
+        public T[] GetComponents<T>() => go.GetComponents<T>();
+        public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
+        public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
+        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.SendMessage(methodName, value, options);
+        public void SendMessage(string methodName, SendMessageOptions options) => go.SendMessage(methodName, null, options);
+        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.BroadcastMessage(methodName, value, options);
+    }
+
+    public class Behaviour : Component
+    {
+        [SerializeField] internal bool m_Enabled = true;
+
+        /// <summary>OnEnable/OnDisable run on a change while the object is active.</summary>
+        public bool enabled
+        {
+            get => m_Enabled;
+            set
+            {
+                if (m_Enabled == value) return;
+                m_Enabled = value;
+                if (go == null || destroyed || !go.activeInHierarchy) return;
+                if (value) EngineHost.Wake(this);
+                else EngineHost.Sleep(this);
+            }
+        }
+        public bool isActiveAndEnabled => m_Enabled && go != null && go.activeInHierarchy;
+        internal override bool IsEnabled => m_Enabled;
+    }
+
+    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class SerializeField : Attribute { }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class HideInInspector : Attribute { }
+
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+    public sealed class SpaceAttribute : Attribute
+    {
+        public readonly float height;
+        public SpaceAttribute() { height = 8; }
+        public SpaceAttribute(float height) { this.height = height; }
+    }
+
+    /// <summary>AddComponent adds the required components first.</summary>
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class RequireComponent : Attribute
+    {
+        public Type m_Type0, m_Type1, m_Type2;
+        public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
+        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
+        internal IEnumerable<Type> Types() { foreach (Type t in new[] { m_Type0, m_Type1, m_Type2 }) if (t != null) yield return t; }
+    }
+}
+
+namespace UnityEngine.Scripting
+{
+    [AttributeUsage(AttributeTargets.All)]
+    public sealed class PreserveAttribute : Attribute { }
+}
+
+namespace UnityEngine.UI
+{
+    // src names this namespace in a using only.
+    internal static class Namespace { }
+}
