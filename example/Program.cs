@@ -213,10 +213,10 @@ public static class Program
             for (int k = 0; k < block.Length; k++)
             {
                 int r = block.Row + (horizontal ? 0 : k), c = block.Column + (horizontal ? k : 0);
-                if (0 <= r && r < 6 && 0 <= c && c < 7) grid[r, c] = i < 10 ? (char)('0' + i) : (char)('a' + i - 10);
+                if (0 <= r && r < 6 && 0 <= c && c < 7) grid[r, c] = Qualetro.BlockType.obstacleFixed == block.BlockType ? '#' : i < 10 ? (char)('0' + i) : (char)('a' + i - 10);
             }
         }
-        sb.AppendLine("  board (block numbers; player 0, exit on the right of row " + board._blocks[0].Row + ")");
+        sb.AppendLine("  board (block numbers, # fixed; player 0 exits on the right of row " + board._blocks[0].Row + ")");
         for (int r = 0; r < 6; r++)
         {
             var row = new StringBuilder("  ");

@@ -29,7 +29,7 @@ public class EasyTouch : MonoBehaviour
     {
         Gesture _gesture = Press(pick);
         EngineHost.RunFrame();
-        On_TouchUp?.Invoke(_gesture);
+        Raise(On_TouchUp, _h => _h(_gesture));
     }
 
     /// <summary>
@@ -42,15 +42,32 @@ public class EasyTouch : MonoBehaviour
         Vector3 _from = Input.mousePosition;
         Vector3 _to = new Vector3(toWorld.x, toWorld.y, 0f);
         EngineHost.RunFrame();
-        On_DragStart?.Invoke(_gesture);
+        Raise(On_DragStart, _h => _h(_gesture));
         for (int i = 1; i <= moveFrames; ++i)
         {
             Input.mousePosition = Vector3.Lerp(_from, _to, (float)i / moveFrames);
-            On_TouchDown?.Invoke(_gesture);
+            Raise(On_TouchDown, _h => _h(_gesture));
             EngineHost.RunFrame();
         }
-        On_DragEnd?.Invoke(_gesture);
-        On_TouchUp?.Invoke(_gesture);
+        Raise(On_DragEnd, _h => _h(_gesture));
+        Raise(On_TouchUp, _h => _h(_gesture));
+    }
+
+    /// <summary>Handlers of objects already destroyed (e.g. forgotten by EngineHost.Reset) are skipped.</summary>
+    private static void Raise<T>(T _event, System.Action<T> _call) where T : System.Delegate
+    {
+        if (null == _event)
+        {
+            return;
+        }
+        foreach (System.Delegate _handler in _event.GetInvocationList())
+        {
+            Object _owner = _handler.Target as Object;
+            if (ReferenceEquals(_owner, null) || null != _owner)
+            {
+                _call((T)_handler);
+            }
+        }
     }
 
     private static Gesture Press(GameObject pick)
@@ -59,7 +76,7 @@ public class EasyTouch : MonoBehaviour
         Input.mousePosition = new Vector3(_pos.x, _pos.y, 0f);
         Gesture _gesture = new Gesture();
         _gesture.pickObject = pick;
-        On_TouchStart?.Invoke(_gesture);
+        Raise(On_TouchStart, _h => _h(_gesture));
         return _gesture;
     }
 }

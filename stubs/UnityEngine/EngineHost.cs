@@ -14,10 +14,8 @@ namespace UnityEngine
         internal sealed class Pending
         {
             internal MonoBehaviour owner;
-            internal Object target;
             internal string method;
             internal double at;
-            internal float repeat;
             internal bool done;
         }
 
@@ -25,9 +23,8 @@ namespace UnityEngine
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<Pending> invokes = new List<Pending>();
         static readonly List<Object> destroyQueue = new List<Object>();
-        internal static double now, unscaledNow;
-        internal static float deltaTime = 1f / 30, unscaledDeltaTime = 1f / 30;
-        internal static float timeScale = 1;
+        internal static double now;
+        internal static float deltaTime = 1f / 30;
         static readonly Dictionary<(Type, string, bool), MethodInfo> methods = new Dictionary<(Type, string, bool), MethodInfo>();
 
         /// <summary>Seconds per frame (default 1/30).</summary>
@@ -50,10 +47,8 @@ namespace UnityEngine
         public static void RunFrame()
         {
             FrameCount++;
-            unscaledDeltaTime = FrameTime;
-            deltaTime = FrameTime * timeScale;
+            deltaTime = FrameTime;
             now += deltaTime;
-            unscaledNow += unscaledDeltaTime;
             Input.BeginFrame();
 
             // Start before the first Update; objects made by a Start get theirs in the same pass.
@@ -73,9 +68,8 @@ namespace UnityEngine
             foreach (Pending p in invokes.ToArray())
             {
                 if (p.done || now + 1e-6 < p.at) continue;
-                if (p.target != null) { p.done = true; DestroyLater(p.target, 0); continue; }
                 if (p.owner == null) { p.done = true; continue; }
-                if (p.repeat > 0) p.at += p.repeat; else p.done = true;
+                p.done = true;
                 MethodInfo m = FindMethod(p.owner.GetType(), p.method, false);
                 if (m == null) Debug.LogError("Trying to Invoke method: " + p.owner.GetType().Name + "." + p.method + " couldn't be called.");
                 else Invoke(m, p.owner, null);
@@ -110,9 +104,8 @@ namespace UnityEngine
             invokes.Clear();
             destroyQueue.Clear();
             Serializer.prefabs.Clear();
-            now = unscaledNow = 0;
-            deltaTime = unscaledDeltaTime = FrameTime;
-            timeScale = 1;
+            now = 0;
+            deltaTime = FrameTime;
             FrameCount = 0;
             QuitRequested = false;
             Input.Clear();
@@ -200,10 +193,9 @@ namespace UnityEngine
 
         // ---- destroy ----
 
-        internal static void DestroyLater(Object o, float t)
+        internal static void DestroyLater(Object o)
         {
             if (ReferenceEquals(o, null) || o.destroyed) return;
-            if (t > 0) { invokes.Add(new Pending { target = o, at = now + t }); return; }
             if (o is GameObject g) { if (g.destroyPending) return; g.destroyPending = true; }
             if (!destroyQueue.Contains(o)) destroyQueue.Add(o);
         }

@@ -17,10 +17,6 @@ namespace UnityEngine
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
-        public GameObject(string name, params Type[] components) : this(name, true)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
         internal GameObject(string name, bool scene)
         {
             this.name = name;
@@ -32,12 +28,10 @@ namespace UnityEngine
         public Transform transform => tr;
         public GameObject gameObject => this;
         public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
         public bool activeSelf => m_Active;
         public bool activeInHierarchy => m_Active && inScene && !destroyed && (tr.parent == null || tr.parent.go.activeInHierarchy);
         /// <summary>Active along the parents, whether or not the object is in the scene.</summary>
         internal bool ActiveChain => m_Active && (tr.parent == null || tr.parent.go.ActiveChain);
-        public bool CompareTag(string t) => tag == t;
 
         /// <summary>Runs Awake/OnEnable or OnDisable for the subtree when activeInHierarchy changes.</summary>
         public void SetActive(bool value)
@@ -50,16 +44,21 @@ namespace UnityEngine
         /// <summary>Adds the RequireComponent types first; Awake/OnEnable run at once on an active object.</summary>
         public Component AddComponent(Type type)
         {
+            int first = components.Count;
             Component c = AddRaw(type, null);
             if (activeInHierarchy)
-                foreach (Component r in components.ToArray()) if (!r.awoken) EngineHost.Wake(r);
+                foreach (Component added in components.Skip(first).ToArray()) EngineHost.Wake(added);
             return c;
         }
         internal Component AddRaw(Type type, HashSet<Component> auto)
         {
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (Type req in rc.Types())
-                    if (GetComponent(req) == null) auto?.Add(AddRaw(req, auto));
+                    if (GetComponent(req) == null)
+                    {
+                        Component added = AddRaw(req, auto);
+                        auto?.Add(added);
+                    }
             if (type == typeof(Transform)) return tr;
             var c = (Component)Activator.CreateInstance(type, true);
             c.go = this;
@@ -104,24 +103,9 @@ namespace UnityEngine
         }
 
         public static GameObject[] FindGameObjectsWithTag(string tag) => EngineHost.FindAll(typeof(GameObject)).Cast<GameObject>().Where(g => g.tag == tag).ToArray();
-        public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-        /// <summary>An active scene object by name, or by path "a/b/c" (leading "/" from a root).</summary>
-        public static GameObject Find(string name)
-        {
-            string[] parts = name.TrimStart('/').Split('/');
-            foreach (GameObject g in EngineHost.FindAll(typeof(GameObject)).Cast<GameObject>())
-            {
-                if (g.name != parts[parts.Length - 1]) continue;
-                Transform t = g.tr;
-                int i = parts.Length - 1;
-                while (i > 0 && t.parent != null && t.parent.name == parts[i - 1]) { t = t.parent; i--; }
-                if (i == 0 && (!name.StartsWith("/") || t.parent == null)) return g;
-            }
-            return null;
-        }
 
         /// <summary>Calls the method by name (private too) on every component of an active object.</summary>
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        public void SendMessage(string methodName, object value = null)
         {
             if (!activeInHierarchy) return;
             foreach (Component c in components.ToArray())
@@ -137,12 +121,6 @@ namespace UnityEngine
                 }
                 EngineHost.Invoke(m, c, args);
             }
-        }
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            SendMessage(methodName, value, options);
-            foreach (Transform ch in tr.children.ToArray()) ch.go.BroadcastMessage(methodName, value, options);
         }
     }
 }

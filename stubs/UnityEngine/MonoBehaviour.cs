@@ -38,17 +38,12 @@ namespace UnityEngine
         public void StopAllCoroutines() => EngineHost.StopCoroutines(this);
 
         /// <summary>Calls the method by name (private too) after the given scaled time.</summary>
-        public void Invoke(string methodName, float time) => InvokeRepeating(methodName, time, 0);
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
+        public void Invoke(string methodName, float time)
         {
-            EngineHost.invokes.Add(new EngineHost.Pending { owner = this, method = methodName, at = EngineHost.now + time, repeat = repeatRate });
+            EngineHost.invokes.Add(new EngineHost.Pending { owner = this, method = methodName, at = EngineHost.now + time });
         }
         public void CancelInvoke() { foreach (var p in EngineHost.invokes) if (p.owner == (object)this) p.done = true; }
         public void CancelInvoke(string methodName) { foreach (var p in EngineHost.invokes) if (p.owner == (object)this && p.method == methodName) p.done = true; }
-        public bool IsInvoking(string methodName) => EngineHost.invokes.Exists(p => p.owner == (object)this && !p.done && p.method == methodName);
-        public bool IsInvoking() => EngineHost.invokes.Exists(p => p.owner == (object)this && !p.done);
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class YieldInstruction { }

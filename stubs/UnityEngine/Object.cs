@@ -23,21 +23,9 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object => (T)Serializer.Instantiate(original, null, false);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Serializer.Instantiate(original, parent, false);
-        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object => (T)Serializer.Instantiate(original, parent, instantiateInWorldSpace);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            T copy = Instantiate(original);
-            Transform t = copy is GameObject g ? g.transform : (copy as Component)?.transform;
-            if (t != null) { t.position = position; t.localRotation = rotation; }
-            return copy;
-        }
-        public static Object Instantiate(Object original) => Serializer.Instantiate(original, null, false);
 
         /// <summary>Runs OnDisable/OnDestroy and detaches at the end of the frame.</summary>
-        public static void Destroy(Object obj) => EngineHost.DestroyLater(obj, 0);
-        public static void Destroy(Object obj, float t) => EngineHost.DestroyLater(obj, t);
-        public static void DestroyImmediate(Object obj) => EngineHost.DestroyNow(obj);
-        public static void DontDestroyOnLoad(Object target) { }
+        public static void Destroy(Object obj) => EngineHost.DestroyLater(obj);
 
         /// <summary>Scene objects active in the hierarchy (prefabs are not in the scene).</summary>
         public static T FindObjectOfType<T>() where T : Object
@@ -46,8 +34,6 @@ namespace UnityEngine
             return null;
         }
         public static T[] FindObjectsOfType<T>() where T : Object => EngineHost.FindAll(typeof(T)).ConvertAll(o => (T)o).ToArray();
-        public static Object FindObjectOfType(Type type) { var l = EngineHost.FindAll(type); return l.Count > 0 ? l[0] : null; }
-        public static Object[] FindObjectsOfType(Type type) => EngineHost.FindAll(type).ToArray();
     }
 
     public class Component : Object
@@ -61,16 +47,12 @@ namespace UnityEngine
         public override string name { get => go?.name; set { if (go != null) go.name = value; } }
         internal virtual bool IsEnabled => true;
 
-        public bool CompareTag(string t) => go.tag == t;
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
         public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.SendMessage(methodName, value, options);
-        public void SendMessage(string methodName, SendMessageOptions options) => go.SendMessage(methodName, null, options);
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.BroadcastMessage(methodName, value, options);
+        public void SendMessage(string methodName, object value = null) => go.SendMessage(methodName, value);
     }
 
     public class Behaviour : Component
@@ -90,11 +72,8 @@ namespace UnityEngine
                 else EngineHost.Sleep(this);
             }
         }
-        public bool isActiveAndEnabled => m_Enabled && go != null && go.activeInHierarchy;
         internal override bool IsEnabled => m_Enabled;
     }
-
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class SerializeField : Attribute { }

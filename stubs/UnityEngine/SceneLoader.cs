@@ -28,6 +28,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.Json;
+#pragma warning disable SYSLIB0050 // the Serializable/NonSerialized flags are what Unity's serializer reads
 
 namespace UnityEngine.SceneManagement
 {
@@ -90,7 +91,7 @@ namespace UnityEngine
 
         internal static bool IsList(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
         /// <summary>A [Serializable] class or struct of the game or a library (not .NET's own types).</summary>
-        internal static bool IsPlain(Type t) => t.IsSerializable && !t.IsPrimitive && !t.IsEnum && t != typeof(string) && !t.IsArray
+        internal static bool IsPlain(Type t) => (t.Attributes & TypeAttributes.Serializable) != 0 && !t.IsPrimitive && !t.IsEnum && t != typeof(string) && !t.IsArray
             && !t.IsAbstract && !t.IsInterface && !t.IsGenericType && !typeof(Delegate).IsAssignableFrom(t) && !typeof(Object).IsAssignableFrom(t)
             && !(t.Namespace ?? "").StartsWith("System");
         static bool IsSer(Type t, bool element = false)
@@ -107,7 +108,7 @@ namespace UnityEngine
             var list = new List<FieldInfo>();
             for (Type t = type; t != null && t != typeof(Object); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (!f.IsInitOnly && !f.IsLiteral && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && IsSer(f.FieldType))
+                    if (!f.IsInitOnly && !f.IsLiteral && (f.Attributes & FieldAttributes.NotSerialized) == 0 && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && IsSer(f.FieldType))
                         list.Add(f);
             return fieldCache[type] = list.ToArray();
         }
@@ -159,7 +160,7 @@ namespace UnityEngine
         }
         static GameObject CopyTree(GameObject s, Dictionary<Object, Object> map)
         {
-            var g = new GameObject(s.name, false) { tag = s.tag, layer = s.layer, m_Active = s.m_Active };
+            var g = new GameObject(s.name, false) { tag = s.tag, m_Active = s.m_Active };
             map[s] = g;
             map[s.transform] = g.transform;
             g.transform.localPosition = s.transform.localPosition;
@@ -310,9 +311,10 @@ namespace UnityEngine
                 if (p.Name == "enabled" && target is Behaviour b) { b.m_Enabled = p.Value.GetBoolean(); continue; }
                 if (p.Name == "name" && target is Object o) { o.name = p.Value.GetString(); continue; }
                 FieldInfo f = Serializer.FindField(target.GetType(), p.Name);
-                if (f == null) { Debug.LogWarning("scene: no field " + p.Name + " on " + target.GetType().Name); continue; }
+                if (f == null) { Debug.LogError("scene: no field " + p.Name + " on " + target.GetType().Name); continue; }
                 if (p.Value.ValueKind == JsonValueKind.Null) { explicitNull.Add((target, f)); if (!f.FieldType.IsValueType) f.SetValue(target, null); continue; }
-                f.SetValue(target, Read(p.Value, f.FieldType, owner, p.Name, f.GetValue(target), v => f.SetValue(target, v)));
+                try { f.SetValue(target, Read(p.Value, f.FieldType, owner, p.Name, f.GetValue(target), v => f.SetValue(target, v))); }
+                catch (Exception ex) { Debug.LogError("scene: " + target.GetType().Name + "." + p.Name + ": " + ex.Message); }
             }
         }
 

@@ -11,12 +11,7 @@ namespace UnityEngine
     {
         /// <summary>The frame step (scaled).</summary>
         public static float deltaTime => EngineHost.deltaTime;
-        public static float unscaledDeltaTime => EngineHost.unscaledDeltaTime;
         public static float time => (float)EngineHost.now;
-        public static float unscaledTime => (float)EngineHost.unscaledNow;
-        public static float realtimeSinceStartup => (float)EngineHost.unscaledNow;
-        public static int frameCount => EngineHost.FrameCount;
-        public static float timeScale { get => EngineHost.timeScale; set => EngineHost.timeScale = value; }
     }
 
     public enum KeyCode { None = 0, Escape = 27, Alpha1 = 49, Alpha2 = 50, Alpha9 = 57, Q = 113 }
@@ -38,7 +33,7 @@ namespace UnityEngine
 
     public enum RuntimePlatform
     {
-        OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, LinuxEditor,
+        OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer,
         WebGLPlayer, WSAPlayerX86, WSAPlayerX64, WSAPlayerARM, WP8Player, TizenPlayer, PSP2, PS3, PS4,
         XBOX360, XboxOne, SamsungTVPlayer, WiiU, tvOS
     }
@@ -69,37 +64,24 @@ namespace UnityEngine
         public static bool RequestAdvertisingIdentifierAsync(AdvertisingIdentifierCallback delegateMethod) => false;
     }
 
-    /// <summary>Kept in the file PlayerPrefs.json in persistentDataPath: read on first use, written on
-    /// every change.</summary>
+    /// <summary>Kept in the file PlayerPrefs.json in persistentDataPath: read on first use (again after
+    /// EngineHost.Reset), written on every change.</summary>
     public static class PlayerPrefs
     {
-        static Dictionary<string, JsonElement> values;
-        static string file;
+        static Dictionary<string, string> values;
 
-        static Dictionary<string, JsonElement> Values
-        {
-            get
-            {
-                if (values != null) return values;
-                file = Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
-                values = File.Exists(file) ? JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(file)) : new Dictionary<string, JsonElement>();
-                return values;
-            }
-        }
+        static string File => Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
+        static Dictionary<string, string> Values => values ??= System.IO.File.Exists(File)
+            ? JsonSerializer.Deserialize<Dictionary<string, string>>(System.IO.File.ReadAllText(File)) : new Dictionary<string, string>();
         internal static void Unload() => values = null;
-        static void Set(string key, object value) { Values[key] = JsonSerializer.SerializeToElement(value); Save(); }
 
         public static bool HasKey(string key) => Values.ContainsKey(key);
         public static string GetString(string key) => GetString(key, "");
-        public static string GetString(string key, string defaultValue) => Values.TryGetValue(key, out JsonElement v) && v.ValueKind == JsonValueKind.String ? v.GetString() : defaultValue;
-        public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out JsonElement v) && v.ValueKind == JsonValueKind.Number && v.TryGetInt32(out int i) ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0) => Values.TryGetValue(key, out JsonElement v) && v.ValueKind == JsonValueKind.Number ? v.GetSingle() : defaultValue;
-        public static void SetString(string key, string value) => Set(key, value ?? "");
-        public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
+        public static string GetString(string key, string defaultValue) => Values.TryGetValue(key, out string v) ? v : defaultValue;
+        public static void SetString(string key, string value) { Values[key] = value ?? ""; Save(); }
         public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
         public static void DeleteAll() { Values.Clear(); Save(); }
-        public static void Save() => File.WriteAllText(file ?? Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"), JsonSerializer.Serialize(Values));
+        public static void Save() => System.IO.File.WriteAllText(File, JsonSerializer.Serialize(Values));
     }
 
     /// <summary>Writes to standard output.</summary>
@@ -107,12 +89,8 @@ namespace UnityEngine
     {
         public static void Log(object message) => Console.WriteLine(message);
         public static void Log(object message, Object context) => Console.WriteLine(message);
-        public static void LogWarning(object message) => Console.WriteLine(message);
         public static void LogError(object message) => Console.WriteLine(message);
         public static void LogFormat(string format, params object[] args) => Console.WriteLine(format, args);
-        public static void LogWarningFormat(string format, params object[] args) => Console.WriteLine(format, args);
-        public static void LogErrorFormat(string format, params object[] args) => Console.WriteLine(format, args);
-        public static void LogException(Exception exception) => EngineHost.LogException(exception);
     }
 
     /// <summary>Reads file:// addresses and local paths at once; there is no network.</summary>
@@ -128,21 +106,32 @@ namespace UnityEngine
         public bool isDone => true;
         public string error { get; }
         public byte[] bytes { get; }
-        public string text => bytes == null ? "" : System.Text.Encoding.UTF8.GetString(bytes);
         public static string EscapeURL(string s) => Uri.EscapeDataString(s);
         public void Dispose() { }
     }
 
     /// <summary>Android's Java bridge: no Java here, calls answer default values.</summary>
+    /// <summary>The Android Java bridge: java.util.Locale answers with this machine's culture; other calls give defaults.</summary>
     public class AndroidJavaObject : IDisposable
     {
-        public AndroidJavaObject(string className, params object[] args) { }
+        readonly string className;
+        public AndroidJavaObject(string className, params object[] args) { this.className = className; }
         public void Call(string methodName, params object[] args) { }
-        public T Call<T>(string methodName, params object[] args) => default;
+        public T Call<T>(string methodName, params object[] args) => Answer<T>(methodName);
         public T Get<T>(string fieldName) => default;
-        public T CallStatic<T>(string methodName, params object[] args) => default;
+        public T CallStatic<T>(string methodName, params object[] args) => Answer<T>(methodName);
         public T GetStatic<T>(string fieldName) => default;
         public void Dispose() { }
+
+        T Answer<T>(string methodName)
+        {
+            string[] culture = (string.IsNullOrEmpty(System.Globalization.CultureInfo.CurrentCulture.Name) ? "en-US" : System.Globalization.CultureInfo.CurrentCulture.Name).Split('-');
+            object answer = "java.util.Locale" != className ? null
+                : "getDefault" == methodName ? new AndroidJavaObject(className)
+                : "getLanguage" == methodName ? culture[0]
+                : "getCountry" == methodName ? culture[culture.Length - 1] : null;
+            return answer is T t ? t : default;
+        }
     }
     public class AndroidJavaClass : AndroidJavaObject
     {
@@ -204,9 +193,8 @@ namespace UnityEngine
 
     public class Animation : Behaviour
     {
-        public bool isPlaying { get; private set; }
-        public bool Play() { isPlaying = true; return true; }
-        public void Stop() => isPlaying = false;
+        public bool Play() => true;
+        public void Stop() { }
     }
 
     /// <summary>Plays nothing, so it is never alive.</summary>
@@ -231,7 +219,7 @@ namespace UnityEngine
         {
             get
             {
-                foreach (Camera c in Object.FindObjectsOfType<Camera>()) if (c.enabled && c.CompareTag("MainCamera")) return c;
+                foreach (Camera c in Object.FindObjectsOfType<Camera>()) if (c.enabled && c.tag == "MainCamera") return c;
                 return new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
             }
         }

@@ -19,27 +19,12 @@ namespace UnityEngine
             get => parentTr == null ? localPosition : parentTr.position + localPosition;
             set => localPosition = parentTr == null ? value : value - parentTr.position;
         }
-        public Quaternion rotation
-        {
-            get => parentTr == null ? localRotation : parentTr.rotation * localRotation;
-            set => localRotation = value;
-        }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
-        public Vector3 lossyScale => parentTr == null ? localScale : Vector3.Scale(parentTr.lossyScale, localScale);
         public Vector3 InverseTransformPoint(Vector3 p) => p - position;
         public Vector3 TransformPoint(Vector3 p) => position + p;
 
         public Transform parent { get => parentTr; set => SetParent(value, true); }
-        public Transform root => parentTr == null ? this : parentTr.root;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
-        public int GetSiblingIndex() => parentTr == null ? 0 : parentTr.children.IndexOf(this);
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t.parentTr) if (t == p) return true;
-            return false;
-        }
 
         public void SetParent(Transform p) => SetParent(p, true);
         /// <summary>Moves the subtree; the scene membership follows the new parent, with the lifecycle of that change.</summary>

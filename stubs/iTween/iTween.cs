@@ -93,6 +93,7 @@ public class iTween : MonoBehaviour
     /// <summary>A new move or scale replaces one of the same kind already running on the object.</summary>
     private static iTween Launch(GameObject target, Hashtable args, Kind kind)
     {
+        running.RemoveAll((iTween _gone) => null == _gone);
         if (Kind.value != kind)
         {
             foreach (iTween _old in running.ToArray())

@@ -1,0 +1,158 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.Json;
+using System.Text.RegularExpressions;
+
+/// <summary>
+/// Runs the start (example) in a child process on a data folder, types commands and reads what it
+/// prints. A command's output ends where the echo of the next command begins.
+/// </summary>
+public sealed class GameRun : IDisposable
+{
+    const string MARK = "wait 0";
+    static readonly TimeSpan TIMEOUT = TimeSpan.FromSeconds(120);
+
+    readonly Process process;
+    readonly BlockingCollection<string> lines = new BlockingCollection<string>();
+
+    public string DataDir { get; }
+    public string Started { get; }
+
+    public GameRun(string dataDir = null)
+    {
+        DataDir = dataDir ?? NewDataDir();
+        var info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Example.dll") + "\"")
+        {
+            RedirectStandardInput = true,
+            RedirectStandardOutput = true,
+            UseShellExecute = false,
+            StandardOutputEncoding = Encoding.UTF8,
+        };
+        info.Environment["GAME_DATA_PATH"] = DataDir;
+        process = Process.Start(info);
+        process.OutputDataReceived += (s, e) => { if (null == e.Data) lines.CompleteAdding(); else lines.Add(e.Data); };
+        process.BeginOutputReadLine();
+        Started = Do(null);
+    }
+
+    public static string NewDataDir()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        return dir;
+    }
+
+    /// <summary>Types a command and returns what it printed.</summary>
+    public string Do(string command)
+    {
+        if (null != command) process.StandardInput.WriteLine(command);
+        process.StandardInput.WriteLine(MARK);
+        process.StandardInput.Flush();
+        var output = new StringBuilder();
+        string line;
+        while (lines.TryTake(out line, TIMEOUT))
+        {
+            if ("> " + MARK == line) return output.ToString();
+            output.AppendLine(line);
+        }
+        throw new Exception("the start stopped or hung after: " + command + "\n" + output);
+    }
+
+    public string Look() => Do("look");
+
+    /// <summary>Runs the commands in order and returns the screen after them.</summary>
+    public string Play(params string[] commands)
+    {
+        foreach (string c in commands) Do(c);
+        return Look();
+    }
+
+    /// <summary>The board the screen shows: row strings of block numbers and dots.</summary>
+    public static string[] BoardRows(string screen)
+    {
+        var rows = screen.Split('\n').SkipWhile(l => !l.Contains("board (")).Skip(1).Take(6)
+            .Select(l => l.Trim().Replace(" ", "")).ToArray();
+        return 6 == rows.Length ? rows : null;
+    }
+
+    /// <summary>The drags that solve the shown board, found by the game's own solver.</summary>
+    public static List<string> SolvingDrags(string screen)
+    {
+        string[] rows = BoardRows(screen);
+        var found = new Dictionary<char, List<(int r, int c)>>();
+        for (int r = 0; r < 6; r++)
+        {
+            for (int c = 0; c < rows[r].Length; c++)
+            {
+                char ch = rows[r][c];
+                if ('.' == ch) continue;
+                if (!found.ContainsKey(ch)) found[ch] = new List<(int, int)>();
+                found[ch].Add((r, c));
+            }
+        }
+        var keys = found.Keys.Where(k => '#' != k).OrderBy(Index).ToList();
+        var blocks = keys.Select(k =>
+        {
+            var cells = found[k];
+            bool horizontal = 1 == cells.Count || cells[0].r == cells[1].r;
+            var type = '0' == k ? Qualetro.BlockType.player : Qualetro.BlockType.obstacle;
+            var orientation = horizontal ? BlockOrientation.Orientation.Horizontal : BlockOrientation.Orientation.Vertical;
+            return new Block(orientation, type, cells[0].r, cells[0].c, cells.Count);
+        }).ToList();
+        if (found.ContainsKey('#'))
+        {
+            blocks.AddRange(found['#'].Select(f => new Block(BlockOrientation.Orientation.Horizontal, Qualetro.BlockType.obstacleFixed, f.r, f.c, 1)));
+        }
+        var drags = new List<string>();
+        Board before = null;
+        foreach (Board after in Puzzle.FindSolutionBFS(new Board(blocks.ToArray())).Moves)
+        {
+            for (int i = 0; null != before && i < keys.Count; i++)
+            {
+                Block a = before._blocks[i], b = after._blocks[i];
+                int delta = (b.Column - a.Column) + (b.Row - a.Row);
+                if (0 != delta) drags.Add("drag " + Index(keys[i]) + " " + delta);
+            }
+            before = after;
+        }
+        return drags;
+    }
+
+    static int Index(char ch) => char.IsDigit(ch) ? ch - '0' : ch - 'a' + 10;
+
+    /// <summary>The saved PlayerPrefs of the data folder.</summary>
+    public Dictionary<string, JsonElement> Prefs()
+    {
+        string file = Path.Combine(DataDir, "PlayerPrefs.json");
+        return File.Exists(file) ? JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(file)) : new Dictionary<string, JsonElement>();
+    }
+
+    public string Pref(string key) => Prefs().TryGetValue(key, out JsonElement v) ? v.ToString() : null;
+
+    public static string Line(string screen, string start)
+    {
+        return screen.Split('\n').Select(l => l.Trim()).FirstOrDefault(l => l.StartsWith(start));
+    }
+
+    public void Dispose()
+    {
+        try
+        {
+            if (!process.HasExited)
+            {
+                process.StandardInput.WriteLine("quit");
+                process.StandardInput.Close();
+                if (!process.WaitForExit(20000)) process.Kill(true);
+            }
+        }
+        catch (InvalidOperationException)
+        {
+        }
+        process.Dispose();
+    }
+}
