@@ -145,7 +145,8 @@ public static class Program
 
     static bool Clickable(GameObject go)
     {
-        return null != go.GetComponent<UIButton>() || null != go.GetComponent<CustomToggle>() || null != go.GetComponent<IngameCoin>();
+        // A finger picks a board coin only while its collider is on (a tapped coin turns it off).
+        return null != go.GetComponent<UIButton>() || null != go.GetComponent<CustomToggle>() || (null != go.GetComponent<IngameCoin>() && go.GetComponent<Collider>().enabled);
     }
 
     static IEnumerable<GameObject> Active(GameObject root)
@@ -190,6 +191,8 @@ public static class Program
             string path = PathFrom(root, go);
             UILabel label = go.GetComponent<UILabel>();
             if (null != label && !string.IsNullOrEmpty(label.text)) sb.AppendLine("  label " + path + ": " + label.text);
+            UISprite sprite = go.GetComponent<UISprite>();
+            if (null != sprite && !string.IsNullOrEmpty(sprite.spriteName)) sb.AppendLine("  sprite " + path + ": " + sprite.spriteName);
             UIButton button = go.GetComponent<UIButton>();
             if (null != button) sb.AppendLine("  button " + path + (button.isEnabled ? "" : " (disabled)"));
             CustomToggle toggle = go.GetComponent<CustomToggle>();
@@ -222,6 +225,23 @@ public static class Program
             var row = new StringBuilder("  ");
             for (int c = 0; c < 7; c++) row.Append(grid[r, c]).Append(' ');
             sb.AppendLine(row.ToString().TrimEnd());
+        }
+        // The coins on the board (scene roots) that a finger can still pick, by the cell they sit on.
+        foreach (IngameCoin coin in UnityEngine.Object.FindObjectsOfType<IngameCoin>().Where(c => Clickable(c.gameObject)))
+        {
+            Vector3 at = coin.transform.position - (Vector3)GameControllerBase.LeftTopPositon;
+            float size = GameControllerBase.BoxSize / 100f;
+            sb.AppendLine("  coin " + coin.name + " on row " + Mathf.FloorToInt(-at.y / size) + ", column " + Mathf.FloorToInt(at.x / size));
+        }
+        // The hint ghost (hint mode or an idle hint): the block it points at and the drag that follows it.
+        GameObject ghost = null == GameControllerBase.hintBlock ? null : new[] { GameControllerBase.hintBlock.hintObj_2, GameControllerBase.hintBlock.hintObj_3 }.FirstOrDefault(g => null != g && g.activeSelf);
+        BlockMovement hinted = (GameControllerBase.gameObjs ?? new GameObject[0]).Where(g => null != g).Select(g => g.GetComponent<BlockMovement>()).FirstOrDefault(m => null != m && m.isthiscurrHintObj);
+        if (null != ghost && null != hinted && ghost.transform.position.x < 100f)
+        {
+            Block from = board._blocks[hinted.thisblockId];
+            float cell = GameControllerBase.BoxSize / 100f;
+            int col = Mathf.RoundToInt((ghost.transform.position.x - GameControllerBase.LeftTopPositon.x) / cell), row = Mathf.RoundToInt((GameControllerBase.LeftTopPositon.y - ghost.transform.position.y) / cell);
+            sb.AppendLine("  hint: drag " + hinted.thisblockId + " " + (BlockOrientation.Orientation.Horizontal == from.Orientation ? col - from.Column : row - from.Row));
         }
     }
 

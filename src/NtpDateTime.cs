@@ -7,8 +7,9 @@ using System.Threading;
 
 /// <summary>
 /// Network time from an NTP server over SNTP. The server comes from the GAME_NTP_SERVER setting
-/// ("host" or "host:port"). A background thread asks until an answer comes, so a frame never waits
-/// on the network. Until then Now is the device clock, which never counts as synchronized.
+/// ("host" or "host:port"). The first ask waits for its answer, since start-up reads the network time
+/// at once (the first run's check-in); after that a background thread asks until an answer comes.
+/// Until then Now is the device clock, which never counts as synchronized.
 /// </summary>
 public class NtpDateTime : SingletonMB<NtpDateTime>
 {
@@ -60,6 +61,14 @@ public class NtpDateTime : SingletonMB<NtpDateTime>
         if (string.IsNullOrEmpty(_server))
             _server = DEFAULT_SERVER;
 
+        try
+        {
+            if (Ask(_server))
+                return;
+        }
+        catch (Exception)
+        {
+        }
         new Thread(() => AskUntilAnswered(_server)) { IsBackground = true, Name = "NtpDateTime" }.Start();
     }
 

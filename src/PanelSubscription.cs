@@ -47,8 +47,8 @@ public class PanelSubscription : PopupBase
     {
         base.Open(_onFinishOpening, _onClose);
 
-        // Stores only the time of day, not the date.
-        UserStorage.SubsPopupOpenDate = TimeUtil.Now.ToShortTimeString();
+        // Stores the date with the time, as the hourly check after a clear reads it back as a date.
+        UserStorage.SubsPopupOpenDate = TimeUtil.Now.ToString();
 
         SetGuide();
         SetProductPrice();

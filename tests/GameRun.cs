@@ -155,4 +155,16 @@ public sealed class GameRun : IDisposable
         }
         process.Dispose();
     }
+
+    /// <summary>Types a command after which the start ends, and returns what it printed until it exited.</summary>
+    public string DoLast(string command)
+    {
+        process.StandardInput.WriteLine(command);
+        process.StandardInput.Flush();
+        var output = new StringBuilder();
+        string line;
+        while (lines.TryTake(out line, TIMEOUT)) output.AppendLine(line);
+        process.WaitForExit();
+        return output.ToString();
+    }
 }

@@ -1,0 +1,140 @@
+using System.IO;
+using Qualetro;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The option screen: restoring purchases, the language, cloud save and load, signing in and out,
+/// and what needs the network without it.
+/// </summary>
+[Collection("InProcess")]
+public class OptionTests
+{
+    const string CLOUD = "cloud.json";
+
+    [Fact]
+    public void RestoreOnAnUnpaidStoreFindsNothingAndSaysDone()
+    {
+        using (var game = new GameRun(FlowTests.Saved()))
+        {
+            Assert.Contains("scene Option", game.Play("click btnOption"));
+            Assert.Contains("[FakeStore] restore: 0 purchases", game.Do("click btnRestore"));
+            Assert.Equal("RestoreDone", FlowTests.Top(game.Look()));
+            Assert.Null(game.Pref("User.NoAds"));
+        }
+    }
+
+    [Fact]
+    public void ChosenLanguageIsKeptAndOneNotOfferedFallsBackToEnglish()
+    {
+        using (var game = new GameRun(FlowTests.Saved("Language", "xx")))
+        {
+            Assert.Equal("en", game.Pref("Language"));
+            string screen = game.Play("click btnOption", "click btnLanguage");
+            Assert.Equal("language", FlowTests.Top(screen));
+            Assert.Contains("button lang_ja/btn_ja", screen);
+
+            game.Do("click btn_ja");
+            Assert.Equal("ja", game.Pref("Language"));
+            Assert.Null(FlowTests.Top(game.Play("click btnClose")));
+        }
+    }
+
+    [Fact]
+    public void CloudSaveAsksThenWritesProgressToTheCloud()
+    {
+        using (var game = new GameRun(FlowTests.Saved("User.Hint", "7", "coin", "123")))
+        {
+            string screen = game.Play("click btnOption", "click btnSaveLoad", "click btnSave");
+            string warning = FlowTests.Popup(screen, "warningDataSave");
+            Assert.Contains("label lblOldHint: 0", warning);
+            Assert.Contains("label lblNewHint: 7", warning);
+            Assert.Contains("label lblNewCoins: 123", warning);
+            Assert.False(File.Exists(Path.Combine(game.DataDir, CLOUD)));
+
+            screen = game.Play("click btnOk");
+            Assert.Equal("notice", FlowTests.Top(screen));
+            Assert.Contains("label lblMsg: " + FlowTests.En("PS_UI_0075"), screen);
+            string cloud = File.ReadAllText(Path.Combine(game.DataDir, CLOUD));
+            Assert.Contains("\"User.Hint\":7", cloud);
+            Assert.Contains("\"coin\":123", cloud);
+        }
+    }
+
+    [Fact]
+    public void CloudLoadBringsSavedProgressToAnotherDeviceButNotFromAnEmptyCloud()
+    {
+        string saved;
+        using (var game = new GameRun(FlowTests.Saved("User.Hint", "7", "coin", "123", "0_1", "1|0|3|2|1")))
+        {
+            saved = game.DataDir;
+            string screen = game.Play("click btnOption", "click btnSaveLoad", "click btnLoad");
+            Assert.Contains("label lblMsg: " + FlowTests.En("PS_UI_0078"), FlowTests.Popup(screen, "notice"));
+            game.Play("click btnClose", "click btnSave", "click btnOk");
+        }
+
+        // Another device: nothing of its own yet, the same cloud.
+        string dir = FlowTests.Saved();
+        File.Copy(Path.Combine(saved, CLOUD), Path.Combine(dir, CLOUD));
+        using (var game = new GameRun(dir))
+        {
+            string screen = game.Play("click btnOption", "click btnSaveLoad", "click btnLoad");
+            string warning = FlowTests.Popup(screen, "warningDataLoad");
+            Assert.Contains("label lblOldHint: 0", warning);
+            Assert.Contains("label lblNewHint: 7", warning);
+            Assert.Null(game.Pref("coin"));
+
+            screen = game.Play("click btnOk");
+            Assert.Contains("label lblMsg: " + FlowTests.En("PS_UI_0072"), FlowTests.Popup(screen, "notice"));
+            Assert.Equal("7", game.Pref("User.Hint"));
+            Assert.Equal("123", game.Pref("coin"));
+            Assert.Equal("1|0|3|2|1", game.Pref("0_1"));
+        }
+    }
+
+    [Fact]
+    public void SignedOutTheCloudIsClosedUntilSignedInAgain()
+    {
+        using (var game = new GameRun(FlowTests.Saved()))
+        {
+            string screen = game.Play("click btnOption");
+            Assert.Contains("button btnLogout", screen);
+            Assert.DoesNotContain("button btnLogin", screen);
+
+            screen = game.Play("click btnLogout");
+            Assert.Contains("button btnLogin", screen);
+            Assert.DoesNotContain("button btnLogout", screen);
+            screen = game.Play("click btnSaveLoad", "click btnSave");
+            Assert.Contains("label lblMsg: " + FlowTests.En("PS_UI_0086"), FlowTests.Popup(screen, "notice"));
+
+            screen = game.Play("click btnClose", "click btnClose", "click btnLogin");
+            Assert.Contains("button btnLogout", screen);
+            Assert.Equal("warningDataSave", FlowTests.Top(game.Play("click btnSaveLoad", "click btnSave")));
+        }
+    }
+
+    [Fact]
+    public void WithoutNetworkCloudAndRestoreOnlySayWhy()
+    {
+        Ntp.NtpResponder ntp = CharacterTests.LoadMain("");
+        try
+        {
+            CharacterTests.Tap("UI/Scenes/Title/btnOption");
+            Application.internetReachability = NetworkReachability.NotReachable;
+            foreach (string button in new[] { "Scenes/Option/btnRestore", "Scenes/Option/btnSaveLoad", "Popups/selectSaveLoad/btnSave", "Popups/selectSaveLoad/btnLoad" })
+            {
+                CharacterTests.Tap("UI/" + button);
+                if (button.EndsWith("SaveLoad")) continue;
+                Assert.Equal(PopupType.notice, GameManager.instance.GetTopPopupType());
+                Assert.Equal(Localization.Get(button.EndsWith("Restore") ? "PS_UI_0184" : "PS_UI_0087"), ShopTests.Text("UI/Popups/notice/lblMsg"));
+                GameManager.instance.ClosePopupWithoutTween(PopupType.notice);
+            }
+            Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, CLOUD)));
+        }
+        finally
+        {
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            CharacterTests.Unload(ntp);
+        }
+    }
+}
