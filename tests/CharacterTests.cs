@@ -17,18 +17,10 @@ using Xunit;
 [Collection("InProcess")]
 public class CharacterTests
 {
-    /// <summary>A fresh data folder holding saved prefs the game itself writes; no check-in popup.</summary>
-    internal static string Saved(string prefs)
-    {
-        string dir = GameRun.NewDataDir();
-        File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), "{\"FirstAttendance\":\"0\"" + ("" == prefs ? "" : "," + prefs) + "}");
-        return dir;
-    }
-
     [Fact]
     public void ChoosesAnOwnedCharacterForTheTitle()
     {
-        using (var game = new GameRun(Saved("\"User.MyPlayers\":\"[0,4,7]\"")))
+        using (var game = new GameRun(GameRun.Saved("\"User.MyPlayers\":\"[0,4,7]\"")))
         {
             string screen = game.Play("click btnPlayerSelect");
             Assert.Contains("label lblNum: 3 / 14", screen);
@@ -54,7 +46,7 @@ public class CharacterTests
     [Fact]
     public void UnlockInfoThenVideosForCoinsThenBuysTheCoinCharacter()
     {
-        using (var game = new GameRun(Saved("\"coin\":\"60\"")))
+        using (var game = new GameRun(GameRun.Saved("\"coin\":\"60\"")))
         {
             string screen = game.Play("click btnPlayerSelect", "click 00/player3/btnLock");
             Assert.Contains("label lblCondition: PS_UI_0029", screen);
@@ -95,7 +87,7 @@ public class CharacterTests
         }
         // The day's coin videos used up: none offered until the next daily puzzle opens.
         string tomorrow = DateTime.Today.AddDays(1).ToShortDateString();
-        using (var game = new GameRun(Saved("\"adCountCoin\":\"0\",\"dpo\":\"1\",\"cdd\":\"1\",\"ndpod\":\"" + tomorrow + "\"")))
+        using (var game = new GameRun(GameRun.Saved("\"adCountCoin\":\"0\",\"dpo\":\"1\",\"cdd\":\"1\",\"ndpod\":\"" + tomorrow + "\"")))
         {
             string screen = game.Play("click btnPlayerSelect", "click 03/player3/btnLock");
             Assert.Contains("label modeCoin/lblAdCount: 0", screen);
@@ -107,7 +99,7 @@ public class CharacterTests
     public void RecordsSignInFirstThenShowTheLeaderboardAndAchievements()
     {
         // The last sign-in failed, so the launch does not sign in by itself.
-        using (var game = new GameRun(Saved("\"_SOCIAL_ACCESSED\":\"1\",\"_SOCIAL_LOGGED_IN\":\"0\"")))
+        using (var game = new GameRun(GameRun.Saved("\"_SOCIAL_ACCESSED\":\"1\",\"_SOCIAL_LOGGED_IN\":\"0\"")))
         {
             Assert.DoesNotContain("signed in", game.Started);
             Assert.Contains("popup selectRankAchieve", game.Play("click btnRecord"));
@@ -125,7 +117,7 @@ public class CharacterTests
     [Fact]
     public void SubscriptionOfferIsDeclinedByTheStore()
     {
-        using (var game = new GameRun(Saved("")))
+        using (var game = new GameRun(GameRun.Saved("")))
         {
             string screen = game.Play("click btnMembership");
             Assert.Contains("popup subscription", screen);
@@ -154,7 +146,7 @@ public class CharacterTests
         foreach (int minutesAgo in new[] { 30, 23 * 60 })
         {
             string shown = DateTime.Now.AddMinutes(-minutesAgo).ToString();
-            using (var game = new GameRun(Saved("\"snotip\":\"1\",\"bnf\":\"1\",\"SubsPopupOpenDate\":\"" + shown + "\"")))
+            using (var game = new GameRun(GameRun.Saved("\"snotip\":\"1\",\"bnf\":\"1\",\"SubsPopupOpenDate\":\"" + shown + "\"")))
             {
                 string screen = game.Play("click btnPlay", "click beginner/btn", "click 00/btnStage");
                 foreach (string drag in GameRun.SolvingDrags(screen)) game.Do(drag);
@@ -175,7 +167,7 @@ public class CharacterTests
     public void MemberRewardIsClosedWithoutAStoreReceipt()
     {
         // A membership saved earlier but without a receipt in the store is dropped at launch.
-        using (var game = new GameRun(Saved("\"membership\":\"1\",\"User.NoAds\":\"1\"")))
+        using (var game = new GameRun(GameRun.Saved("\"membership\":\"1\",\"User.NoAds\":\"1\"")))
         {
             string screen = game.Play("click btnMembership");
             Assert.Contains("popup subscription", screen);
@@ -192,7 +184,7 @@ public class CharacterTests
     {
         ForgetHandlers();
         EngineHost.Reset();
-        Environment.SetEnvironmentVariable("GAME_DATA_PATH", Saved(prefs));
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", GameRun.Saved(prefs));
         var ntp = new Ntp.NtpResponder();
         int port = ntp.Start();
         // Without the clock the game asks a port where nothing answers.

@@ -10,7 +10,7 @@ public class DailyPuzzleTests
     /// <summary>Today's puzzles all played; the next open date is the given day.</summary>
     static string PlayedOut(DateTime nextOpen, string more = "")
     {
-        return CharacterTests.Saved("\"dpo\":\"0\",\"cdd\":\"1\",\"cdi\":\"4\",\"ndpod\":\"" + nextOpen.ToShortDateString() + "\"" + more);
+        return GameRun.Saved("\"dpo\":\"0\",\"cdd\":\"1\",\"cdi\":\"4\",\"ndpod\":\"" + nextOpen.ToShortDateString() + "\"" + more);
     }
 
     static string Solve(GameRun game, string screen)
@@ -22,7 +22,7 @@ public class DailyPuzzleTests
     [Fact]
     public void EntersTheDailyPuzzleFromTheTitle()
     {
-        using (var game = new GameRun(CharacterTests.Saved("")))
+        using (var game = new GameRun(GameRun.Saved("")))
         {
             string screen = game.Play("click btnDailyOn");
             Assert.Contains("popup dailyPuzzleEnter", screen);
@@ -56,7 +56,7 @@ public class DailyPuzzleTests
     [Fact]
     public void EntersTheDailyPuzzleFromTheClearPopup()
     {
-        using (var game = new GameRun(CharacterTests.Saved("\"snotip\":\"1\",\"bnf\":\"1\"")))
+        using (var game = new GameRun(GameRun.Saved("\"snotip\":\"1\",\"bnf\":\"1\"")))
         {
             Solve(game, game.Play("click btnPlay", "click beginner/btn", "click 00/btnStage"));
             string screen = game.Play("click btnDailyOn");
@@ -74,7 +74,7 @@ public class DailyPuzzleTests
     public void PlaysTheDaysThreePuzzlesWithTheirRewards()
     {
         // Day 1 pays 10 coins, 2 hints and 30 coins. Character 1 is owned, so three games earn none.
-        using (var game = new GameRun(CharacterTests.Saved("\"User.MyPlayers\":\"[0,1]\"")))
+        using (var game = new GameRun(GameRun.Saved("\"User.MyPlayers\":\"[0,1]\"")))
         {
             game.Do("click btnDailyOn");
             game.Do("click btnEnter");

@@ -47,6 +47,14 @@ public sealed class GameRun : IDisposable
         return dir;
     }
 
+    /// <summary>A fresh data folder holding saved prefs the game itself writes (JSON members), past the first check-in.</summary>
+    public static string Saved(string prefs)
+    {
+        string dir = NewDataDir();
+        File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), "{\"FirstAttendance\":\"0\"" + ("" == prefs ? "" : "," + prefs) + "}");
+        return dir;
+    }
+
     /// <summary>Types a command and returns what it printed.</summary>
     public string Do(string command)
     {

@@ -19,10 +19,7 @@ public class PlayTests
     /// character owned, the notification and bank notices seen, so a clear opens few popups.</summary>
     static string Saved(string prefs)
     {
-        string dir = GameRun.NewDataDir();
-        File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), "{\"FirstAttendance\":\"0\",\"snotip\":\"1\",\"bnf\":\"1\"," +
-            "\"User.MyPlayers\":\"[0,1,2,3,4,5,6,7,8,9,10,11,12,13]\"" + ("" == prefs ? "" : "," + prefs) + "}");
-        return dir;
+        return GameRun.Saved("\"snotip\":\"1\",\"bnf\":\"1\",\"User.MyPlayers\":\"[0,1,2,3,4,5,6,7,8,9,10,11,12,13]\"" + ("" == prefs ? "" : "," + prefs));
     }
 
     /// <summary>Stage records: beginner stages 1..last cleared with one star, then the next ones open.</summary>

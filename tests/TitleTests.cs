@@ -10,14 +10,6 @@ using Xunit;
 /// </summary>
 public class TitleTests
 {
-    /// <summary>A fresh data folder holding saved prefs the game itself writes.</summary>
-    static string Saved(string prefs)
-    {
-        string dir = GameRun.NewDataDir();
-        File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), "{\"FirstAttendance\":\"0\"" + ("" == prefs ? "" : "," + prefs) + "}");
-        return dir;
-    }
-
     static string Day(DateTime date)
     {
         return "\"User.RunTimeYear\":\"" + date.Year + "\",\"User.RunTimeDay\":\"" + date.DayOfYear + "\"";
@@ -34,7 +26,7 @@ public class TitleTests
     [Fact]
     public void OpensTheTitleWithTheCurrentCharacter()
     {
-        using (var game = new GameRun(Saved("\"User.MyPlayers\":\"[0,4]\",\"User.CurPlayer\":\"4\",\"User.CurLevel\":\"1\"")))
+        using (var game = new GameRun(GameRun.Saved("\"User.MyPlayers\":\"[0,4]\",\"User.CurPlayer\":\"4\",\"User.CurLevel\":\"1\"")))
         {
             string screen = game.Look();
             Assert.Contains("scene title", screen);
@@ -92,7 +84,7 @@ public class TitleTests
     [Fact]
     public void TitleVideoBonusThenWaitsThreeMinutes()
     {
-        using (var game = new GameRun(Saved("")))
+        using (var game = new GameRun(GameRun.Saved("")))
         {
             string button = GameRun.Line(game.Look(), "button btnRewardAD/onButton").Substring("button ".Length);
             game.Do("click " + button);
@@ -110,7 +102,7 @@ public class TitleTests
     public void TitleVideoCooldownRunsFromTheStoredTimeAfterARelaunch()
     {
         string minuteAgo = DateTime.Now.AddMinutes(-1).ToString("MM/dd/yyyy hh:mm:ss tt", CultureInfo.InvariantCulture);
-        using (var game = new GameRun(Saved("\"RTFromTitle\":\"" + minuteAgo + "\"")))
+        using (var game = new GameRun(GameRun.Saved("\"RTFromTitle\":\"" + minuteAgo + "\"")))
         {
             string screen = game.Look();
             Assert.Matches(@"label btnRewardAD/lblRemainTime: 01:[0-5]\d", screen);
@@ -121,7 +113,7 @@ public class TitleTests
     [Fact]
     public void LevelUpNoticeShowsTheHighestLevelOpened()
     {
-        using (var game = new GameRun(Saved("\"User.TotalStar\":\"16\"")))
+        using (var game = new GameRun(GameRun.Saved("\"User.TotalStar\":\"16\"")))
         {
             string screen = game.Look();
             Assert.Contains("popup levelUp", screen);
@@ -136,7 +128,7 @@ public class TitleTests
     [Fact]
     public void LevelStaysClosedBelowItsStars()
     {
-        using (var game = new GameRun(Saved("\"User.TotalStar\":\"5\"")))
+        using (var game = new GameRun(GameRun.Saved("\"User.TotalStar\":\"5\"")))
         {
             Assert.DoesNotContain("popup levelUp", game.Look());
             Assert.Null(game.Pref("User.OpenLevel"));
@@ -148,7 +140,7 @@ public class TitleTests
     public void NewCharactersEarnedOneNoticeEach()
     {
         // 3 games and 50 pushes earn characters 1 and 4; OK takes the first, Close keeps the second.
-        using (var game = new GameRun(Saved("\"User.TotalPlayingGames\":\"3\",\"User.PushTimes\":\"50\"")))
+        using (var game = new GameRun(GameRun.Saved("\"User.TotalPlayingGames\":\"3\",\"User.PushTimes\":\"50\"")))
         {
             string screen = game.Look();
             Assert.Contains("popup playerReward", screen);
@@ -168,7 +160,7 @@ public class TitleTests
     [Fact]
     public void BankPaysTenPerfectClearsAndItsVideo()
     {
-        using (var game = new GameRun(Saved("\"BankRewardToReceive\":\"1\",\"pnit\":\"10\"")))
+        using (var game = new GameRun(GameRun.Saved("\"BankRewardToReceive\":\"1\",\"pnit\":\"10\"")))
         {
             string bank = Popup(game.Play("wait 4"), "bank");
             Assert.Contains("label lblConditionState: (10 / 10)", bank);
@@ -190,7 +182,7 @@ public class TitleTests
     public void BankWithoutTenPerfectsOnlyShowsItsGaugeAndResetsWhenItsWeekIsOver()
     {
         string future = DateTime.Now.AddDays(3).ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
-        using (var game = new GameRun(Saved("\"BankRewardToReceive\":\"1\",\"pnit\":\"4\",\"bcd\":\"" + future + "\"")))
+        using (var game = new GameRun(GameRun.Saved("\"BankRewardToReceive\":\"1\",\"pnit\":\"4\",\"bcd\":\"" + future + "\"")))
         {
             string bank = Popup(game.Look(), "bank");
             Assert.Contains("label lblRewardCondition: PS_UI_0172", bank);
@@ -203,7 +195,7 @@ public class TitleTests
             Assert.Equal("4", game.Pref("pnit"));
         }
         string past = DateTime.Now.AddDays(-1).ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
-        using (var game = new GameRun(Saved("\"BankRewardToReceive\":\"1\",\"pnit\":\"4\",\"bcd\":\"" + past + "\"")))
+        using (var game = new GameRun(GameRun.Saved("\"BankRewardToReceive\":\"1\",\"pnit\":\"4\",\"bcd\":\"" + past + "\"")))
         {
             Assert.Contains("label lblConditionState: (0 / 10)", game.Look());
             Assert.Equal("0", game.Pref("pnit"));
@@ -216,7 +208,7 @@ public class TitleTests
     public void ReviewPromptAfterANewCharacterOpensTheStore()
     {
         // A character still queued from an earlier run counts as earned now.
-        using (var game = new GameRun(Saved("\"User.PlayerGetQueue\":\"[2]\"")))
+        using (var game = new GameRun(GameRun.Saved("\"User.PlayerGetQueue\":\"[2]\"")))
         {
             string screen = game.Play("click btnClose");
             Assert.Contains("popup Review", screen);
@@ -230,7 +222,7 @@ public class TitleTests
     [Fact]
     public void ReviewPromptWaitsForItsIndex()
     {
-        using (var game = new GameRun(Saved("\"User.PlayerGetQueue\":\"[2]\",\"ReviewIndex\":\"6\"")))
+        using (var game = new GameRun(GameRun.Saved("\"User.PlayerGetQueue\":\"[2]\",\"ReviewIndex\":\"6\"")))
         {
             Assert.DoesNotContain("popup", game.Play("click btnClose"));
             Assert.Null(game.Pref("Review"));
@@ -241,7 +233,7 @@ public class TitleTests
     [Fact]
     public void BackKeyOnTheTitleAsksBeforeQuitting()
     {
-        using (var game = new GameRun(Saved("")))
+        using (var game = new GameRun(GameRun.Saved("")))
         {
             Assert.Contains("popup exitGame", game.Play("key back"));
             string screen = game.Play("click btnNo");
@@ -256,7 +248,7 @@ public class TitleTests
     public void LaterDayLaunchGrantsTheCheckInAndASameDayRelaunchDoesNot()
     {
         // Play day 8's check-in was taken yesterday; today is play day 9, the second slot of 7.
-        string dir = Saved("\"FirstSubscription\":\"0\",\"AttendanceReward\":\"1\",\"User.PlayDays\":\"8\"," + Day(DateTime.Now.AddDays(-1)));
+        string dir = GameRun.Saved("\"FirstSubscription\":\"0\",\"AttendanceReward\":\"1\",\"User.PlayDays\":\"8\"," + Day(DateTime.Now.AddDays(-1)));
         using (var game = new GameRun(dir))
         {
             string screen = game.Look();
