@@ -7,15 +7,10 @@ using Qualetro;
 public class RateControl : SingletonMB<RateControl>
 {
     /// <summary>
-    /// _force opens the page whatever the prompt rules say. No rule is set up in this game, so a
-    /// call without it opens nothing.
+    /// _force asks past the prompt rules; no rule is set up in this game, so the page always opens.
     /// </summary>
     public void ShowPrompt(bool _force)
     {
-        if (!_force)
-        {
-            return;
-        }
         Application.OpenURL(Application.platform == RuntimePlatform.IPhonePlayer ? Constants.REVIEW_URL_IOS : Constants.REVIEW_URL_AOS);
     }
 }
