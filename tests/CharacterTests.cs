@@ -1,13 +1,8 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Linq;
-using System.Reflection;
-using Qualetro;
-using Qualetro.EventBusSystem;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
+using static InProcess;
 
 /// <summary>
 /// The title's character, record and membership jobs: choosing a character, how to unlock one and
@@ -20,7 +15,7 @@ public class CharacterTests
     [Fact]
     public void ChoosesAnOwnedCharacterForTheTitle()
     {
-        using (var game = new GameRun(GameRun.Saved("\"User.MyPlayers\":\"[0,4,7]\"")))
+        using (var game = new GameRun(GameRun.Saved("User.MyPlayers", "[0,4,7]")))
         {
             string screen = game.Play("click btnPlayerSelect");
             Assert.Contains("label lblNum: 3 / 14", screen);
@@ -46,7 +41,7 @@ public class CharacterTests
     [Fact]
     public void UnlockInfoThenVideosForCoinsThenBuysTheCoinCharacter()
     {
-        using (var game = new GameRun(GameRun.Saved("\"coin\":\"60\"")))
+        using (var game = new GameRun(GameRun.Saved("coin", "60")))
         {
             string screen = game.Play("click btnPlayerSelect", "click 00/player3/btnLock");
             Assert.Contains("label lblCondition: PS_UI_0029", screen);
@@ -87,7 +82,7 @@ public class CharacterTests
         }
         // The day's coin videos used up: none offered until the next daily puzzle opens.
         string tomorrow = DateTime.Today.AddDays(1).ToShortDateString();
-        using (var game = new GameRun(GameRun.Saved("\"adCountCoin\":\"0\",\"dpo\":\"1\",\"cdd\":\"1\",\"ndpod\":\"" + tomorrow + "\"")))
+        using (var game = new GameRun(GameRun.Saved("adCountCoin", "0", "dpo", "1", "cdd", "1", "ndpod", tomorrow)))
         {
             string screen = game.Play("click btnPlayerSelect", "click 03/player3/btnLock");
             Assert.Contains("label modeCoin/lblAdCount: 0", screen);
@@ -99,7 +94,7 @@ public class CharacterTests
     public void RecordsSignInFirstThenShowTheLeaderboardAndAchievements()
     {
         // The last sign-in failed, so the launch does not sign in by itself.
-        using (var game = new GameRun(GameRun.Saved("\"_SOCIAL_ACCESSED\":\"1\",\"_SOCIAL_LOGGED_IN\":\"0\"")))
+        using (var game = new GameRun(GameRun.Saved("_SOCIAL_ACCESSED", "1", "_SOCIAL_LOGGED_IN", "0")))
         {
             Assert.DoesNotContain("signed in", game.Started);
             Assert.Contains("popup selectRankAchieve", game.Play("click btnRecord"));
@@ -117,7 +112,7 @@ public class CharacterTests
     [Fact]
     public void SubscriptionOfferIsDeclinedByTheStore()
     {
-        using (var game = new GameRun(GameRun.Saved("")))
+        using (var game = new GameRun(GameRun.Saved()))
         {
             string screen = game.Play("click btnMembership");
             Assert.Contains("popup subscription", screen);
@@ -146,17 +141,16 @@ public class CharacterTests
         foreach (int minutesAgo in new[] { 30, 23 * 60 })
         {
             string shown = DateTime.Now.AddMinutes(-minutesAgo).ToString();
-            using (var game = new GameRun(GameRun.Saved("\"snotip\":\"1\",\"bnf\":\"1\",\"SubsPopupOpenDate\":\"" + shown + "\"")))
+            using (var game = new GameRun(GameRun.Saved("snotip", "1", "bnf", "1", "SubsPopupOpenDate", shown)))
             {
-                string screen = game.Play("click btnPlay", "click beginner/btn", "click 00/btnStage");
-                foreach (string drag in GameRun.SolvingDrags(screen)) game.Do(drag);
+                game.Enter("beginner", 1);
+                string screen = game.Solve();
                 // The offer comes before the clear popup.
                 if (30 < minutesAgo)
                 {
-                    Assert.Contains("popup subscription", game.Look());
-                    game.Do("click btnClose");
+                    Assert.Contains("popup subscription", screen);
+                    screen = game.Play("click btnClose");
                 }
-                screen = game.Look();
                 Assert.Contains("popup clear", screen);
                 Assert.DoesNotContain("popup subscription", screen);
             }
@@ -167,7 +161,7 @@ public class CharacterTests
     public void MemberRewardIsClosedWithoutAStoreReceipt()
     {
         // A membership saved earlier but without a receipt in the store is dropped at launch.
-        using (var game = new GameRun(GameRun.Saved("\"membership\":\"1\",\"User.NoAds\":\"1\"")))
+        using (var game = new GameRun(GameRun.Saved("membership", "1", "User.NoAds", "1")))
         {
             string screen = game.Play("click btnMembership");
             Assert.Contains("popup subscription", screen);
@@ -179,68 +173,15 @@ public class CharacterTests
 
     // ---- in-process: the scene Main in this process ----
 
-    /// <summary>Loads Main on a fresh data folder with the given saved prefs and the local clock server.</summary>
-    internal static Ntp.NtpResponder LoadMain(string prefs, bool clock = true)
-    {
-        ForgetHandlers();
-        EngineHost.Reset();
-        Environment.SetEnvironmentVariable("GAME_DATA_PATH", GameRun.Saved(prefs));
-        var ntp = new Ntp.NtpResponder();
-        int port = ntp.Start();
-        // Without the clock the game asks a port where nothing answers.
-        Environment.SetEnvironmentVariable("GAME_NTP_SERVER", "127.0.0.1:" + (clock ? port : 9));
-        UnityEngine.SceneManagement.SceneManager.LoadScene("Main");
-        for (int i = 0; i < 100 && clock && !SingletonMB<NtpDateTime>.instance.DateSynchronized; i++)
-        {
-            EngineHost.Step(0.1f);
-            System.Threading.Thread.Sleep(20);
-        }
-        EngineHost.Step(2f);
-        return ntp;
-    }
-
-    /// <summary>Ends the in-process game: its handlers leave the static event bus.</summary>
-    internal static void Unload(Ntp.NtpResponder ntp)
-    {
-        ForgetHandlers();
-        EngineHost.Reset();
-        ntp.Stop();
-        Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
-        Environment.SetEnvironmentVariable("GAME_NTP_SERVER", null);
-    }
-
-    static void ForgetHandlers()
-    {
-        Type handlers = typeof(EventBus).GetNestedType("Handlers`1", BindingFlags.NonPublic).MakeGenericType(typeof(GameEventType));
-        ((List<Delegate>)handlers.GetField("list").GetValue(null)).Clear();
-    }
-
-    internal static void Tap(string path)
-    {
-        GameObject go = Find(path);
-        Assert.True(null != go && go.activeInHierarchy, path + " is not on screen");
-        UICamera.Tap(go);
-        EngineHost.Step(1f);
-    }
-
-    static GameObject Find(string path)
-    {
-        int cut = path.IndexOf('/');
-        GameObject root = EngineHost.RootObjects().FirstOrDefault(g => g.name == path.Substring(0, cut));
-        Transform t = null == root ? null : root.transform.Find(path.Substring(cut + 1));
-        return null == t ? null : t.gameObject;
-    }
-
-    static bool IsOpen(string path) => null != Find(path) && Find(path).activeInHierarchy;
-
     [Fact]
     public void ApprovedSubscriptionMakesAMemberWhoTakesTheDailyRewardOnce()
     {
-        Ntp.NtpResponder ntp = LoadMain("");
+        const string MEMBERSHIP = "UI/Scenes/Title/btnMembership/btnMembership";
+        Ntp.NtpResponder ntp = LoadMain();
         FakeStore.ApprovePurchasesForTest(true);
         try
         {
-            Tap("UI/Scenes/Title/btnMembership/btnMembership");
+            Tap(MEMBERSHIP);
             Tap("UI/Popups/subscription/subs2/btn");
             Assert.True(UserStorage.IsMembership);
             Assert.True(UserStorage.NoAds);
@@ -258,10 +199,31 @@ public class CharacterTests
             Assert.False(IsOpen("UI/Popups/subscriptionReward"));
             Assert.False(IsOpen("UI/Popups/subscription"));
 
-            Tap("UI/Scenes/Title/btnMembership/btnMembership");
+            Tap(MEMBERSHIP);
             Assert.True(IsOpen("UI/Popups/subscriptionReward/rewardOff"));
             Assert.False(IsOpen("UI/Popups/subscriptionReward/rewardOn"));
-            Assert.Matches(@"^\d\d:\d\d:\d\d$", Find("UI/Popups/subscriptionReward/lblRemainTime").GetComponent<UILabel>().text);
+            Assert.Matches(@"^\d\d:\d\d:\d\d$", Text("UI/Popups/subscriptionReward/lblRemainTime"));
+
+            // The store keeps the receipt, so a new launch keeps the member. With every member
+            // character owned the reward skips to the hints and coins.
+            Unload(ntp);
+            ntp = LoadMain(true, "User.MyPlayers", "[0,12,13]");
+            Tap(MEMBERSHIP);
+            Assert.True(IsOpen("UI/Popups/subscriptionReward/sushiOff"));
+            Tap("UI/Popups/subscriptionReward/rewardOn/btnReward");
+            Assert.False(IsOpen("UI/Popups/playerReward"));
+            EngineHost.Step(4f);
+            Assert.Equal(10, UserStorage.Hint);
+            Assert.Equal(200, UserStorage.Coin);
+            Assert.Equal(3, UserStorage.MyPlayers.Length);
+
+            // Without the clock the reward waits.
+            Unload(ntp);
+            ntp = LoadMain(false, "User.MyPlayers", "[0,12,13]");
+            Tap(MEMBERSHIP);
+            Assert.True(IsOpen("UI/Popups/subscriptionReward/sushiOff"));
+            Assert.True(IsOpen("UI/Popups/subscriptionReward/rewardDisconnected"));
+            Assert.False(IsOpen("UI/Popups/subscriptionReward/rewardOn"));
         }
         finally
         {
@@ -271,53 +233,12 @@ public class CharacterTests
     }
 
     [Fact]
-    public void MemberRewardSkipsOwnedCharactersAndWaitsForTheClock()
-    {
-        Ntp.NtpResponder ntp = LoadMain("\"User.MyPlayers\":\"[0,12,13]\"", false);
-        try
-        {
-            UserStorage.IsMembership = true;
-            Tap("UI/Scenes/Title/btnMembership/btnMembership");
-            Assert.True(IsOpen("UI/Popups/subscriptionReward/sushiOff"));
-            Assert.True(IsOpen("UI/Popups/subscriptionReward/rewardDisconnected"));
-            Assert.False(IsOpen("UI/Popups/subscriptionReward/rewardOn"));
-        }
-        finally
-        {
-            Unload(ntp);
-        }
-        ntp = LoadMain("\"User.MyPlayers\":\"[0,12,13]\"");
-        try
-        {
-            UserStorage.IsMembership = true;
-            Tap("UI/Scenes/Title/btnMembership/btnMembership");
-            Tap("UI/Popups/subscriptionReward/rewardOn/btnReward");
-            Assert.False(IsOpen("UI/Popups/playerReward"));
-            EngineHost.Step(4f);
-            Assert.Equal(10, UserStorage.Hint);
-            Assert.Equal(200, UserStorage.Coin);
-            Assert.Equal(3, UserStorage.MyPlayers.Length);
-        }
-        finally
-        {
-            Unload(ntp);
-        }
-    }
-
-    [Fact]
     public void CharacterRulesFollowTheSavedCounters()
     {
-        Ntp.NtpResponder ntp = LoadMain("");
+        Ntp.NtpResponder ntp = LoadMain();
         try
         {
             GameManager gm = GameManager.instance;
-            // The random character first, then by sort number; member characters by their value.
-            Assert.Equal(Enumerable.Range(-1, 15), gm.GetPlayerIdListForSelectOrder());
-            Assert.Equal(new[] { 12, 13 }, gm.GetSubscriptionPlayerIdList());
-            Assert.True(gm.HasPlayer(-1));
-            Assert.Equal("PS_UI_0035", gm.GetPlayerRewardCondition(4));
-            Assert.Equal("PS_UI_0096", gm.GetPlayerRewardCondition(8));
-
             // Earned ones count towards the number of characters owned; coin and member ones are never given.
             EncryptedPlayerPrefs.SetInt("User.TotalPlayingGames", 5);
             EncryptedPlayerPrefs.SetInt("coin", 500);

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Xunit;
 
 /// <summary>
@@ -8,9 +9,9 @@ using Xunit;
 public class DailyPuzzleTests
 {
     /// <summary>Today's puzzles all played; the next open date is the given day.</summary>
-    static string PlayedOut(DateTime nextOpen, string more = "")
+    static string PlayedOut(DateTime nextOpen, params string[] more)
     {
-        return GameRun.Saved("\"dpo\":\"0\",\"cdd\":\"1\",\"cdi\":\"4\",\"ndpod\":\"" + nextOpen.ToShortDateString() + "\"" + more);
+        return GameRun.Saved(new[] { "dpo", "0", "cdd", "1", "cdi", "4", "ndpod", nextOpen.ToShortDateString() }.Concat(more).ToArray());
     }
 
     static string Solve(GameRun game, string screen)
@@ -22,7 +23,7 @@ public class DailyPuzzleTests
     [Fact]
     public void EntersTheDailyPuzzleFromTheTitle()
     {
-        using (var game = new GameRun(GameRun.Saved("")))
+        using (var game = new GameRun(GameRun.Saved()))
         {
             string screen = game.Play("click btnDailyOn");
             Assert.Contains("popup dailyPuzzleEnter", screen);
@@ -56,9 +57,9 @@ public class DailyPuzzleTests
     [Fact]
     public void EntersTheDailyPuzzleFromTheClearPopup()
     {
-        using (var game = new GameRun(GameRun.Saved("\"snotip\":\"1\",\"bnf\":\"1\"")))
+        using (var game = new GameRun(GameRun.Saved("snotip", "1", "bnf", "1")))
         {
-            Solve(game, game.Play("click btnPlay", "click beginner/btn", "click 00/btnStage"));
+            Solve(game, game.Enter("beginner", 1));
             string screen = game.Play("click btnDailyOn");
             Assert.Contains("popup clear\n", screen);
             Assert.Contains("popup dailyPuzzleEnter", screen);
@@ -74,7 +75,7 @@ public class DailyPuzzleTests
     public void PlaysTheDaysThreePuzzlesWithTheirRewards()
     {
         // Day 1 pays 10 coins, 2 hints and 30 coins. Character 1 is owned, so three games earn none.
-        using (var game = new GameRun(GameRun.Saved("\"User.MyPlayers\":\"[0,1]\"")))
+        using (var game = new GameRun(GameRun.Saved("User.MyPlayers", "[0,1]")))
         {
             game.Do("click btnDailyOn");
             game.Do("click btnEnter");
@@ -114,7 +115,7 @@ public class DailyPuzzleTests
     [Fact]
     public void NextDayOpensItsPuzzlesAndRefillsTheCoinVideos()
     {
-        using (var game = new GameRun(PlayedOut(DateTime.Today, ",\"adCountCoin\":\"0\"")))
+        using (var game = new GameRun(PlayedOut(DateTime.Today, "adCountCoin", "0")))
         {
             Assert.Contains("button btnDailyPuzzle/btnDailyOn", game.Look());
             Assert.Equal("1", game.Pref("dpo"));

@@ -12,50 +12,12 @@ using Xunit;
 /// </summary>
 public class FlowTests
 {
-    /// <summary>A fresh data folder holding saved prefs the game itself writes, given as key, value
-    /// pairs; past the first check-in, in English.</summary>
-    internal static string Saved(params string[] pairs)
-    {
-        var prefs = new Dictionary<string, string> { ["FirstAttendance"] = "0", ["Language"] = "en" };
-        for (int i = 0; i < pairs.Length; i += 2) prefs[pairs[i]] = pairs[i + 1];
-        string dir = GameRun.NewDataDir();
-        File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), JsonSerializer.Serialize(prefs));
-        return dir;
-    }
-
     /// <summary>What a label shows in English for a text key: its text in the game's file, else the key.</summary>
     internal static string En(string key)
     {
         string row = File.ReadLines(Path.Combine(AppContext.BaseDirectory, "Resources", "Localization.csv")).FirstOrDefault(l => l.StartsWith(key + ","));
         string text = null == row ? "" : row.Substring(key.Length + 1).Split(',')[0];
         return "" == text ? key : text;
-    }
-
-    /// <summary>Title, Play, the level, the stage: the game screen.</summary>
-    internal static string Enter(GameRun game, string level, int stage)
-    {
-        return game.Play("click btnPlay", "click " + level + "/btn", "click " + (stage - 1).ToString("00") + "/btnStage");
-    }
-
-    internal static string Solve(GameRun game)
-    {
-        foreach (string drag in GameRun.SolvingDrags(game.Look())) game.Do(drag);
-        return game.Look();
-    }
-
-    /// <summary>The screen from the named popup on (the popups above it included).</summary>
-    internal static string Popup(string screen, string name)
-    {
-        int at = screen.IndexOf("popup " + name + "\n");
-        Assert.True(0 <= at, "no popup " + name + " in:\n" + screen);
-        return screen.Substring(at);
-    }
-
-    /// <summary>The name of the topmost open popup, or null.</summary>
-    internal static string Top(string screen)
-    {
-        string line = screen.Split('\n').LastOrDefault(l => l.StartsWith("popup "));
-        return null == line ? null : line.Substring(6).Trim();
     }
 
     static int Int(GameRun game, string key) => int.Parse(game.Pref(key) ?? "0");
@@ -66,10 +28,10 @@ public class FlowTests
     [Fact]
     public void ClearPopupShowsTheResultThenReplaysOrGoesOn()
     {
-        using (var game = new GameRun(Saved(QUIET)))
+        using (var game = new GameRun(GameRun.Saved(QUIET)))
         {
-            Enter(game, "beginner", 1);
-            string clear = Popup(Solve(game), "clear");
+            game.Enter("beginner", 1);
+            string clear = GameRun.Popup(game.Solve(), "clear");
             Assert.Contains("label lblMove: 2", clear);
             Assert.Contains("label lblStarGauge: 3 / 20", clear);
             Assert.Contains("button btnNext\n", clear);
@@ -77,13 +39,13 @@ public class FlowTests
             Assert.Equal("1|0|3|2|1", game.Pref("0_1"));
 
             string screen = game.Play("click btnReplay");
-            Assert.Null(Top(screen));
+            Assert.Null(GameRun.Top(screen));
             Assert.Contains("label GameController/lblStage: 1", screen);
             Assert.Contains("label GameController/lblCurMove: 0", screen);
 
-            Solve(game);
+            game.Solve();
             screen = game.Play("click btnNext");
-            Assert.Null(Top(screen));
+            Assert.Null(GameRun.Top(screen));
             Assert.Contains("label GameController/lblStage: 2", screen);
             Assert.Equal("2", game.Pref("ClearNum"));
         }
@@ -94,22 +56,22 @@ public class FlowTests
     {
         var prefs = new List<string>(QUIET) { "User.OpenLevel", "4", "User.MyPlayers", "[0,3]", "4_4", "0|0|0|0|0" };
         for (int i = 1; i <= 3; i++) prefs.AddRange(new[] { "4_" + i, "1|0|1|9|0" });
-        using (var game = new GameRun(Saved(prefs.ToArray())))
+        using (var game = new GameRun(GameRun.Saved(prefs.ToArray())))
         {
-            Enter(game, "ultimate", 4);
-            string screen = Solve(game);
-            Assert.Equal("StageAllClear", Top(screen));
-            string all = Popup(screen, "StageAllClear");
+            game.Enter("ultimate", 4);
+            string screen = game.Solve();
+            Assert.Equal("StageAllClear", GameRun.Top(screen));
+            string all = GameRun.Popup(screen, "StageAllClear");
             Assert.Contains("label lblLevel: " + En("PS_UI_0015"), all);
             Assert.Contains("label lblStage: 4 / 4", all);
             Assert.Contains("label lblTitle: " + En("PS_UI_0039"), all);
 
             // The last stage of the last level has nothing next: Next shows but takes no tap.
             screen = game.Play("click btnClose");
-            Assert.Equal("clear", Top(screen));
+            Assert.Equal("clear", GameRun.Top(screen));
             Assert.Contains("button btnNext (disabled)", screen);
             screen = game.Play("click btnNext");
-            Assert.Equal("clear", Top(screen));
+            Assert.Equal("clear", GameRun.Top(screen));
             Assert.Contains("label GameController/lblStage: 4", screen);
         }
     }
@@ -117,19 +79,19 @@ public class FlowTests
     [Fact]
     public void TwentyNewStarsSpinTheWheelThenAVideoSpinsTheSecond()
     {
-        using (var game = new GameRun(Saved("snotip", "1", "bnf", "1", "starfr", "18")))
+        using (var game = new GameRun(GameRun.Saved("snotip", "1", "bnf", "1", "starfr", "18")))
         {
-            Enter(game, "beginner", 1);
-            string screen = Solve(game);
-            Assert.Equal("starReward", Top(screen));
+            game.Enter("beginner", 1);
+            string screen = game.Solve();
+            Assert.Equal("starReward", GameRun.Top(screen));
             // The wheel cannot be closed while it turns.
             screen = game.Play("key back", "wait 1");
-            Assert.Equal("starReward", Top(screen));
+            Assert.Equal("starReward", GameRun.Top(screen));
             Assert.Contains("button wheelNormal/stopNormal/btnStopNormal", screen);
             Assert.DoesNotContain("btnStopAd", screen);
 
             screen = game.Play("click btnStopNormal", "wait 3");
-            Assert.Equal("starReward", Top(screen));
+            Assert.Equal("starReward", GameRun.Top(screen));
             Assert.Contains("button widBtnAd/btnAd/btnAd", screen);
             Assert.Contains("button body/widBtnClose/btnClose", screen);
             Assert.DoesNotContain("btnStopNormal", screen);
@@ -137,7 +99,7 @@ public class FlowTests
             Assert.True(0 < won);
 
             screen = game.Play("click btnAd", "wait 1", "click btnStopAd", "wait 3");
-            Assert.Equal("clear", Top(screen));
+            Assert.Equal("clear", GameRun.Top(screen));
             Assert.Contains("label lblStarGauge: 1 / 20", screen);
             Assert.True(won < Int(game, "User.Hint") + Int(game, "coin"));
             Assert.Equal("1", game.Pref("starfr"));
@@ -147,7 +109,7 @@ public class FlowTests
     [Fact]
     public void BackKeyLeavesEachScreenOrActsOnItsTopPopup()
     {
-        using (var game = new GameRun(Saved(QUIET)))
+        using (var game = new GameRun(GameRun.Saved(QUIET)))
         {
             Assert.Contains("scene Option", game.Play("click btnOption"));
             Assert.Contains("scene title", game.Play("key back"));
@@ -156,21 +118,21 @@ public class FlowTests
             Assert.Contains("scene SelectStage", game.Play("click btnPlay", "click beginner/btn"));
             Assert.Contains("scene SelectLevel", game.Play("key back"));
 
-            Enter(game, "beginner", 1);
+            game.Enter("beginner", 1);
             string screen = game.Play("key back");
             Assert.Contains("scene Game", screen);
-            Assert.Equal("pause", Top(screen));
-            Assert.Null(Top(game.Play("key back")));
+            Assert.Equal("pause", GameRun.Top(screen));
+            Assert.Null(GameRun.Top(game.Play("key back")));
 
             // After its act the clear popup takes the back key as its Stages button.
-            Assert.Equal("clear", Top(Solve(game)));
+            Assert.Equal("clear", GameRun.Top(game.Solve()));
             screen = game.Play("key back");
             Assert.Contains("scene SelectStage", screen);
-            Assert.Null(Top(screen));
+            Assert.Null(GameRun.Top(screen));
 
             screen = game.Play("key back", "key back", "click btnDailyOn", "click btnEnter", "key back");
             Assert.Contains("scene DailyPuzzle", screen);
-            Assert.Equal("pauseDailyPuzzle", Top(screen));
+            Assert.Equal("pauseDailyPuzzle", GameRun.Top(screen));
         }
     }
 
@@ -178,10 +140,10 @@ public class FlowTests
     public void AchievementsAndScoresAreSentAsPlayGoesOn()
     {
         // Nine games and 99 pushes so far; the characters for both are owned.
-        using (var game = new GameRun(Saved("snotip", "1", "bnf", "1", "User.TotalPlayingGames", "9", "User.PushTimes", "99", "User.MyPlayers", "[0,1,4]")))
+        using (var game = new GameRun(GameRun.Saved("snotip", "1", "bnf", "1", "User.TotalPlayingGames", "9", "User.PushTimes", "99", "User.MyPlayers", "[0,1,4]")))
         {
-            Enter(game, "beginner", 1);
-            Solve(game);
+            game.Enter("beginner", 1);
+            game.Solve();
             using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(Path.Combine(game.DataDir, "game-services.json"))))
             {
                 JsonElement achievements = doc.RootElement.GetProperty("Achievements");
@@ -199,7 +161,7 @@ public class FlowTests
     [Fact]
     public void AnalyticsEventsFollowWhatThePlayerDoes()
     {
-        using (var game = new GameRun(Saved(QUIET)))
+        using (var game = new GameRun(GameRun.Saved(QUIET)))
         {
             Assert.Contains("[Flurry] start session", game.Started);
             Assert.Contains("[Flurry] event OPEN_SHOP", game.Do("click btnShop"));
@@ -221,21 +183,21 @@ public class FlowTests
     [Fact]
     public void NotificationQuestionComesAfterTheFirstClearOnly()
     {
-        using (var game = new GameRun(Saved("bnf", "1")))
+        using (var game = new GameRun(GameRun.Saved("bnf", "1")))
         {
-            Enter(game, "beginner", 1);
-            string screen = Solve(game);
-            Assert.Equal("notification", Top(screen));
+            game.Enter("beginner", 1);
+            string screen = game.Solve();
+            Assert.Equal("notification", GameRun.Top(screen));
             Assert.DoesNotContain("popup clear", screen);
 
-            Assert.Equal("clear", Top(game.Play("click btnNo")));
+            Assert.Equal("clear", GameRun.Top(game.Play("click btnNo")));
             Assert.Equal("0", game.Pref("noti"));
             Assert.Equal("1", game.Pref("snotip"));
 
             game.Do("click btnReplay");
-            screen = Solve(game);
+            screen = game.Solve();
             Assert.DoesNotContain("popup notification", screen);
-            Assert.Equal("clear", Top(screen));
+            Assert.Equal("clear", GameRun.Top(screen));
         }
     }
 }

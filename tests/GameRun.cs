@@ -4,9 +4,14 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Text.Json;
 using System.Text.RegularExpressions;
+using Qualetro;
+using Qualetro.EventBusSystem;
+using UnityEngine;
+using Xunit;
 
 /// <summary>
 /// Runs the start (example) in a child process on a data folder, types commands and reads what it
@@ -47,11 +52,14 @@ public sealed class GameRun : IDisposable
         return dir;
     }
 
-    /// <summary>A fresh data folder holding saved prefs the game itself writes (JSON members), past the first check-in.</summary>
-    public static string Saved(string prefs)
+    /// <summary>A fresh data folder holding saved prefs the game itself writes, given as key, value
+    /// pairs; past the first check-in, in English.</summary>
+    public static string Saved(params string[] pairs)
     {
+        var prefs = new Dictionary<string, string> { ["FirstAttendance"] = "0", ["Language"] = "en" };
+        for (int i = 0; i < pairs.Length; i += 2) prefs[pairs[i]] = pairs[i + 1];
         string dir = NewDataDir();
-        File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), "{\"FirstAttendance\":\"0\"" + ("" == prefs ? "" : "," + prefs) + "}");
+        File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), JsonSerializer.Serialize(prefs));
         return dir;
     }
 
@@ -78,6 +86,47 @@ public sealed class GameRun : IDisposable
     {
         foreach (string c in commands) Do(c);
         return Look();
+    }
+
+    /// <summary>Title, Play, the level, the stage: the game screen.</summary>
+    public string Enter(string level, int stage)
+    {
+        return Play("click btnPlay", "click " + level + "/btn", "click " + (stage - 1).ToString("00") + "/btnStage");
+    }
+
+    /// <summary>Plays the drags that solve the shown board and returns the screen after them.</summary>
+    public string Solve() => Play(SolvingDrags(Look()).ToArray());
+
+    /// <summary>
+    /// Plays the drags (by default those that solve the shown board), answers what the clear chain
+    /// opens before the clear popup, skips its act and closes what opens after it; returns the
+    /// screen with the clear popup on top.
+    /// </summary>
+    public string Clear(IEnumerable<string> drags = null)
+    {
+        string screen = null == drags ? Solve() : Play(drags.ToArray());
+        for (int i = 0; i < 10; i++)
+        {
+            string top = Top(screen);
+            if ("clear" == top && !screen.Contains("button btnSkip")) return screen;
+            screen = Play(null == top ? "wait 1" : "clear" == top ? "click btnSkip" : screen.Contains("button btnNo") ? "click btnNo" : "click btnClose");
+        }
+        throw new Exception("no clear popup:\n" + screen);
+    }
+
+    /// <summary>The name of the topmost open popup, or null.</summary>
+    public static string Top(string screen)
+    {
+        string line = screen.Split('\n').Select(l => l.Trim()).LastOrDefault(l => l.StartsWith("popup "));
+        return null == line ? null : line.Substring(6);
+    }
+
+    /// <summary>The screen from the named popup on (the popups above it included).</summary>
+    public static string Popup(string screen, string name)
+    {
+        int at = screen.IndexOf("popup " + name + "\n");
+        Assert.True(0 <= at, "no popup " + name + " in:\n" + screen);
+        return screen.Substring(at);
     }
 
     /// <summary>The board the screen shows: row strings of block numbers and dots.</summary>
@@ -175,4 +224,66 @@ public sealed class GameRun : IDisposable
         process.WaitForExit();
         return output.ToString();
     }
+}
+
+/// <summary>The scene Main in this process, for the rule tests and the paid paths.</summary>
+public static class InProcess
+{
+    /// <summary>Loads Main on a fresh data folder with the given saved prefs and the local clock server.</summary>
+    public static Ntp.NtpResponder LoadMain(bool clock = true, params string[] prefs)
+    {
+        ForgetHandlers();
+        EngineHost.Reset();
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", GameRun.Saved(prefs));
+        var ntp = new Ntp.NtpResponder();
+        int port = ntp.Start();
+        // Without the clock the game asks a port where nothing answers.
+        Environment.SetEnvironmentVariable("GAME_NTP_SERVER", "127.0.0.1:" + (clock ? port : 9));
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Main");
+        for (int i = 0; i < 100 && clock && !SingletonMB<NtpDateTime>.instance.DateSynchronized; i++)
+        {
+            EngineHost.Step(0.1f);
+            System.Threading.Thread.Sleep(20);
+        }
+        EngineHost.Step(2f);
+        return ntp;
+    }
+
+    /// <summary>Ends the in-process game: its handlers leave the static event bus.</summary>
+    public static void Unload(Ntp.NtpResponder ntp)
+    {
+        ForgetHandlers();
+        EngineHost.Reset();
+        ntp.Stop();
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
+        Environment.SetEnvironmentVariable("GAME_NTP_SERVER", null);
+    }
+
+    /// <summary>Takes every handler of the game's events off the static event bus.</summary>
+    public static void ForgetHandlers()
+    {
+        Type handlers = typeof(EventBus).GetNestedType("Handlers`1", BindingFlags.NonPublic).MakeGenericType(typeof(GameEventType));
+        ((List<Delegate>)handlers.GetField("list").GetValue(null)).Clear();
+    }
+
+    public static void Tap(string path)
+    {
+        GameObject go = Find(path);
+        Assert.True(null != go && go.activeInHierarchy, path + " is not on screen");
+        UICamera.Tap(go);
+        EngineHost.Step(1f);
+    }
+
+    /// <summary>The object at a path from a root object, or null.</summary>
+    public static GameObject Find(string path)
+    {
+        int cut = path.IndexOf('/');
+        GameObject root = EngineHost.RootObjects().FirstOrDefault(g => g.name == path.Substring(0, cut));
+        Transform t = null == root ? null : root.transform.Find(path.Substring(cut + 1));
+        return null == t ? null : t.gameObject;
+    }
+
+    public static bool IsOpen(string path) => null != Find(path) && Find(path).activeInHierarchy;
+
+    public static string Text(string path) => Find(path).GetComponent<UILabel>().text;
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Qualetro;
@@ -14,19 +13,13 @@ using Xunit;
 /// </summary>
 public class GameTests
 {
-    const string OWNS_PARIS = "{\"purs\": \"[101]\", \"User.CurLevel\": \"101\"}";
-
-    /// <summary>Starts on a fresh data folder with Paris owned, leaves the check-in and enters its stage 1.</summary>
+    /// <summary>Starts on a fresh data folder with Paris owned and enters its stage 1.</summary>
     static GameRun Start(out string screen)
     {
-        string dir = GameRun.NewDataDir();
-        File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), OWNS_PARIS);
-        var game = new GameRun(dir);
-        screen = game.Play("click btnGetOn", "click btnClose", "click btnPlay", "click paris/btn", "click 00/btnStage");
+        var game = new GameRun(GameRun.Saved("purs", "[101]", "User.CurLevel", "101"));
+        screen = game.Enter("paris", 1);
         return game;
     }
-
-    static string Top(string screen) => screen.Split('\n').Select(l => l.Trim()).LastOrDefault(l => l.StartsWith("popup "));
 
     static int Coins(string screen) => screen.Split('\n').Count(l => l.Trim().StartsWith("coin Coin(Clone) on row "));
 
@@ -34,23 +27,6 @@ public class GameTests
     {
         string[] words = drag.Split(' ');
         return "drag " + words[1] + " " + -int.Parse(words[2]);
-    }
-
-    /// <summary>
-    /// Plays the drags, answers what the clear chain opens before the clear popup, skips its act and
-    /// closes what opens after it; returns the screen with the clear popup on top.
-    /// </summary>
-    static string Clear(GameRun game, IEnumerable<string> drags)
-    {
-        foreach (string drag in drags) game.Do(drag);
-        string screen = game.Look();
-        for (int i = 0; i < 10; i++)
-        {
-            string top = Top(screen);
-            if ("popup clear" == top && !screen.Contains("button btnSkip")) return screen;
-            screen = game.Play(null == top ? "wait 1" : "popup clear" == top ? "click btnSkip" : screen.Contains("button btnNo") ? "click btnNo" : "click btnClose");
-        }
-        throw new Exception("no clear popup:\n" + screen);
     }
 
     [Fact]
@@ -64,7 +40,7 @@ public class GameTests
 
             // Four moves there and back first: 7 moves, 4 over the least, rate great with 2 stars.
             string there = drags[0], back = Back(there);
-            screen = Clear(game, new[] { there, back, there, back }.Concat(drags));
+            screen = game.Clear(new[] { there, back, there, back }.Concat(drags));
             Assert.Contains("lblMove: 7", screen);
             Assert.Contains("lblStarGauge: 2 / 20", screen);
             Assert.Equal("1|0|2|7|0", game.Pref("101_1"));
@@ -89,7 +65,7 @@ public class GameTests
             int coins = Coins(screen);
             for (int i = 0; i < 12 && 0 == coins; i++)
             {
-                Clear(game, drags);
+                game.Clear(drags);
                 coins = Coins(game.Play("click btnReplay"));
             }
             Assert.InRange(coins, 1, 3);
@@ -143,14 +119,14 @@ public class GameTests
             string[] moved = GameRun.BoardRows(game.Play(drags[1]));
 
             // Closing the question keeps the moves.
-            Assert.Equal("popup retryConfirm", Top(game.Play("click btnRetry")));
+            Assert.Equal("retryConfirm", GameRun.Top(game.Play("click btnRetry")));
             screen = game.Play("click btnClose");
-            Assert.Null(Top(screen));
+            Assert.Null(GameRun.Top(screen));
             Assert.Contains("lblCurMove: 2", screen);
             Assert.Equal(moved, GameRun.BoardRows(screen));
 
             screen = game.Play("click btnRetry", "click btnOK");
-            Assert.Null(Top(screen));
+            Assert.Null(GameRun.Top(screen));
             Assert.Contains("lblCurMove: 0", screen);
             Assert.Equal(start, GameRun.BoardRows(screen));
             Assert.Contains("btnRetry (disabled)", screen);
@@ -170,19 +146,19 @@ public class GameTests
 
             // 10 to 50 % of 2 moves rounds to at most 1, and the cut is at least 1.
             screen = game.Play("click btnRetry", "click btnMoveMinus/onButtonHint");
-            Assert.Equal("popup moveReward", Top(screen));
+            Assert.Equal("moveReward", GameRun.Top(screen));
             // The back key does not close it while it spins.
             screen = game.Play("key back");
-            Assert.Equal("popup moveReward", Top(screen));
+            Assert.Equal("moveReward", GameRun.Top(screen));
             screen = game.Play("wait 1");
             Assert.Contains("lblRewardMoveCount: -1", screen);
             screen = game.Play("click btnClose");
-            Assert.Null(Top(screen));
+            Assert.Null(GameRun.Top(screen));
             Assert.Contains("lblCurMove: 1", screen);
             Assert.Equal(moved, GameRun.BoardRows(screen));
 
             // The last move clears in 2 counted moves, fewer than the least: a perfect record.
-            screen = Clear(game, drags.Skip(2));
+            screen = game.Clear(drags.Skip(2));
             Assert.Contains("lblMove: 2", screen);
             Assert.Equal("1|0|3|2|1", game.Pref("101_1"));
             Assert.Equal("1", game.Pref("tp"));

@@ -15,11 +15,11 @@ public class OptionTests
     [Fact]
     public void RestoreOnAnUnpaidStoreFindsNothingAndSaysDone()
     {
-        using (var game = new GameRun(FlowTests.Saved()))
+        using (var game = new GameRun(GameRun.Saved()))
         {
             Assert.Contains("scene Option", game.Play("click btnOption"));
             Assert.Contains("[FakeStore] restore: 0 purchases", game.Do("click btnRestore"));
-            Assert.Equal("RestoreDone", FlowTests.Top(game.Look()));
+            Assert.Equal("RestoreDone", GameRun.Top(game.Look()));
             Assert.Null(game.Pref("User.NoAds"));
         }
     }
@@ -27,33 +27,33 @@ public class OptionTests
     [Fact]
     public void ChosenLanguageIsKeptAndOneNotOfferedFallsBackToEnglish()
     {
-        using (var game = new GameRun(FlowTests.Saved("Language", "xx")))
+        using (var game = new GameRun(GameRun.Saved("Language", "xx")))
         {
             Assert.Equal("en", game.Pref("Language"));
             string screen = game.Play("click btnOption", "click btnLanguage");
-            Assert.Equal("language", FlowTests.Top(screen));
+            Assert.Equal("language", GameRun.Top(screen));
             Assert.Contains("button lang_ja/btn_ja", screen);
 
             game.Do("click btn_ja");
             Assert.Equal("ja", game.Pref("Language"));
-            Assert.Null(FlowTests.Top(game.Play("click btnClose")));
+            Assert.Null(GameRun.Top(game.Play("click btnClose")));
         }
     }
 
     [Fact]
     public void CloudSaveAsksThenWritesProgressToTheCloud()
     {
-        using (var game = new GameRun(FlowTests.Saved("User.Hint", "7", "coin", "123")))
+        using (var game = new GameRun(GameRun.Saved("User.Hint", "7", "coin", "123")))
         {
             string screen = game.Play("click btnOption", "click btnSaveLoad", "click btnSave");
-            string warning = FlowTests.Popup(screen, "warningDataSave");
+            string warning = GameRun.Popup(screen, "warningDataSave");
             Assert.Contains("label lblOldHint: 0", warning);
             Assert.Contains("label lblNewHint: 7", warning);
             Assert.Contains("label lblNewCoins: 123", warning);
             Assert.False(File.Exists(Path.Combine(game.DataDir, CLOUD)));
 
             screen = game.Play("click btnOk");
-            Assert.Equal("notice", FlowTests.Top(screen));
+            Assert.Equal("notice", GameRun.Top(screen));
             Assert.Contains("label lblMsg: " + FlowTests.En("PS_UI_0075"), screen);
             string cloud = File.ReadAllText(Path.Combine(game.DataDir, CLOUD));
             Assert.Contains("\"User.Hint\":7", cloud);
@@ -65,27 +65,27 @@ public class OptionTests
     public void CloudLoadBringsSavedProgressToAnotherDeviceButNotFromAnEmptyCloud()
     {
         string saved;
-        using (var game = new GameRun(FlowTests.Saved("User.Hint", "7", "coin", "123", "0_1", "1|0|3|2|1")))
+        using (var game = new GameRun(GameRun.Saved("User.Hint", "7", "coin", "123", "0_1", "1|0|3|2|1")))
         {
             saved = game.DataDir;
             string screen = game.Play("click btnOption", "click btnSaveLoad", "click btnLoad");
-            Assert.Contains("label lblMsg: " + FlowTests.En("PS_UI_0078"), FlowTests.Popup(screen, "notice"));
+            Assert.Contains("label lblMsg: " + FlowTests.En("PS_UI_0078"), GameRun.Popup(screen, "notice"));
             game.Play("click btnClose", "click btnSave", "click btnOk");
         }
 
         // Another device: nothing of its own yet, the same cloud.
-        string dir = FlowTests.Saved();
+        string dir = GameRun.Saved();
         File.Copy(Path.Combine(saved, CLOUD), Path.Combine(dir, CLOUD));
         using (var game = new GameRun(dir))
         {
             string screen = game.Play("click btnOption", "click btnSaveLoad", "click btnLoad");
-            string warning = FlowTests.Popup(screen, "warningDataLoad");
+            string warning = GameRun.Popup(screen, "warningDataLoad");
             Assert.Contains("label lblOldHint: 0", warning);
             Assert.Contains("label lblNewHint: 7", warning);
             Assert.Null(game.Pref("coin"));
 
             screen = game.Play("click btnOk");
-            Assert.Contains("label lblMsg: " + FlowTests.En("PS_UI_0072"), FlowTests.Popup(screen, "notice"));
+            Assert.Contains("label lblMsg: " + FlowTests.En("PS_UI_0072"), GameRun.Popup(screen, "notice"));
             Assert.Equal("7", game.Pref("User.Hint"));
             Assert.Equal("123", game.Pref("coin"));
             Assert.Equal("1|0|3|2|1", game.Pref("0_1"));
@@ -95,7 +95,7 @@ public class OptionTests
     [Fact]
     public void SignedOutTheCloudIsClosedUntilSignedInAgain()
     {
-        using (var game = new GameRun(FlowTests.Saved()))
+        using (var game = new GameRun(GameRun.Saved()))
         {
             string screen = game.Play("click btnOption");
             Assert.Contains("button btnLogout", screen);
@@ -105,28 +105,28 @@ public class OptionTests
             Assert.Contains("button btnLogin", screen);
             Assert.DoesNotContain("button btnLogout", screen);
             screen = game.Play("click btnSaveLoad", "click btnSave");
-            Assert.Contains("label lblMsg: " + FlowTests.En("PS_UI_0086"), FlowTests.Popup(screen, "notice"));
+            Assert.Contains("label lblMsg: " + FlowTests.En("PS_UI_0086"), GameRun.Popup(screen, "notice"));
 
             screen = game.Play("click btnClose", "click btnClose", "click btnLogin");
             Assert.Contains("button btnLogout", screen);
-            Assert.Equal("warningDataSave", FlowTests.Top(game.Play("click btnSaveLoad", "click btnSave")));
+            Assert.Equal("warningDataSave", GameRun.Top(game.Play("click btnSaveLoad", "click btnSave")));
         }
     }
 
     [Fact]
     public void WithoutNetworkCloudAndRestoreOnlySayWhy()
     {
-        Ntp.NtpResponder ntp = CharacterTests.LoadMain("");
+        Ntp.NtpResponder ntp = InProcess.LoadMain();
         try
         {
-            CharacterTests.Tap("UI/Scenes/Title/btnOption");
+            InProcess.Tap("UI/Scenes/Title/btnOption");
             Application.internetReachability = NetworkReachability.NotReachable;
             foreach (string button in new[] { "Scenes/Option/btnRestore", "Scenes/Option/btnSaveLoad", "Popups/selectSaveLoad/btnSave", "Popups/selectSaveLoad/btnLoad" })
             {
-                CharacterTests.Tap("UI/" + button);
+                InProcess.Tap("UI/" + button);
                 if (button.EndsWith("SaveLoad")) continue;
                 Assert.Equal(PopupType.notice, GameManager.instance.GetTopPopupType());
-                Assert.Equal(Localization.Get(button.EndsWith("Restore") ? "PS_UI_0184" : "PS_UI_0087"), ShopTests.Text("UI/Popups/notice/lblMsg"));
+                Assert.Equal(Localization.Get(button.EndsWith("Restore") ? "PS_UI_0184" : "PS_UI_0087"), InProcess.Text("UI/Popups/notice/lblMsg"));
                 GameManager.instance.ClosePopupWithoutTween(PopupType.notice);
             }
             Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, CLOUD)));
@@ -134,7 +134,7 @@ public class OptionTests
         finally
         {
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-            CharacterTests.Unload(ntp);
+            InProcess.Unload(ntp);
         }
     }
 }

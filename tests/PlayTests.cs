@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using Qualetro;
 using Qualetro.EventBusSystem;
 using UnityEngine;
@@ -15,43 +13,14 @@ using Xunit;
 /// </summary>
 public class PlayTests
 {
-    /// <summary>A fresh data folder holding saved prefs the game itself writes: no check-in, every
-    /// character owned, the notification and bank notices seen, so a clear opens few popups.</summary>
-    static string Saved(string prefs)
+    /// <summary>A fresh data folder where a clear opens few popups (no check-in, every character
+    /// owned, the notification and bank notices seen), beginner stages 1..last cleared with one star
+    /// and the next one open, and the given prefs as key, value pairs.</summary>
+    static string Cleared(int last, params string[] pairs)
     {
-        return GameRun.Saved("\"snotip\":\"1\",\"bnf\":\"1\",\"User.MyPlayers\":\"[0,1,2,3,4,5,6,7,8,9,10,11,12,13]\"" + ("" == prefs ? "" : "," + prefs));
-    }
-
-    /// <summary>Stage records: beginner stages 1..last cleared with one star, then the next ones open.</summary>
-    static string Beginner(int last, params int[] open)
-    {
-        return string.Join(",", Enumerable.Range(1, last).Select(i => "\"0_" + i + "\":\"1|0|1|9|0\"")
-            .Concat(open.Select(i => "\"0_" + i + "\":\"0|0|0|0|0\"")));
-    }
-
-    /// <summary>Title, Play, the level, the stage: the game screen.</summary>
-    static string Enter(GameRun game, string level, int stage)
-    {
-        return game.Play("click btnPlay", "click " + level + "/btn", "click " + (stage - 1).ToString("00") + "/btnStage");
-    }
-
-    static string Solve(GameRun game)
-    {
-        foreach (string drag in GameRun.SolvingDrags(game.Look())) game.Do(drag);
-        return game.Look();
-    }
-
-    /// <summary>After a clear: closes the notices over the clear popup and waits out its act.</summary>
-    static string ToClearPopup(GameRun game)
-    {
-        for (int i = 0; i < 8; i++)
-        {
-            string screen = game.Look();
-            string top = screen.Substring(Math.Max(0, screen.LastIndexOf("popup ")));
-            if (top.StartsWith("popup clear") && top.Contains("button btnNext")) return screen;
-            game.Do(top.StartsWith("popup clear") ? "wait 1" : "click btnClose");
-        }
-        return game.Look();
+        var prefs = new List<string> { "snotip", "1", "bnf", "1", "User.MyPlayers", "[0,1,2,3,4,5,6,7,8,9,10,11,12,13]" };
+        for (int i = 1; i <= last + 1; i++) prefs.AddRange(new[] { "0_" + i, i <= last ? "1|0|1|9|0" : "0|0|0|0|0" });
+        return GameRun.Saved(prefs.Concat(pairs).ToArray());
     }
 
     /// <summary>The drag a shown hint points at, or null.</summary>
@@ -65,10 +34,10 @@ public class PlayTests
     public void HintIsChargedThenShownStepByStepAndWithNoneLeftOpensTheShopOrAVideo()
     {
         string dir;
-        using (var game = new GameRun(Saved(Beginner(1, 2) + ",\"HintTuto\":\"1\",\"User.Hint\":\"1\"")))
+        using (var game = new GameRun(Cleared(1, "HintTuto", "1", "User.Hint", "1")))
         {
             dir = game.DataDir;
-            Enter(game, "beginner", 2);
+            game.Enter("beginner", 2);
             string screen = game.Play("click btnHintNormal");
             Assert.Contains("popup hint", screen);
             Assert.Contains("  label lblHintNum: 1", screen);
@@ -89,7 +58,7 @@ public class PlayTests
         }
         using (var game = new GameRun(dir))
         {
-            Enter(game, "beginner", 2);
+            game.Enter("beginner", 2);
             string screen = game.Play("click btnHintNormal", "click btnUse");
             // Too few: the shop opens over the hint popup, nothing is used.
             Assert.Matches("popup hint\n(  .*\n)*  label lblHintNum: 0\n(  .*\n)*popup shop", screen);
@@ -109,9 +78,9 @@ public class PlayTests
     [Fact]
     public void IdleHintsShowTheNextMoveThreeTimesThenPointAtTheHintButton()
     {
-        using (var game = new GameRun(Saved(Beginner(3, 4))))
+        using (var game = new GameRun(Cleared(3)))
         {
-            string screen = Enter(game, "beginner", 4);
+            string screen = game.Enter("beginner", 4);
             Assert.Null(Hint(screen));
             for (int i = 0; i < 3; i++)
             {
@@ -135,9 +104,9 @@ public class PlayTests
     [Fact]
     public void PrevAndNextStageCrossLevelsAndAskFirstWhenMovesWereMade()
     {
-        using (var game = new GameRun(Saved(Beginner(5, 6) + ",\"1_1\":\"0|0|0|0|0\",\"User.OpenLevel\":\"1\"")))
+        using (var game = new GameRun(Cleared(5, "1_1", "0|0|0|0|0", "User.OpenLevel", "1")))
         {
-            string screen = Enter(game, "beginner", 6);
+            string screen = game.Enter("beginner", 6);
             Assert.Contains("button GameController/btnStagePrev\n", screen);
             Assert.Contains("button GameController/btnStageNext\n", screen);
 
@@ -170,9 +139,9 @@ public class PlayTests
     [Fact]
     public void ArrowsStopAtTheEndOfTheLastLevelAndOfATheme()
     {
-        using (var game = new GameRun(Saved("\"purs\":\"[101]\",\"User.OpenLevel\":\"4\",\"4_4\":\"0|0|0|0|0\",\"101_3\":\"0|0|0|0|0\"")))
+        using (var game = new GameRun(Cleared(0, "purs", "[101]", "User.OpenLevel", "4", "4_4", "0|0|0|0|0", "101_3", "0|0|0|0|0")))
         {
-            string screen = Enter(game, "ultimate", 4);
+            string screen = game.Enter("ultimate", 4);
             Assert.Contains("label GameController/lblStage: 4", screen);
             Assert.Contains("button GameController/btnStagePrev\n", screen);
             Assert.Contains("button GameController/btnStageNext (disabled)", screen);
@@ -192,12 +161,11 @@ public class PlayTests
     public void PlayingPastALevelsLastStageShowsAndStoresTheNextLevel()
     {
         string dir;
-        using (var game = new GameRun(Saved(Beginner(5, 6))))
+        using (var game = new GameRun(Cleared(5)))
         {
             dir = game.DataDir;
-            Enter(game, "beginner", 6);
-            Solve(game);
-            ToClearPopup(game);
+            game.Enter("beginner", 6);
+            game.Clear();
             string screen = game.Play("click btnNext");
             Assert.Contains("label GameController/lblStage: 1", screen);
             Assert.Contains("sprite GameController/levelMark/iconLevel: Plate_Level_02", screen);
@@ -212,9 +180,9 @@ public class PlayTests
     [Fact]
     public void PauseTogglesMusicSoundAndVibrationAndExitsToTheStages()
     {
-        using (var game = new GameRun(Saved(Beginner(1, 2) + ",\"HintTuto\":\"1\"")))
+        using (var game = new GameRun(Cleared(1, "HintTuto", "1")))
         {
-            List<string> drags = GameRun.SolvingDrags(Enter(game, "beginner", 2));
+            List<string> drags = GameRun.SolvingDrags(game.Enter("beginner", 2));
             Assert.Contains("[NiceVibrations]", game.Do(drags[0]));
 
             string screen = game.Play("click btnPause");
@@ -239,9 +207,9 @@ public class PlayTests
     [Fact]
     public void InGameVideoButtonComesEveryTwoPuzzlesAndPaysItsReward()
     {
-        using (var game = new GameRun(Saved(Beginner(5, 6) + ",\"1_1\":\"0|0|0|0|0\",\"User.OpenLevel\":\"1\"")))
+        using (var game = new GameRun(Cleared(5, "1_1", "0|0|0|0|0", "User.OpenLevel", "1")))
         {
-            Assert.DoesNotContain("rewardButton", Enter(game, "beginner", 6));
+            Assert.DoesNotContain("rewardButton", game.Enter("beginner", 6));
             string screen = game.Play("click btnStageNext");
             string button = GameRun.Line(screen, "button GameController/rewardButton/");
             Assert.NotNull(button);
@@ -262,18 +230,16 @@ public class PlayTests
     [Fact]
     public void TutorialStagesGuideOnceEach()
     {
-        using (var game = new GameRun(Saved("\"0_3\":\"0|0|0|0|0\"")))
+        using (var game = new GameRun(Cleared(0, "0_3", "0|0|0|0|0")))
         {
             // Stage 1 shows its solution at once, free, and still rates a perfect clear.
-            string screen = Enter(game, "beginner", 1);
+            string screen = game.Enter("beginner", 1);
             Assert.Contains("button GameController/btnHint/btnHintUsing", screen);
             Assert.Equal("drag 3 1", Hint(screen));
             game.Do("drag 3 1");
-            game.Do(Hint(game.Look()));
+            game.Clear(new[] { Hint(game.Look()) });
             Assert.Null(game.Pref("User.HintUseTimes"));
             Assert.Equal("1|0|3|2|1", game.Pref("0_1"));
-
-            ToClearPopup(game);
             screen = game.Play("click btnNext");
             Assert.Contains("button GameController/tutorialHint/btnClose", screen);
             Assert.Equal("1", game.Pref("HintTuto"));
@@ -303,22 +269,19 @@ public class PlayTests
     [Fact]
     public void StageRewardIsPaidOnTheFirstClearOnly()
     {
-        using (var game = new GameRun(Saved(Beginner(3, 4))))
+        using (var game = new GameRun(Cleared(3)))
         {
             // Stage 4 gives a hint, stage 5 ten coins.
-            Enter(game, "beginner", 4);
-            Solve(game);
-            Assert.Contains("label GameController/btnHint/lblHintNum: 1", ToClearPopup(game));
+            game.Enter("beginner", 4);
+            Assert.Contains("label GameController/btnHint/lblHintNum: 1", game.Clear());
             Assert.Equal("1", game.Pref("User.Hint"));
 
             game.Do("click btnNext");
-            Solve(game);
-            ToClearPopup(game);
+            game.Clear();
             Assert.Equal("10", game.Pref("coin"));
 
             game.Do("click btnReplay");
-            Solve(game);
-            ToClearPopup(game);
+            game.Clear();
             Assert.Equal("10", game.Pref("coin"));
             Assert.Equal("1", game.Pref("User.Hint"));
         }
@@ -328,16 +291,10 @@ public class PlayTests
     [Collection("InProcess")]
     public class IdleHintRules
     {
-        static void ForgetHandlers()
-        {
-            Type handlers = typeof(EventBus).GetNestedType("Handlers`1", BindingFlags.NonPublic).MakeGenericType(typeof(GameEventType));
-            ((List<Delegate>)handlers.GetField("list").GetValue(null)).Clear();
-        }
-
         [Fact]
         public void QuietSpellAndCountGrowWithTheBeginnerStageAndTutorialsGetNone()
         {
-            ForgetHandlers();
+            InProcess.ForgetHandlers();
             EngineHost.Reset();
             int hints = 0, guides = 0;
             EventBus.Subscribe<GameEventType>((GameEventType _e, object _p) => hints += GameEventType.ShowHint == _e ? 1 : 0);
@@ -384,7 +341,7 @@ public class PlayTests
             finally
             {
                 checker.Exit();
-                ForgetHandlers();
+                InProcess.ForgetHandlers();
                 EngineHost.Reset();
             }
         }

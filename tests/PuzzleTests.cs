@@ -58,11 +58,14 @@ public class PuzzleTests : IDisposable
                 "CREATE TABLE puzzles (id INTEGER PRIMARY KEY, mode INTEGER, minMove INTEGER, map TEXT, stage INTEGER, reward INTEGER);" +
                 "CREATE TABLE puzzles_daily (id INTEGER PRIMARY KEY, day INTEGER, minMove INTEGER, map TEXT, memo TEXT, rewardType TEXT, rewardCount INTEGER);" +
                 "CREATE TABLE puzzles_hard (id INTEGER PRIMARY KEY, mode INTEGER, minMove INTEGER, map TEXT, stage INTEGER, reward INTEGER);" +
-                "INSERT INTO puzzles VALUES (1, 0, 3, $byHand, 1, 0);" +
-                "INSERT INTO puzzles_hard VALUES (1, 1001, 2, $exit, 1, 0), (2, 1001, 0, $fixed, 2, 0);";
-            cmd.Parameters.AddWithValue("$byHand", BY_HAND);
-            cmd.Parameters.AddWithValue("$exit", EXIT);
-            cmd.Parameters.AddWithValue("$fixed", FIXED);
+                "INSERT INTO puzzles VALUES ($a0, $a1, $a2, $a3, $a4, $a5);" +
+                "INSERT INTO puzzles_hard VALUES ($b0, $b1, $b2, $b3, $b4, $b5), ($c0, $c1, $c2, $c3, $c4, $c5);";
+            // Rows a, b and c: id, mode, minMove, map, stage, reward.
+            object[][] rows = { new object[] { 1, 0, 3, BY_HAND, 1, 0 }, new object[] { 1, 1001, 2, EXIT, 1, 0 }, new object[] { 2, 1001, 0, FIXED, 2, 0 } };
+            for (int r = 0; r < rows.Length; r++)
+            {
+                for (int i = 0; i < rows[r].Length; i++) cmd.Parameters.AddWithValue("$" + "abc"[r] + i, rows[r][i]);
+            }
             cmd.ExecuteNonQuery();
         }
         SqliteConnection.ClearAllPools();

@@ -1,4 +1,3 @@
-using System.IO;
 using Xunit;
 
 /// <summary>
@@ -7,20 +6,10 @@ using Xunit;
 /// </summary>
 public class SelectTests
 {
-    /// <summary>Starts on a fresh data folder, given the saved keys, and leaves the title's check-in.</summary>
-    static GameRun Start(string prefs = null)
-    {
-        string dir = GameRun.NewDataDir();
-        if (null != prefs) File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), prefs);
-        var game = new GameRun(dir);
-        game.Play("click btnGetOn", "click btnClose");
-        return game;
-    }
-
     [Fact]
     public void PicksAnOpenLevelAndSeesTheStarLockOfOthers()
     {
-        using (GameRun game = Start())
+        using (var game = new GameRun(GameRun.Saved()))
         {
             string screen = game.Play("click btnPlay");
             Assert.Contains("levelPage/beginner/lblStage: 0/6", screen);
@@ -46,7 +35,7 @@ public class SelectTests
     [Fact]
     public void PicksAnOwnedThemeOrHardPackAndOffersTheOthers()
     {
-        using (GameRun game = Start("{\"purs\": \"[101,1001]\"}"))
+        using (var game = new GameRun(GameRun.Saved("purs", "[101,1001]")))
         {
             string screen = game.Play("click btnPlay", "click btnTabTheme");
             Assert.Contains("themePage/paris/lblStage: 0/3", screen);
@@ -76,7 +65,7 @@ public class SelectTests
     [Fact]
     public void BuysAThemeWithCoinsButNotAHardPackWithTooFew()
     {
-        using (GameRun game = Start("{\"coin\": \"400\"}"))
+        using (var game = new GameRun(GameRun.Saved("coin", "400")))
         {
             string screen = game.Play("click btnPlay", "click btnTabTheme", "click paris/btn");
             Assert.Contains("popup themePurchase", screen);
@@ -106,7 +95,7 @@ public class SelectTests
     [Fact]
     public void WatchesVideosForCoinsTowardAThemeUntilNoneAreLeft()
     {
-        using (GameRun game = Start())
+        using (var game = new GameRun(GameRun.Saved()))
         {
             string screen = game.Play("click btnPlay", "click btnTabTheme", "click paris/btn");
             Assert.Contains("lblConditionState: (0 / 150)", screen);
@@ -132,7 +121,7 @@ public class SelectTests
     [Fact]
     public void PicksAnOpenStageButNotALockedOne()
     {
-        using (GameRun game = Start("{\"0_1\": \"1|0|3|2|1\", \"0_2\": \"0|0|0|0|0\"}"))
+        using (var game = new GameRun(GameRun.Saved("0_1", "1|0|3|2|1", "0_2", "0|0|0|0|0")))
         {
             string screen = game.Play("click btnPlay", "click beginner/btn");
             Assert.Contains("lblLevel: beginner", screen);

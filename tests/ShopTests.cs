@@ -1,8 +1,8 @@
-using System.Linq;
 using Qualetro;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
+using static InProcess;
 
 /// <summary>
 /// The shop: hint and coin packs and ad removal, declined by the store in every run and paid only
@@ -14,7 +14,7 @@ public class ShopTests
     [Fact]
     public void PacksAndAdRemovalAreDeclinedByTheStore()
     {
-        using (var game = new GameRun(FlowTests.Saved()))
+        using (var game = new GameRun(GameRun.Saved()))
         {
             string screen = game.Play("click btnShop");
             Assert.Contains("label tabView/tabHint/hintPage/hint1/lblPrice: ", screen);
@@ -25,7 +25,7 @@ public class ShopTests
             Assert.Contains("[FakeStore] purchase pidNoAds: declined", game.Do("click btnNoAds"));
 
             screen = game.Look();
-            Assert.Equal("shop", FlowTests.Top(screen));
+            Assert.Equal("shop", GameRun.Top(screen));
             Assert.Contains("label lblCurCoin: 0", screen);
             Assert.Contains("button btnNoAds", screen);
             Assert.Null(game.Pref("User.Hint"));
@@ -37,7 +37,7 @@ public class ShopTests
     [Fact]
     public void FreeVideosGiveAHintAndFiveCoins()
     {
-        using (var game = new GameRun(FlowTests.Saved()))
+        using (var game = new GameRun(GameRun.Saved()))
         {
             string screen = game.Play("click btnShop", "click rewardButtonHint/onButtonHint", "wait 2");
             Assert.Contains("label lblCurHint: 1", screen);
@@ -48,35 +48,27 @@ public class ShopTests
         }
     }
 
-    internal static string Text(string path) => Find(path).GetComponent<UILabel>().text;
-
-    static GameObject Find(string path)
-    {
-        int cut = path.IndexOf('/');
-        return EngineHost.RootObjects().First(g => g.name == path.Substring(0, cut)).transform.Find(path.Substring(cut + 1)).gameObject;
-    }
-
     [Fact]
     public void ApprovedPurchasesGiveTheirGoodsAndARestoreBringsBackTheAdRemoval()
     {
         const string SHOP = "UI/Popups/shop/";
-        Ntp.NtpResponder ntp = CharacterTests.LoadMain("");
+        Ntp.NtpResponder ntp = LoadMain();
         FakeStore.ApprovePurchasesForTest(true);
         try
         {
-            CharacterTests.Tap("UI/Scenes/Title/btnShop");
-            CharacterTests.Tap(SHOP + "tabView/tabHint/hintPage/hint1/btn");
+            Tap("UI/Scenes/Title/btnShop");
+            Tap(SHOP + "tabView/tabHint/hintPage/hint1/btn");
             Assert.Equal(30, UserStorage.Hint);
             EngineHost.Step(3f);
             Assert.Equal("30", Text(SHOP + "lblCurHint"));
 
-            CharacterTests.Tap(SHOP + "tabView/tabCoin/btnTabCoin");
-            CharacterTests.Tap(SHOP + "tabView/tabCoin/coinPage/coin3/btn");
+            Tap(SHOP + "tabView/tabCoin/btnTabCoin");
+            Tap(SHOP + "tabView/tabCoin/coinPage/coin3/btn");
             Assert.Equal(1100, UserStorage.Coin);
             EngineHost.Step(3f);
 
             // Ad removal shows its own confirmation and hides its button.
-            CharacterTests.Tap(SHOP + "btnNoAds");
+            Tap(SHOP + "btnNoAds");
             Assert.True(UserStorage.NoAds);
             Assert.Equal(PopupType.noAdsPurchaseConfirm, GameManager.instance.GetTopPopupType());
             Assert.False(Find(SHOP + "btnNoAds").activeSelf);
@@ -84,7 +76,7 @@ public class ShopTests
             // Without network an item only says why.
             GameManager.instance.ClosePopupWithoutTween(PopupType.noAdsPurchaseConfirm);
             Application.internetReachability = NetworkReachability.NotReachable;
-            CharacterTests.Tap(SHOP + "tabView/tabCoin/coinPage/coin1/btn");
+            Tap(SHOP + "tabView/tabCoin/coinPage/coin1/btn");
             Assert.Equal(PopupType.notice, GameManager.instance.GetTopPopupType());
             Assert.Equal(Localization.Get("PS_UI_0184"), Text("UI/Popups/notice/lblMsg"));
             Assert.Equal(1100, UserStorage.Coin);
@@ -94,8 +86,8 @@ public class ShopTests
             GameManager.instance.ClosePopupWithoutTween(PopupType.notice);
             GameManager.instance.ClosePopupWithoutTween(PopupType.shop);
             UserStorage.NoAds = false;
-            CharacterTests.Tap("UI/Scenes/Title/btnOption");
-            CharacterTests.Tap("UI/Scenes/Option/btnRestore");
+            Tap("UI/Scenes/Title/btnOption");
+            Tap("UI/Scenes/Option/btnRestore");
             Assert.True(UserStorage.NoAds);
             Assert.Equal(PopupType.RestoreDone, GameManager.instance.GetTopPopupType());
         }
@@ -103,7 +95,7 @@ public class ShopTests
         {
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             FakeStore.ApprovePurchasesForTest(false);
-            CharacterTests.Unload(ntp);
+            Unload(ntp);
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using System.IO;
 using Xunit;
 
 /// <summary>
@@ -10,23 +9,10 @@ using Xunit;
 /// </summary>
 public class TitleTests
 {
-    static string Day(DateTime date)
-    {
-        return "\"User.RunTimeYear\":\"" + date.Year + "\",\"User.RunTimeDay\":\"" + date.DayOfYear + "\"";
-    }
-
-    /// <summary>What the screen shows of the named popup (the popups above it included).</summary>
-    static string Popup(string screen, string name)
-    {
-        int at = screen.IndexOf("popup " + name + "\n");
-        Assert.True(0 <= at, "no popup " + name + " in:\n" + screen);
-        return screen.Substring(at);
-    }
-
     [Fact]
     public void OpensTheTitleWithTheCurrentCharacter()
     {
-        using (var game = new GameRun(GameRun.Saved("\"User.MyPlayers\":\"[0,4]\",\"User.CurPlayer\":\"4\",\"User.CurLevel\":\"1\"")))
+        using (var game = new GameRun(GameRun.Saved("User.MyPlayers", "[0,4]", "User.CurPlayer", "4", "User.CurLevel", "1")))
         {
             string screen = game.Look();
             Assert.Contains("scene title", screen);
@@ -84,7 +70,7 @@ public class TitleTests
     [Fact]
     public void TitleVideoBonusThenWaitsThreeMinutes()
     {
-        using (var game = new GameRun(GameRun.Saved("")))
+        using (var game = new GameRun(GameRun.Saved()))
         {
             string button = GameRun.Line(game.Look(), "button btnRewardAD/onButton").Substring("button ".Length);
             game.Do("click " + button);
@@ -102,7 +88,7 @@ public class TitleTests
     public void TitleVideoCooldownRunsFromTheStoredTimeAfterARelaunch()
     {
         string minuteAgo = DateTime.Now.AddMinutes(-1).ToString("MM/dd/yyyy hh:mm:ss tt", CultureInfo.InvariantCulture);
-        using (var game = new GameRun(GameRun.Saved("\"RTFromTitle\":\"" + minuteAgo + "\"")))
+        using (var game = new GameRun(GameRun.Saved("RTFromTitle", minuteAgo)))
         {
             string screen = game.Look();
             Assert.Matches(@"label btnRewardAD/lblRemainTime: 01:[0-5]\d", screen);
@@ -113,7 +99,7 @@ public class TitleTests
     [Fact]
     public void LevelUpNoticeShowsTheHighestLevelOpened()
     {
-        using (var game = new GameRun(GameRun.Saved("\"User.TotalStar\":\"16\"")))
+        using (var game = new GameRun(GameRun.Saved("User.TotalStar", "16")))
         {
             string screen = game.Look();
             Assert.Contains("popup levelUp", screen);
@@ -128,7 +114,7 @@ public class TitleTests
     [Fact]
     public void LevelStaysClosedBelowItsStars()
     {
-        using (var game = new GameRun(GameRun.Saved("\"User.TotalStar\":\"5\"")))
+        using (var game = new GameRun(GameRun.Saved("User.TotalStar", "5")))
         {
             Assert.DoesNotContain("popup levelUp", game.Look());
             Assert.Null(game.Pref("User.OpenLevel"));
@@ -140,7 +126,7 @@ public class TitleTests
     public void NewCharactersEarnedOneNoticeEach()
     {
         // 3 games and 50 pushes earn characters 1 and 4; OK takes the first, Close keeps the second.
-        using (var game = new GameRun(GameRun.Saved("\"User.TotalPlayingGames\":\"3\",\"User.PushTimes\":\"50\"")))
+        using (var game = new GameRun(GameRun.Saved("User.TotalPlayingGames", "3", "User.PushTimes", "50")))
         {
             string screen = game.Look();
             Assert.Contains("popup playerReward", screen);
@@ -160,9 +146,9 @@ public class TitleTests
     [Fact]
     public void BankPaysTenPerfectClearsAndItsVideo()
     {
-        using (var game = new GameRun(GameRun.Saved("\"BankRewardToReceive\":\"1\",\"pnit\":\"10\"")))
+        using (var game = new GameRun(GameRun.Saved("BankRewardToReceive", "1", "pnit", "10")))
         {
-            string bank = Popup(game.Play("wait 4"), "bank");
+            string bank = GameRun.Popup(game.Play("wait 4"), "bank");
             Assert.Contains("label lblConditionState: (10 / 10)", bank);
             Assert.Contains("button btnReward\n", bank);
             Assert.DoesNotContain("button btnClose", bank);
@@ -170,7 +156,7 @@ public class TitleTests
             Assert.Equal("100", game.Pref("coin"));
             Assert.Equal("0", game.Pref("pnit"));
             Assert.Equal("0", game.Pref("BankRewardToReceive"));
-            Assert.Contains("button btnAdReward/onButtonCoin", Popup(screen, "bank"));
+            Assert.Contains("button btnAdReward/onButtonCoin", GameRun.Popup(screen, "bank"));
             screen = game.Play("click btnAdReward/onButtonCoin", "wait 3");
             Assert.Equal("300", game.Pref("coin"));
             Assert.DoesNotContain("btnAdReward", screen);
@@ -182,9 +168,9 @@ public class TitleTests
     public void BankWithoutTenPerfectsOnlyShowsItsGaugeAndResetsWhenItsWeekIsOver()
     {
         string future = DateTime.Now.AddDays(3).ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
-        using (var game = new GameRun(GameRun.Saved("\"BankRewardToReceive\":\"1\",\"pnit\":\"4\",\"bcd\":\"" + future + "\"")))
+        using (var game = new GameRun(GameRun.Saved("BankRewardToReceive", "1", "pnit", "4", "bcd", future)))
         {
-            string bank = Popup(game.Look(), "bank");
+            string bank = GameRun.Popup(game.Look(), "bank");
             Assert.Contains("label lblRewardCondition: PS_UI_0172", bank);
             Assert.Contains("label lblConditionState: (4 / 10)", bank);
             Assert.Matches(@"label lblRemainTime: 2PS_UI_0176 23:5\d:\d\d", bank);
@@ -195,7 +181,7 @@ public class TitleTests
             Assert.Equal("4", game.Pref("pnit"));
         }
         string past = DateTime.Now.AddDays(-1).ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
-        using (var game = new GameRun(GameRun.Saved("\"BankRewardToReceive\":\"1\",\"pnit\":\"4\",\"bcd\":\"" + past + "\"")))
+        using (var game = new GameRun(GameRun.Saved("BankRewardToReceive", "1", "pnit", "4", "bcd", past)))
         {
             Assert.Contains("label lblConditionState: (0 / 10)", game.Look());
             Assert.Equal("0", game.Pref("pnit"));
@@ -208,7 +194,7 @@ public class TitleTests
     public void ReviewPromptAfterANewCharacterOpensTheStore()
     {
         // A character still queued from an earlier run counts as earned now.
-        using (var game = new GameRun(GameRun.Saved("\"User.PlayerGetQueue\":\"[2]\"")))
+        using (var game = new GameRun(GameRun.Saved("User.PlayerGetQueue", "[2]")))
         {
             string screen = game.Play("click btnClose");
             Assert.Contains("popup Review", screen);
@@ -222,7 +208,7 @@ public class TitleTests
     [Fact]
     public void ReviewPromptWaitsForItsIndex()
     {
-        using (var game = new GameRun(GameRun.Saved("\"User.PlayerGetQueue\":\"[2]\",\"ReviewIndex\":\"6\"")))
+        using (var game = new GameRun(GameRun.Saved("User.PlayerGetQueue", "[2]", "ReviewIndex", "6")))
         {
             Assert.DoesNotContain("popup", game.Play("click btnClose"));
             Assert.Null(game.Pref("Review"));
@@ -233,7 +219,7 @@ public class TitleTests
     [Fact]
     public void BackKeyOnTheTitleAsksBeforeQuitting()
     {
-        using (var game = new GameRun(GameRun.Saved("")))
+        using (var game = new GameRun(GameRun.Saved()))
         {
             Assert.Contains("popup exitGame", game.Play("key back"));
             string screen = game.Play("click btnNo");
@@ -248,7 +234,8 @@ public class TitleTests
     public void LaterDayLaunchGrantsTheCheckInAndASameDayRelaunchDoesNot()
     {
         // Play day 8's check-in was taken yesterday; today is play day 9, the second slot of 7.
-        string dir = GameRun.Saved("\"FirstSubscription\":\"0\",\"AttendanceReward\":\"1\",\"User.PlayDays\":\"8\"," + Day(DateTime.Now.AddDays(-1)));
+        DateTime yesterday = DateTime.Now.AddDays(-1);
+        string dir = GameRun.Saved("FirstSubscription", "0", "AttendanceReward", "1", "User.PlayDays", "8", "User.RunTimeYear", yesterday.Year.ToString(), "User.RunTimeDay", yesterday.DayOfYear.ToString());
         using (var game = new GameRun(dir))
         {
             string screen = game.Look();
