@@ -1,6 +1,6 @@
 // The start: does Unity's part for the game's scripts and no more. It loads the scene Main, runs
 // frames, turns typed commands into taps, drags and the back key, and prints the screen.
-// Commands (one a line): look | click NAME | drag N CELLS | key back | wait SECONDS | quit
+// Commands (one a line): look | click NAME | drag N CELLS | key back | away | wait SECONDS | quit
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -85,6 +85,9 @@ public static class Program
                 if (words.Length < 2 || "back" != words[1]) return "usage: key back";
                 Input.PressKey(KeyCode.Escape);
                 break;
+            case "away":
+                EngineHost.PauseAndResume();
+                break;
             case "wait":
                 float seconds;
                 if (words.Length < 2 || !float.TryParse(words[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds)) return "usage: wait SECONDS";
@@ -149,9 +152,13 @@ public static class Program
         return null != go.GetComponent<UIButton>() || null != go.GetComponent<CustomToggle>() || (null != go.GetComponent<IngameCoin>() && go.GetComponent<Collider>().enabled);
     }
 
+    /// <summary>The active objects on the screen (720 x 1280 around the origin): what lies off it, as a
+    /// slid-out button, is neither shown nor tapped, unless a scroll list brings it in with a swipe.</summary>
     static IEnumerable<GameObject> Active(GameObject root)
     {
-        if (!root.activeInHierarchy) yield break;
+        Vector3 at = root.transform.position;
+        bool offScreen = Screen.width / 2f < Math.Abs(at.x) || Screen.height / 2f < Math.Abs(at.y);
+        if (!root.activeInHierarchy || offScreen && null == root.GetComponentInParent<UIScrollView>()) yield break;
         yield return root;
         for (int i = 0; i < root.transform.childCount; i++)
         {

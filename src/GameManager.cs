@@ -693,6 +693,15 @@ public class GameManager : MonoBehaviour {
 	}
 
 	/// <summary>
+	/// Coming back from the background tells the game, so a running puzzle opens its pause popup.
+	/// </summary>
+	private void OnApplicationPause(bool _pause) {
+		if (!_pause) {
+			EventBus.Dispatch(GameEventType.ApplicationResume);
+		}
+	}
+
+	/// <summary>
 	/// Start calls this before the first scene change. InitPuzzleTable and CheckNewModes both
 	/// compare the stored bundle version with the serialized one, so InitBundleVersion must stay
 	/// last. If it ran earlier, an update would look like an unchanged install.
@@ -719,6 +728,7 @@ public class GameManager : MonoBehaviour {
 		SingletonMB<AppsFlyerControl>.instance.Init();
 		SingletonMB<HeyzapControl>.instance.Init();
 		G.InitUnitySetting();
+		G.SetupFonts(UserStorage.Language);
 		InitDailyPuzzle();
 		this.bannerCheck.Init();
 		SingletonMB<NotificationControl>.instance.Init();

@@ -61,7 +61,7 @@ public class CharacterTests
             Assert.DoesNotContain("popup shop", game.Play("click btnClose"));
 
             // The first video ever pays 25, the next 15 to 25.
-            screen = game.Play("click btnReward/onButtonCoin");
+            screen = game.Play("click btnReward/onButtonCoin", "wait 1");
             Assert.Equal("85", game.Pref("coin"));
             Assert.Contains("label lblConditionState: (85 / 100)", screen);
             Assert.Contains("label modeCoin/lblAdCount: 4", screen);

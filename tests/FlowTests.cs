@@ -36,6 +36,8 @@ public class FlowTests
             Assert.Contains("label lblStarGauge: 3 / 20", clear);
             Assert.Contains("button btnNext\n", clear);
             Assert.Contains("button btnReplay", clear);
+            // The daily puzzle button slides in on the first clear, then on every third.
+            Assert.Contains("button body/dailySlide/btnDailyPuzzle/btnDailyOn", clear);
             Assert.Equal("1|0|3|2|1", game.Pref("0_1"));
 
             string screen = game.Play("click btnReplay");
@@ -43,7 +45,7 @@ public class FlowTests
             Assert.Contains("label GameController/lblStage: 1", screen);
             Assert.Contains("label GameController/lblCurMove: 0", screen);
 
-            game.Solve();
+            Assert.DoesNotContain("btnDailyOn", game.Solve());
             screen = game.Play("click btnNext");
             Assert.Null(GameRun.Top(screen));
             Assert.Contains("label GameController/lblStage: 2", screen);
@@ -59,7 +61,7 @@ public class FlowTests
         using (var game = new GameRun(GameRun.Saved(prefs.ToArray())))
         {
             game.Enter("ultimate", 4);
-            string screen = game.Solve();
+            string screen = game.Play(GameRun.SolvingDrags(game.Look()).Append("wait 1").ToArray());
             Assert.Equal("StageAllClear", GameRun.Top(screen));
             string all = GameRun.Popup(screen, "StageAllClear");
             Assert.Contains("label lblLevel: " + En("PS_UI_0015"), all);
@@ -73,6 +75,19 @@ public class FlowTests
             screen = game.Play("click btnNext");
             Assert.Equal("clear", GameRun.Top(screen));
             Assert.Contains("label GameController/lblStage: 4", screen);
+        }
+
+        // The last stage of a lower level: its clear opens the next level, which Next enters.
+        prefs = new List<string>(QUIET) { "User.OpenLevel", "1", "User.TotalStar", "9", "User.MyPlayers", "[0,3]", "1_4", "0|0|0|0|0" };
+        for (int i = 1; i <= 9; i++) prefs.AddRange(new[] { (i <= 6 ? "0_" + i : "1_" + (i - 6)), "1|0|1|9|0" });
+        using (var game = new GameRun(GameRun.Saved(prefs.ToArray())))
+        {
+            game.Enter("advanced", 4);
+            Assert.Contains("button btnNext\n", game.Clear());
+            Assert.Equal("2", game.Pref("User.OpenLevel"));
+            string screen = game.Play("click btnNext");
+            Assert.Contains("label GameController/lblLevel: PS_UI_0013", screen);
+            Assert.Contains("label GameController/lblStage: 1", screen);
         }
     }
 

@@ -26,11 +26,14 @@ public sealed class GameRun : IDisposable
     readonly BlockingCollection<string> lines = new BlockingCollection<string>();
 
     public string DataDir { get; }
+    /// <summary>The cloud's folder: a fresh one unless another run's is shared.</summary>
+    public string CloudDir { get; }
     public string Started { get; }
 
-    public GameRun(string dataDir = null)
+    public GameRun(string dataDir = null, string cloudDir = null)
     {
         DataDir = dataDir ?? NewDataDir();
+        CloudDir = cloudDir ?? NewDataDir();
         var info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Example.dll") + "\"")
         {
             RedirectStandardInput = true,
@@ -39,6 +42,7 @@ public sealed class GameRun : IDisposable
             StandardOutputEncoding = Encoding.UTF8,
         };
         info.Environment["GAME_DATA_PATH"] = DataDir;
+        info.Environment["GAME_CLOUD_PATH"] = CloudDir;
         process = Process.Start(info);
         process.OutputDataReceived += (s, e) => { if (null == e.Data) lines.CompleteAdding(); else lines.Add(e.Data); };
         process.BeginOutputReadLine();
@@ -99,8 +103,8 @@ public sealed class GameRun : IDisposable
 
     /// <summary>
     /// Plays the drags (by default those that solve the shown board), answers what the clear chain
-    /// opens before the clear popup, skips its act and closes what opens after it; returns the
-    /// screen with the clear popup on top.
+    /// opens before the clear popup (waiting out what closes by itself), skips its act and closes
+    /// what opens after it; returns the screen with the clear popup on top.
     /// </summary>
     public string Clear(IEnumerable<string> drags = null)
     {
@@ -109,7 +113,8 @@ public sealed class GameRun : IDisposable
         {
             string top = Top(screen);
             if ("clear" == top && !screen.Contains("button btnSkip")) return screen;
-            screen = Play(null == top ? "wait 1" : "clear" == top ? "click btnSkip" : screen.Contains("button btnNo") ? "click btnNo" : "click btnClose");
+            string shown = null == top ? "" : Popup(screen, top);
+            screen = Play("clear" == top ? "click btnSkip" : shown.Contains("button btnNo") ? "click btnNo" : shown.Contains("button btnClose") ? "click btnClose" : "wait 1");
         }
         throw new Exception("no clear popup:\n" + screen);
     }
@@ -235,6 +240,7 @@ public static class InProcess
         ForgetHandlers();
         EngineHost.Reset();
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", GameRun.Saved(prefs));
+        Environment.SetEnvironmentVariable("GAME_CLOUD_PATH", GameRun.NewDataDir());
         var ntp = new Ntp.NtpResponder();
         int port = ntp.Start();
         // Without the clock the game asks a port where nothing answers.
@@ -256,6 +262,7 @@ public static class InProcess
         EngineHost.Reset();
         ntp.Stop();
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
+        Environment.SetEnvironmentVariable("GAME_CLOUD_PATH", null);
         Environment.SetEnvironmentVariable("GAME_NTP_SERVER", null);
     }
 

@@ -23,12 +23,6 @@ public class GameTests
 
     static int Coins(string screen) => screen.Split('\n').Count(l => l.Trim().StartsWith("coin Coin(Clone) on row "));
 
-    static string Back(string drag)
-    {
-        string[] words = drag.Split(' ');
-        return "drag " + words[1] + " " + -int.Parse(words[2]);
-    }
-
     [Fact]
     public void SolvesAStageWithRatingStarsAndRecords()
     {
@@ -38,9 +32,10 @@ public class GameTests
             List<string> drags = GameRun.SolvingDrags(screen);
             Assert.Equal(3, drags.Count);
 
-            // Four moves there and back first: 7 moves, 4 over the least, rate great with 2 stars.
-            string there = drags[0], back = Back(there);
-            screen = game.Clear(new[] { there, back, there, back }.Concat(drags));
+            // Four moves there and back first: 7 moves, 4 over the least, rate great with 2 stars. A
+            // drag goes just the cells asked, though block 2 has room for more.
+            Assert.Equal("..22..", GameRun.BoardRows(game.Play("drag 2 1"))[0]);
+            screen = game.Clear(new[] { "drag 2 -1", "drag 2 1", "drag 2 -1" }.Concat(drags));
             Assert.Contains("lblMove: 7", screen);
             Assert.Contains("lblStarGauge: 2 / 20", screen);
             Assert.Equal("1|0|2|7|0", game.Pref("101_1"));

@@ -38,6 +38,16 @@ public class OptionTests
             Assert.Equal("ja", game.Pref("Language"));
             Assert.Null(GameRun.Top(game.Play("click btnClose")));
         }
+        // A launch in the chosen language sets up its fonts at start.
+        Ntp.NtpResponder ntp = InProcess.LoadMain(true, "Language", "ja");
+        try
+        {
+            Assert.Equal("Font_Header_ja", Resources.Load<GameObject>("Fonts/FontRef_Header").GetComponent<UIFont>().replacement.name);
+        }
+        finally
+        {
+            InProcess.Unload(ntp);
+        }
     }
 
     [Fact]
@@ -50,12 +60,12 @@ public class OptionTests
             Assert.Contains("label lblOldHint: 0", warning);
             Assert.Contains("label lblNewHint: 7", warning);
             Assert.Contains("label lblNewCoins: 123", warning);
-            Assert.False(File.Exists(Path.Combine(game.DataDir, CLOUD)));
+            Assert.False(File.Exists(Path.Combine(game.CloudDir, CLOUD)));
 
             screen = game.Play("click btnOk");
             Assert.Equal("notice", GameRun.Top(screen));
             Assert.Contains("label lblMsg: " + FlowTests.En("PS_UI_0075"), screen);
-            string cloud = File.ReadAllText(Path.Combine(game.DataDir, CLOUD));
+            string cloud = File.ReadAllText(Path.Combine(game.CloudDir, CLOUD));
             Assert.Contains("\"User.Hint\":7", cloud);
             Assert.Contains("\"coin\":123", cloud);
         }
@@ -64,19 +74,17 @@ public class OptionTests
     [Fact]
     public void CloudLoadBringsSavedProgressToAnotherDeviceButNotFromAnEmptyCloud()
     {
-        string saved;
+        string cloudDir;
         using (var game = new GameRun(GameRun.Saved("User.Hint", "7", "coin", "123", "0_1", "1|0|3|2|1")))
         {
-            saved = game.DataDir;
+            cloudDir = game.CloudDir;
             string screen = game.Play("click btnOption", "click btnSaveLoad", "click btnLoad");
             Assert.Contains("label lblMsg: " + FlowTests.En("PS_UI_0078"), GameRun.Popup(screen, "notice"));
             game.Play("click btnClose", "click btnSave", "click btnOk");
         }
 
         // Another device: nothing of its own yet, the same cloud.
-        string dir = GameRun.Saved();
-        File.Copy(Path.Combine(saved, CLOUD), Path.Combine(dir, CLOUD));
-        using (var game = new GameRun(dir))
+        using (var game = new GameRun(GameRun.Saved(), cloudDir))
         {
             string screen = game.Play("click btnOption", "click btnSaveLoad", "click btnLoad");
             string warning = GameRun.Popup(screen, "warningDataLoad");
@@ -129,7 +137,7 @@ public class OptionTests
                 Assert.Equal(Localization.Get(button.EndsWith("Restore") ? "PS_UI_0184" : "PS_UI_0087"), InProcess.Text("UI/Popups/notice/lblMsg"));
                 GameManager.instance.ClosePopupWithoutTween(PopupType.notice);
             }
-            Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, CLOUD)));
+            Assert.False(File.Exists(Path.Combine(System.Environment.GetEnvironmentVariable("GAME_CLOUD_PATH"), CLOUD)));
         }
         finally
         {

@@ -195,9 +195,10 @@ public class PlayTests
             Assert.DoesNotContain("popup", game.Play("click btnResume"));
             Assert.DoesNotContain("[NiceVibrations]", game.Do(drags[1]));
 
-            // The back key pauses too; the toggles keep what was chosen.
-            screen = game.Play("key back");
-            Assert.Contains("toggle toggleBgm off", screen);
+            // Coming back to the app pauses too, as does the back key; the toggles keep what was chosen.
+            Assert.Contains("toggle toggleBgm off", game.Play("away"));
+            screen = game.Play("click btnResume", "key back");
+            Assert.Contains("popup pause", screen);
             screen = game.Play("click btnExit");
             Assert.Contains("scene SelectStage", screen);
             Assert.DoesNotContain("popup", screen);

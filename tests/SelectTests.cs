@@ -19,7 +19,7 @@ public class SelectTests
             Assert.Contains("popup lockLevelInfo", screen);
             Assert.Contains("lblConditionState: (0 / 6)", screen);
             screen = game.Play("click btnClose", "click master/btn");
-            Assert.Contains("lblConditionState: (0 / 15)", screen);
+            Assert.Contains("lblConditionState: (0 / 10)", screen);
             screen = game.Play("click btnClose");
             Assert.Equal("scene SelectLevel", GameRun.Line(screen, "scene "));
             Assert.DoesNotContain("popup", screen);
@@ -71,6 +71,8 @@ public class SelectTests
             Assert.Contains("popup themePurchase", screen);
             Assert.Contains("lblConditionState: (400 / 150)", screen);
             Assert.Contains("lblStageCount: 3", screen);
+            // Coins enough: Buy, and not the way to the coin shop beside it.
+            Assert.DoesNotContain("btnShop", GameRun.Popup(screen, "themePurchase"));
             screen = game.Play("click btnBuy");
             Assert.Contains("popup modePurchaseConfirm", screen);
             Assert.Contains("lblCondition: MODE_paris", screen);
@@ -84,7 +86,7 @@ public class SelectTests
             screen = game.Play("click btnTabHard", "click hard_001/btn");
             Assert.Contains("lblConditionState: (250 / 300)", screen);
             Assert.DoesNotContain("btnBuy", screen);
-            Assert.Contains("button btnShop", screen);
+            Assert.Contains("button buyOff/btnShop", screen);
             screen = game.Play("click btnClose");
             Assert.DoesNotContain("hard_001/lblStage", screen);
             Assert.Equal("250", game.Pref("coin"));
@@ -103,10 +105,10 @@ public class SelectTests
             Assert.DoesNotContain("btnBuy", screen);
 
             // The first video ever gives 25 coins, each later one 15 to 25; after five the button hides.
-            screen = game.Play("click btnReward/onButtonCoin");
+            screen = game.Play("click btnReward/onButtonCoin", "wait 1");
             Assert.Contains("lblConditionState: (25 / 150)", screen);
             Assert.Contains("lblAdCount: 4", screen);
-            for (int i = 0; i < 4; i++) screen = game.Play("click btnReward/onButtonCoin");
+            for (int i = 0; i < 4; i++) screen = game.Play("click btnReward/onButtonCoin", "wait 1");
             Assert.Contains("popup themePurchase", screen);
             Assert.Contains("lblAdCount: 0", screen);
             Assert.DoesNotContain("btnReward", screen);

@@ -18,7 +18,9 @@ public class ShopTests
         {
             string screen = game.Play("click btnShop");
             Assert.Contains("label tabView/tabHint/hintPage/hint1/lblPrice: ", screen);
-            Assert.Contains("label lblCurHint: 0", screen);
+            // Each tab shows only its own balance.
+            Assert.Contains("label curHintRoot/lblCurHint: 0", screen);
+            Assert.DoesNotContain("lblCurCoin", screen);
 
             Assert.Contains("[FakeStore] purchase pidCash001: declined", game.Do("click hint1/btn"));
             Assert.Contains("[FakeStore] purchase pidCoin003: declined", game.Do("click btnTabCoin") + game.Do("click coin3/btn"));
@@ -26,7 +28,8 @@ public class ShopTests
 
             screen = game.Look();
             Assert.Equal("shop", GameRun.Top(screen));
-            Assert.Contains("label lblCurCoin: 0", screen);
+            Assert.Contains("label curCoinRoot/lblCurCoin: 0", screen);
+            Assert.DoesNotContain("lblCurHint", screen);
             Assert.Contains("button btnNoAds", screen);
             Assert.Null(game.Pref("User.Hint"));
             Assert.Null(game.Pref("coin"));
@@ -40,9 +43,9 @@ public class ShopTests
         using (var game = new GameRun(GameRun.Saved()))
         {
             string screen = game.Play("click btnShop", "click rewardButtonHint/onButtonHint", "wait 2");
-            Assert.Contains("label lblCurHint: 1", screen);
+            Assert.Contains("label curHintRoot/lblCurHint: 1", screen);
             screen = game.Play("click btnTabCoin", "click rewardButtonCoin/onButtonCoin", "wait 2");
-            Assert.Contains("label lblCurCoin: 5", screen);
+            Assert.Contains("label curCoinRoot/lblCurCoin: 5", screen);
             Assert.Equal("1", game.Pref("User.Hint"));
             Assert.Equal("5", game.Pref("coin"));
         }
@@ -60,7 +63,7 @@ public class ShopTests
             Tap(SHOP + "tabView/tabHint/hintPage/hint1/btn");
             Assert.Equal(30, UserStorage.Hint);
             EngineHost.Step(3f);
-            Assert.Equal("30", Text(SHOP + "lblCurHint"));
+            Assert.Equal("30", Text(SHOP + "curHintRoot/lblCurHint"));
 
             Tap(SHOP + "tabView/tabCoin/btnTabCoin");
             Tap(SHOP + "tabView/tabCoin/coinPage/coin3/btn");

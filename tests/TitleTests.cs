@@ -73,7 +73,8 @@ public class TitleTests
         using (var game = new GameRun(GameRun.Saved()))
         {
             string button = GameRun.Line(game.Look(), "button btnRewardAD/onButton").Substring("button ".Length);
-            game.Do("click " + button);
+            // The reward popup counts up from the total before this reward to the total after it.
+            Assert.Matches(@"label hintNumActor/lblNumber: [1-9]", GameRun.Popup(game.Play("click " + button), "hintStageReward"));
             string screen = game.Play("wait 2");
             if (button.EndsWith("Hint")) Assert.Equal("3", game.Pref("User.Hint"));
             else Assert.Equal("20", game.Pref("coin"));
@@ -99,7 +100,7 @@ public class TitleTests
     [Fact]
     public void LevelUpNoticeShowsTheHighestLevelOpened()
     {
-        using (var game = new GameRun(GameRun.Saved("User.TotalStar", "16")))
+        using (var game = new GameRun(GameRun.Saved("User.TotalStar", "11")))
         {
             string screen = game.Look();
             Assert.Contains("popup levelUp", screen);
@@ -148,6 +149,8 @@ public class TitleTests
     {
         using (var game = new GameRun(GameRun.Saved("BankRewardToReceive", "1", "pnit", "10")))
         {
+            // The claim shows only when the gauge is full: not while it fills.
+            Assert.Contains("! no active button btnReward", game.Do("click btnReward"));
             string bank = GameRun.Popup(game.Play("wait 4"), "bank");
             Assert.Contains("label lblConditionState: (10 / 10)", bank);
             Assert.Contains("button btnReward\n", bank);

@@ -22,6 +22,8 @@ public class EasyTouch : MonoBehaviour
     public static event DragStartHandler On_DragStart;
     public static event DragEndHandler On_DragEnd;
 
+    private const int HOLD_FRAMES = 5;
+
     /// <summary>
     /// Host call: a finger put on pick, held one frame and lifted.
     /// </summary>
@@ -34,7 +36,8 @@ public class EasyTouch : MonoBehaviour
 
     /// <summary>
     /// Host call: a finger put on pick, held one frame, then dragged in equal steps to toWorld over
-    /// moveFrames frames (a touch down each frame) and lifted there: drag end, then touch up.
+    /// moveFrames frames (a touch down each frame), held still there for HOLD_FRAMES frames so that it
+    /// lifts without a flick, and lifted: drag end, then touch up.
     /// </summary>
     public static void Drag(GameObject pick, Vector3 toWorld, int moveFrames)
     {
@@ -43,9 +46,9 @@ public class EasyTouch : MonoBehaviour
         Vector3 _to = new Vector3(toWorld.x, toWorld.y, 0f);
         EngineHost.RunFrame();
         Raise(On_DragStart, _h => _h(_gesture));
-        for (int i = 1; i <= moveFrames; ++i)
+        for (int i = 1; i <= moveFrames + HOLD_FRAMES; ++i)
         {
-            Input.mousePosition = Vector3.Lerp(_from, _to, (float)i / moveFrames);
+            Input.mousePosition = Vector3.Lerp(_from, _to, Mathf.Min(1f, (float)i / moveFrames));
             Raise(On_TouchDown, _h => _h(_gesture));
             EngineHost.RunFrame();
         }

@@ -95,6 +95,17 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>The app goes to the background and comes back: OnApplicationPause(true), then (false), to the live behaviours.</summary>
+        public static void PauseAndResume()
+        {
+            foreach (bool paused in new[] { true, false })
+                foreach (Component c in Active())
+                {
+                    MethodInfo m = c.enableCalled && !c.destroyed ? FindMethod(c.GetType(), "OnApplicationPause", true) : null;
+                    if (m != null && m.GetParameters().Length == 1) Invoke(m, c, new object[] { paused });
+                }
+        }
+
         /// <summary>Forgets every object, coroutine, Invoke and loaded prefab; time starts again at 0.</summary>
         public static void Reset()
         {

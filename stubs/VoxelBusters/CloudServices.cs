@@ -1,5 +1,6 @@
 // Stands in for the Voxel Busters Native Plugins' cloud key-value store (CloudServices). The
-// "cloud" is the file cloud.json under Application.persistentDataPath: Initialise reads it,
+// "cloud" stands for a server, so it is the file cloud.json in a folder of its own that every device's
+// data folder shares: GAME_CLOUD_PATH, else .game-cloud in the user's home. Initialise reads it,
 // Synchronise writes the values to it, and both report success through their events a frame later.
 using System;
 using System.Collections;
@@ -26,7 +27,16 @@ namespace VoxelBusters.NativePlugins
         bool initialised;
         Dictionary<string, object> values;
 
-        static string FilePath => Path.Combine(Application.persistentDataPath, "cloud.json");
+        static string FilePath
+        {
+            get
+            {
+                string dir = Environment.GetEnvironmentVariable("GAME_CLOUD_PATH");
+                if (string.IsNullOrEmpty(dir)) dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".game-cloud");
+                Directory.CreateDirectory(dir);
+                return Path.Combine(dir, "cloud.json");
+            }
+        }
 
         Dictionary<string, object> Values => values ??= Read();
 
