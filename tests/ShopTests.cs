@@ -17,7 +17,9 @@ public class ShopTests
         using (var game = new GameRun(FlowTests.Saved()))
         {
             string screen = game.Play("click btnShop");
-            Assert.Contains("label tabView/tabHint/hintPage/hint1/lblPrice: ", screen);
+            // The store has no catalogue: the packs show no price.
+            Assert.Contains("button tabView/tabHint/hintPage/hint1/btn", screen);
+            Assert.DoesNotContain("lblPrice", screen);
             Assert.Contains("label lblCurHint: 0", screen);
 
             Assert.Contains("[FakeStore] purchase pidCash001: declined", game.Do("click hint1/btn"));

@@ -2,7 +2,6 @@
 // types). A fetched ad is available; a shown ad plays at once and reports through its display
 // listener on later frames: "show", for an incentivized ad "incentivized_result_complete", then "hide".
 using System;
-using System.Collections;
 using UnityEngine;
 
 namespace Heyzap
@@ -97,21 +96,6 @@ namespace Heyzap
         }
 
         /// <summary>Runs the steps on the following frames, one a frame.</summary>
-        internal static void Later(params Action[] _steps) => new GameObject("Heyzap").AddComponent<Frames>().Run(_steps);
-
-        class Frames : MonoBehaviour
-        {
-            public void Run(Action[] _steps) => StartCoroutine(Play(_steps));
-
-            IEnumerator Play(Action[] _steps)
-            {
-                foreach (Action step in _steps)
-                {
-                    yield return null;
-                    step();
-                }
-                Destroy(gameObject);
-            }
-        }
+        internal static void Later(params Action[] _steps) => LaterFrames.Run("Heyzap", _steps);
     }
 }

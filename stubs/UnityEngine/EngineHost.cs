@@ -1,6 +1,7 @@
 // Stands in for Unity (UnityEngine): the engine's player loop. EngineHost is the host side (not a Unity
 // name) that the example and the tests drive: it runs frames at a fixed frame time and forgets all
-// objects on Reset.
+// objects on Reset. LaterFrames (not a Unity name either) lets the other stand-ins answer on later
+// frames.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -298,5 +299,26 @@ namespace UnityEngine
             return null;
         }
         internal static void LogException(Exception ex) => Console.WriteLine(ex.GetType().Name + ": " + ex.Message + "\n" + ex.StackTrace);
+    }
+
+    /// <summary>Runs a library stand-in's answers on the following frames, one a frame, as the real library
+    /// answers asynchronously. It lives on a root object named after the library, destroyed with the last answer.</summary>
+    internal sealed class LaterFrames : MonoBehaviour
+    {
+        internal static void Run(string name, params Action[] steps)
+        {
+            LaterFrames frames = new GameObject(name).AddComponent<LaterFrames>();
+            frames.StartCoroutine(frames.Play(steps));
+        }
+
+        IEnumerator Play(Action[] steps)
+        {
+            for (int i = 0; i < steps.Length; i++)
+            {
+                yield return null;
+                if (i == steps.Length - 1) Destroy(gameObject);
+                steps[i]();
+            }
+        }
     }
 }

@@ -53,12 +53,11 @@ namespace UnityEngine
         internal Component AddRaw(Type type, HashSet<Component> auto)
         {
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type req in rc.Types())
-                    if (GetComponent(req) == null)
-                    {
-                        Component added = AddRaw(req, auto);
-                        auto?.Add(added);
-                    }
+                if (GetComponent(rc.m_Type0) == null)
+                {
+                    Component added = AddRaw(rc.m_Type0, auto);
+                    auto?.Add(added);
+                }
             if (type == typeof(Transform)) return tr;
             var c = (Component)Activator.CreateInstance(type, true);
             c.go = this;

@@ -26,7 +26,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
                 return null;
             }
-            var co = new Coroutine { owner = this, root = routine, methodName = methodName };
+            var co = new Coroutine { owner = this, methodName = methodName };
             co.stack.Push(routine);
             EngineHost.coroutines.Add(co);
             EngineHost.Advance(co);
@@ -34,7 +34,6 @@ namespace UnityEngine
         }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
         public void StopCoroutine(string methodName) { foreach (Coroutine c in EngineHost.coroutines) if (c.owner == (object)this && c.methodName == methodName) c.done = true; }
-        public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in EngineHost.coroutines) if (c.owner == (object)this && c.root == routine) c.done = true; }
         public void StopAllCoroutines() => EngineHost.StopCoroutines(this);
 
         /// <summary>Calls the method by name (private too) after the given scaled time.</summary>
@@ -42,7 +41,6 @@ namespace UnityEngine
         {
             EngineHost.invokes.Add(new EngineHost.Pending { owner = this, method = methodName, at = EngineHost.now + time });
         }
-        public void CancelInvoke() { foreach (var p in EngineHost.invokes) if (p.owner == (object)this) p.done = true; }
         public void CancelInvoke(string methodName) { foreach (var p in EngineHost.invokes) if (p.owner == (object)this && p.method == methodName) p.done = true; }
     }
 
@@ -51,7 +49,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator root;
         internal string methodName;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal bool done;

@@ -46,7 +46,6 @@ namespace UnityEngine
     {
         /// <summary>The prefab Resources/&lt;path&gt;.json (read once, kept out of the scene), or the component T on its root.</summary>
         public static T Load<T>(string path) where T : Object => (T)Serializer.Pick(Serializer.LoadPrefab(path), typeof(T), null);
-        public static Object Load(string path) => Serializer.LoadPrefab(path);
         public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
     }
 
@@ -125,38 +124,24 @@ namespace UnityEngine
 
         // ---- Instantiate ----
 
-        /// <summary>Deep copy: new components (field initializers run), serialized fields copied, references
-        /// into the copied tree pointed at the copies. The copy joins the scene (or the parent) with its lifecycle.</summary>
-        internal static Object Instantiate(Object original, Transform parent, bool worldSpace)
+        /// <summary>Deep copy of a GameObject (the game copies no other kind): new components (field initializers run),
+        /// serialized fields copied, references into the copied tree pointed at the copies. The copy joins the scene as
+        /// a root with its lifecycle.</summary>
+        internal static GameObject Instantiate(Object original)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
-            GameObject src = original as GameObject ?? (original as Component)?.go;
+            var src = (GameObject)original;
             var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
-            if (src == null)
-            {
-                var asset = (Object)Activator.CreateInstance(original.GetType(), true);
-                asset.name = original.name + "(Clone)";
-                foreach (FieldInfo f in SerializedFields(original.GetType())) f.SetValue(asset, Clone(f.GetValue(original), map, 0));
-                return asset;
-            }
             GameObject copy = CopyTree(src, map);
             copy.name = src.name + "(Clone)";
             foreach (var pair in map)
                 if (pair.Key is Component c && !(c is Transform))
                     foreach (FieldInfo f in SerializedFields(c.GetType())) f.SetValue(pair.Value, Clone(f.GetValue(c), map, 0));
-            if (parent != null)
-            {
-                copy.transform.Attach(parent);
-                if (worldSpace) copy.transform.position = src.transform.position;
-            }
-            else
-            {
-                copy.transform.localPosition = src.transform.position;
-                copy.transform.SetScene(true);
-                EngineHost.roots.Add(copy);
-            }
+            copy.transform.localPosition = src.transform.position;
+            copy.transform.SetScene(true);
+            EngineHost.roots.Add(copy);
             if (copy.activeInHierarchy) EngineHost.Activate(copy);
-            return original is GameObject ? copy : map[original];
+            return copy;
         }
         static GameObject CopyTree(GameObject s, Dictionary<Object, Object> map)
         {

@@ -11,10 +11,9 @@ namespace UnityEngine
     {
         /// <summary>The frame step (scaled).</summary>
         public static float deltaTime => EngineHost.deltaTime;
-        public static float time => (float)EngineHost.now;
     }
 
-    public enum KeyCode { None = 0, Escape = 27, Alpha1 = 49, Alpha2 = 50, Alpha9 = 57, Q = 113 }
+    public enum KeyCode { Escape = 27, Alpha1 = 49, Alpha2 = 50, Alpha9 = 57, Q = 113 }
 
     /// <summary>Set by the host: the mouse position and key presses.</summary>
     public static class Input
@@ -29,7 +28,7 @@ namespace UnityEngine
         internal static void Clear() { down.Clear(); next.Clear(); mousePosition = Vector3.zero; }
     }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
     public enum RuntimePlatform
     {
@@ -88,7 +87,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
-        public static void Log(object message, Object context) => Console.WriteLine(message);
         public static void LogError(object message) => Console.WriteLine(message);
         public static void LogFormat(string format, params object[] args) => Console.WriteLine(format, args);
     }
@@ -110,7 +108,6 @@ namespace UnityEngine
         public void Dispose() { }
     }
 
-    /// <summary>Android's Java bridge: no Java here, calls answer default values.</summary>
     /// <summary>The Android Java bridge: java.util.Locale answers with this machine's culture; other calls give defaults.</summary>
     public class AndroidJavaObject : IDisposable
     {
@@ -139,7 +136,7 @@ namespace UnityEngine
     }
     public delegate void AndroidJavaRunnable();
 
-    public enum AnisotropicFiltering { Disable, Enable, ForceEnable }
+    public enum AnisotropicFiltering { Enable }
     public static class QualitySettings
     {
         public static int pixelLightCount { get; set; }
@@ -164,10 +161,7 @@ namespace UnityEngine
         public static string deviceName => Environment.MachineName;
     }
 
-    public class AsyncOperation : YieldInstruction
-    {
-        public bool isDone => true;
-    }
+    public class AsyncOperation : YieldInstruction { }
 
     // ---- built-in components and assets: held values ----
 

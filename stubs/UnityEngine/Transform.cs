@@ -26,7 +26,6 @@ namespace UnityEngine
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
 
-        public void SetParent(Transform p) => SetParent(p, true);
         /// <summary>Moves the subtree; the scene membership follows the new parent, with the lifecycle of that change.</summary>
         public void SetParent(Transform p, bool worldPositionStays)
         {

@@ -1,10 +1,8 @@
 // Stands in for the billing store behind Unity IAP. It answers unpaid: every purchase is declined,
-// no product has a receipt and a restore finds nothing. Only a test's own in-process call to
-// ApprovePurchasesForTest makes it approve purchases.
+// no product has a receipt and a restore finds nothing. It has no catalogue, so no product has a
+// price. Only a test's own in-process call to ApprovePurchasesForTest makes it approve purchases.
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Globalization;
 
 namespace UnityEngine.Purchasing
 {
@@ -33,9 +31,7 @@ namespace UnityEngine.Purchasing
         FakeStore(IStoreListener _listener, ConfigurationBuilder _builder)
         {
             listener = _listener;
-            CultureInfo culture = CultureInfo.CurrentCulture.Name == "" ? CultureInfo.GetCultureInfo("en-US") : CultureInfo.CurrentCulture;
-            string price = 0.99m.ToString("C", culture);
-            products = new ProductCollection(_builder.products.ConvertAll(d => new Product(d, new ProductMetadata(price))).ToArray());
+            products = new ProductCollection(_builder.products.ConvertAll(d => new Product(d, new ProductMetadata(""))).ToArray());
             foreach (Product p in products.all)
             {
                 if (IsOwned(p.definition.id))
@@ -101,18 +97,6 @@ namespace UnityEngine.Purchasing
         }
 
         /// <summary>Runs a store answer on the next frame, as the real store answers asynchronously.</summary>
-        static void Later(Action _answer) => new GameObject("FakeStore").AddComponent<Frames>().Run(_answer);
-
-        class Frames : MonoBehaviour
-        {
-            public void Run(Action _answer) => StartCoroutine(Answer(_answer));
-
-            IEnumerator Answer(Action _answer)
-            {
-                yield return null;
-                Destroy(gameObject);
-                _answer();
-            }
-        }
+        static void Later(Action _answer) => LaterFrames.Run("FakeStore", _answer);
     }
 }

@@ -11,7 +11,7 @@ using UnityEngine;
 
 namespace VoxelBusters.NativePlugins
 {
-    public enum eCloudDataStoreValueChangeReason { SERVER, INITIAL_SYNC, QUOTA_VIOLATION, STORE_ACCOUNT }
+    public enum eCloudDataStoreValueChangeReason { }
 
     public class CloudServices
     {

@@ -3,7 +3,6 @@
 // progress and best scores are kept in game-services.json under Application.persistentDataPath
 // and logged; the achievements and leaderboard screens log that they opened and report closed.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -12,7 +11,7 @@ using UnityEngine;
 
 namespace VoxelBusters.NativePlugins
 {
-    public enum eLeaderboardTimeScope { TODAY, WEEK, ALL_TIME }
+    public enum eLeaderboardTimeScope { ALL_TIME }
 
     public delegate void ReportProgressCompletion(bool _success, string _error);
     public delegate void ReportScoreCompletion(bool _success, string _error);
@@ -140,19 +139,8 @@ namespace VoxelBusters.NativePlugins
     }
 
     /// <summary>Runs a plugin answer on the next frame, as the native plugin answers asynchronously.</summary>
-    class NPFrames : MonoBehaviour
+    static class NPFrames
     {
-        internal static void Later(Action _answer)
-        {
-            NPFrames frames = new GameObject("NativePlugins").AddComponent<NPFrames>();
-            frames.StartCoroutine(frames.Answer(_answer));
-        }
-
-        IEnumerator Answer(Action _answer)
-        {
-            yield return null;
-            Destroy(gameObject);
-            _answer();
-        }
+        internal static void Later(Action _answer) => LaterFrames.Run("NativePlugins", _answer);
     }
 }
