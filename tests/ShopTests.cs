@@ -17,7 +17,7 @@ public class ShopTests
         using (var game = new GameRun(GameRun.Saved()))
         {
             string screen = game.Play("click btnShop");
-            Assert.Contains("label tabView/tabHint/hintPage/hint1/lblPrice: ", screen);
+            Assert.Contains("button tabView/tabHint/hintPage/hint1/btn", screen);
             // Each tab shows only its own balance.
             Assert.Contains("label curHintRoot/lblCurHint: 0", screen);
             Assert.DoesNotContain("lblCurCoin", screen);
