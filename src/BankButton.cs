@@ -16,7 +16,14 @@ public class BankButton : MonoBehaviour
     {
         EventDelegate.Set(btnBanck.onClick, OnClick_Bank);
         boxCollider = GetComponent<BoxCollider>();
+        // Taken off first, so a second Init does not handle each event twice.
+        EventBusSystem.EventBus.Unsubscribe<GameEventType>(OnGameEvent);
         EventBusSystem.EventBus.Subscribe<GameEventType>(OnGameEvent);
+    }
+
+    void OnDestroy()
+    {
+        EventBusSystem.EventBus.Unsubscribe<GameEventType>(OnGameEvent);
     }
     /// <summary>
     /// The button is hidden unless BankNoFirst is set. With a goal of 10 and a count of 4, it shows

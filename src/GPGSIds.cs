@@ -11,7 +11,7 @@ public static class GPGSIds {
     /// reporting progress or unlocks. An id of one kind is not accepted in place of the other.
     /// </summary>
     public const string leaderboard_total_stars_gained = "YOUR_LEADERBOARD_ID_TOTAL";
-    public const string leaderboard_total_perfects_gained = "YOUR_LEADERBOARD_ID_TOTAL";
+    public const string leaderboard_total_perfects_gained = "YOUR_LEADERBOARD_ID_PERFECTS";
     /// <summary>
     /// Declaration order carries no meaning. Tiers of one counter are scattered through the list,
     /// so find a tier by its name rather than by its position or by counting entries. The numeric

@@ -33,6 +33,8 @@ public class GameBlockPool : MonoBehaviour
     public void Init(BlockTheme _blockTheme)
     {
         blockTheme = _blockTheme;
+        // Taken off first, so a second Init does not handle each event twice.
+        Qualetro.EventBusSystem.EventBus.Unsubscribe<GameEventType>(OnGameEvent);
         Qualetro.EventBusSystem.EventBus.Subscribe<GameEventType>(OnGameEvent);
 
         CreatePlayerBlock();
@@ -285,5 +287,10 @@ public class GameBlockPool : MonoBehaviour
                 CreateObstacleFixedBlocks(fixedType);
             }
         }
+    }
+
+    void OnDestroy()
+    {
+        Qualetro.EventBusSystem.EventBus.Unsubscribe<GameEventType>(OnGameEvent);
     }
 }

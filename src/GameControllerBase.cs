@@ -24,7 +24,7 @@ public abstract class GameControllerBase : MonoBehaviour {
 	#region Variable
 	/// <summary>
 	/// One undo entry: the block's board state before a move, keyed by its index in gameObjs, plus
-	/// the solution step to restore in hint mode.
+	/// the move count before it, restored in hint mode.
 	/// </summary>
 	public struct blockdata {
 		public int index;
@@ -437,10 +437,11 @@ public abstract class GameControllerBase : MonoBehaviour {
 			gameObjs[blockBefore.index].GetComponent<BlockMovement>().thisBlock = blockBefore.block;
 
 			blockpositionList.RemoveAt( blockpositionList.Count - 1 );
-            // In hint mode the move count is set back to the solution step stored with the entry,
-            // and the arrow is recomputed for it.
+            // In hint mode the move count is set back to the one stored with the entry, the hint
+            // goes back one solution step, and the arrow is recomputed for it.
             if( HintMode ) {
                 TotalMove = blockBefore.SolutionBoardNo;
+                hintMove--;
                 SetHint();
                 btnHint.SetPause();
             } else {

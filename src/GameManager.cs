@@ -410,7 +410,7 @@ public class GameManager : MonoBehaviour {
 
 	public string GetLevelString(ModeType _level) {
 		string text = string.Empty;
-		switch (GlobalData.CurStageType) {
+		switch (_level) {
 		case ModeType.beginner: {
 			text = "PS_UI_0011";
 			break;

@@ -70,12 +70,12 @@ public class GameServiceMgr : MonoBehaviour {
 		NPBinding.GameServices.ReportProgressWithGlobalID(_achievementGID, progress, delegate (bool _status, string _error) {
 			if (_status)
 			{
-				string.Format ("[GameService] Request to report progress of achievement with GID= {0} finished successfully.", _achievementGID);
+				LogWrapper.Log(string.Format ("[GameService] Request to report progress of achievement with GID= {0} finished successfully.", _achievementGID));
 			}
 			else
 			{
-				string.Format ("[GameService] Request to report progress of achievement with GID= {0} failed.", _achievementGID);
-				string.Format ("[GameService] Error= {0}.", _error);
+				LogWrapper.LogError(string.Format ("[GameService] Request to report progress of achievement with GID= {0} failed.", _achievementGID));
+				LogWrapper.LogError(string.Format ("[GameService] Error= {0}.", _error));
 			}
 
 			_onEnd.Invoke(_status);

@@ -612,8 +612,9 @@ public class GameStorage : MonoBehaviour
     void LoadStageData()
     {
         string json = SingletonMB<CloudControl>.instance.GetString(Constants.KEY_STAGE_DATAS);
-        // Returning before the delete keeps local stage data when the cloud has none.
-        if (null == json) return;
+        // Returning before the delete keeps local stage data when the cloud has none, missing or
+        // empty.
+        if (string.IsNullOrEmpty(json)) return;
         // Clearing every local stage key first means the result matches the cloud set exactly.
         // Local stages missing from the cloud are not kept.
         DeleteAllStageData(); // Remove local data to prevent overflow

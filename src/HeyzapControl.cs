@@ -122,7 +122,8 @@ public class HeyzapControl : SingletonMB<HeyzapControl>
             {
                 LogWrapper.Log("[dev] - EndInterstitial");
                 onHandleADEnd();
-                // The interstitial end callback runs only on hide; on failed or fetch_failed only
+                // The interstitial end callback runs on hide and when the shown ad fails, so the
+                // caller waiting on it goes on. A fetch failure is no shown ad's end: only
                 // onHandleADEnd runs.
                 onEndInterstitial();
             }
@@ -130,6 +131,7 @@ public class HeyzapControl : SingletonMB<HeyzapControl>
             {
                 LogWrapper.Log("[dev] - Interstitial Failed");
                 onHandleADEnd();
+                onEndInterstitial();
             }
             else if (_adState.Equals("fetch_failed"))
             {

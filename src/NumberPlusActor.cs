@@ -167,13 +167,12 @@ public class NumberPlusActor : MonoBehaviour
                 break;
             }
 
-            // Once the step passes the target, the value snaps to it and the next frame calls
-            // onEnd.
+            // A step that passes the target is clamped to it, so the next frame calls onEnd.
             if (to < cur)
             {
                 cur += _step;
             }
-            else
+            if (cur < to)
             {
                 cur = to;
             }

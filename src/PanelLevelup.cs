@@ -63,7 +63,7 @@ public class PanelLevelup : PopupBase
 
 	private void SetLevelName(ModeType _level)
 	{
-		lblDesc.text	= Localization.Get(levelNames[ConvertToIndex(_level)]);
+		lblDesc.text	= string.Format(_descFormat, Localization.Get(levelNames[ConvertToIndex(_level)]));
 	}
 
 	private int ConvertToIndex(ModeType _level)

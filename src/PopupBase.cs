@@ -143,10 +143,10 @@ public abstract class PopupBase : MonoBehaviour
     private void InitOpeningTweeners()
     {
         Transform tr = transform;
-        UITweener tweener = tr.GetComponent<UITweener>();
-        if (null != tweener)
+        UITweener[] rootTweeners = tr.GetComponents<UITweener>();
+        if (null != rootTweeners)
         {
-            openingTweeners.Add(tweener);
+            openingTweeners.AddRange(rootTweeners);
         }
 
         int childCount = transform.childCount;

@@ -63,7 +63,8 @@ public class Puzzle {
     }
 
     /// <summary>
-    /// The same search spread across frames, yielding about every 0.3 s of accumulated frame time.
+    /// The same search spread across frames, yielding once a frame has searched for 0.3 s of real
+    /// time.
     /// onSolve receives null when no solution exists.
     /// </summary>
     public static IEnumerator FindSolutionBFS_CRT( Board initial, Action<BoardSolution> onSolve ) {
@@ -81,7 +82,7 @@ public class Puzzle {
 
         Dictionary<string, Board> knownBoards = new Dictionary<string, Board>();
 
-        float elapsedTime = 0.0f;
+        float frameStart = Time.realtimeSinceStartup;
         while( 0 != moves.Count ) {
             BoardMove move = moves.Dequeue();
             if( move.Board.Blocks[0].Column >= 5 ) {
@@ -115,12 +116,10 @@ public class Puzzle {
                 );
             }
 
-			// Frame time only advances between yields, so in practice this yields once per node
-			// until 0.3 s has been counted.
-			elapsedTime += Time.deltaTime;
-            if( 0.3f <= elapsedTime ) {
-                elapsedTime = 0.0f;
+			// Real time, since frame time only advances between yields.
+            if( 0.3f <= Time.realtimeSinceStartup - frameStart ) {
                 yield return null;
+                frameStart = Time.realtimeSinceStartup;
             }
         }
 

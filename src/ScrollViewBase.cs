@@ -235,14 +235,15 @@ public abstract class ScrollViewBase : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The removed dataID must exist in the list.
+	/// The removed dataID must exist in the list. SetDataList gets a copy, since its Clear empties
+	/// the held list.
 	/// </summary>
 	public void RemoveData( int _dataID )
 	{
 		int _itemDataListIndex	= this.itemDataList.FindIndex( ( ScrollViewItemBase.DataBase e ) => { return e.dataID == _dataID; } );
 		this.itemDataList.RemoveAt( _itemDataListIndex );
 
-		this.SetDataList( this.itemDataList );
+		this.SetDataList( new List<ScrollViewItemBase.DataBase>( this.itemDataList ) );
 	}
 
 	public void SetDataList( List<ScrollViewItemBase.DataBase> _itemDataList )
@@ -448,10 +449,18 @@ public abstract class ScrollViewBase : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Each call creates a fresh pool parent and fills it with inactive items.
+	/// Each call creates a fresh pool parent and fills it with inactive items. An earlier pool is
+	/// destroyed first, with the items shown from it, so none stays in the scene or in itemList.
 	/// </summary>
 	private void InitItemPool()
 	{
+		if( null != this.poolItemParent )
+		{
+			this.RestoreItemPool();
+			this.itemList	= null;
+			Destroy( this.poolItemParent.gameObject );
+		}
+
 		this.poolItemParent							= (new GameObject()).transform;
 		this.poolItemParent.parent					= this.transform;
 		this.poolItemParent.transform.localPosition	= Vector3.zero;
@@ -769,7 +778,7 @@ public abstract class ScrollViewBase : MonoBehaviour
 	{
 		if( -1 != this.dataIndexForCenterOn )
 		{
-			this.CenterOnDirectly( this.dataIndexForCenterOn );
+			this.CenterOnDirectly( this.itemDataList[this.dataIndexForCenterOn].dataID );
 			this.dataIndexForCenterOn	= -1;
 		}
 	}
@@ -915,7 +924,7 @@ public abstract class ScrollViewBase : MonoBehaviour
 		Vector4	_clipRegion	= this.GetClipRegion();
 		float	_regionCenter	= _clipRegion.y + _clipRegion.w * 0.5f;
 
-		_beginPosition	= new Vector3( this.GetScrollViewPos().x, _regionCenter - _bounds.max.y, this.GetScrollViewPos().z );
+		_beginPosition	= new Vector3( 0.0f, _regionCenter - _bounds.max.y, 0.0f );
 
 		this.scrollView.MoveRelative( _beginPosition );
 		this.scrollBeginPos	= this.GetScrollViewPos();

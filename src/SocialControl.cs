@@ -151,11 +151,15 @@ public sealed class SocialControl : SingletonMB<SocialControl>
 	/// </summary>
 	public void Logout(System.Action<bool> _onEnd)
 	{
-		// When not authenticated the callback is never invoked.
+		// When not authenticated the callback is never invoked. A sign-out that succeeds turns
+		// automatic sign-in off, as a failed login does.
 		if(this.IsAuthenticated())
 		{
 			this.gameServiceMgr.SignOut (
 				(success) => {
+					if(success){
+						EncryptedPlayerPrefs.SetInt(LOGGED_IN, 0);
+					}
 					_onEnd(success);
 				}
 			);

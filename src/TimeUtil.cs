@@ -60,17 +60,17 @@ public class TimeUtil
         string suffix = string.Empty;
         if (sec > DT_DAY)
         {
-            sec = Mathf.RoundToInt((float)(sec / DT_DAY));
+            sec = Mathf.RoundToInt((float)sec / DT_DAY);
             suffix = Localization.Get("@UI_0002", true);
         }
         else if (sec > DT_HOUR)
         {
-            sec = Mathf.RoundToInt((float)(sec / DT_HOUR));
+            sec = Mathf.RoundToInt((float)sec / DT_HOUR);
             suffix = Localization.Get("@UI_0003", true);
         }
         else if (sec > DT_MINUTE)
         {
-            sec = Mathf.RoundToInt((float)(sec / DT_MINUTE));
+            sec = Mathf.RoundToInt((float)sec / DT_MINUTE);
             suffix = Localization.Get("@UI_0004", true);
         }
         else

@@ -174,11 +174,16 @@ public class TouchChecker : SingletonMB<TouchChecker>
         return Camera.main.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, 0));
     }
     /// <summary>
-    /// Average of the queued samples. For example, (4,0) and (6,0) give (5,0).
+    /// Average of the queued samples. For example, (4,0) and (6,0) give (5,0). With no samples,
+    /// as when no touch start was tracked, the force is zero.
     /// </summary>
     private Vector2 GetDragForce()
     {
         var dragForceArray = dragForceQueue.ToArray();
+        if (0 == dragForceArray.Length)
+        {
+            return Vector2.zero;
+        }
         var dragForceSum = Vector2.zero;
         for (int i = 0; i < dragForceArray.Length; ++i)
         {
@@ -240,8 +245,12 @@ public class TouchChecker : SingletonMB<TouchChecker>
 
     void On_TouchUp(Gesture g)
     {
+        // A finger lifted while turned off still lets go of its target, or every later touch
+        // start would be refused.
         if (IsTurnOff())
         {
+            touchTarget = null;
+            dragForceQueue.Clear();
             return;
         }
 
@@ -289,6 +298,7 @@ public class TouchChecker : SingletonMB<TouchChecker>
     {
         if (IsTurnOff())
         {
+            dragTarget = null;
             return;
         }
 

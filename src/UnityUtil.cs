@@ -160,10 +160,15 @@ public class UnityUtil
                 languageCode = locale.Call<string>("getLanguage");
 
                 // Underscores become hyphens and case is lowered before matching. For example,
-                // "zh_Hans" becomes "zh-hans" and maps to "zh-cn". A bare "zh" also maps to
-                // "zh-cn".
+                // "zh_Hans" becomes "zh-hans" and maps to "zh-cn". getLanguage gives Chinese
+                // bare, so its country is added: "zh" in TW is matched as "zh-tw". Chinese of
+                // any other or no country maps to "zh-cn".
                 countryCode = countryCode.ToUpper();
                 languageCode = languageCode.ToLower().Replace('_', '-');
+                if (languageCode == "zh")
+                {
+                    languageCode += "-" + countryCode.ToLower();
+                }
                 if (languageCode == "zh-rcn" || languageCode == "zh-hans" || languageCode == "zh-hans-cn" || languageCode == "zh-hans-hk" || languageCode == "zh-hans-mo" || languageCode == "zh-hans-sg" || languageCode == "zh-cn" || languageCode == "zh-sg")
                 {
                     languageCode = "zh-cn";
@@ -172,7 +177,7 @@ public class UnityUtil
                 {
                     languageCode = "zh-tw";
                 }
-                if (languageCode == "zh")
+                if (languageCode.StartsWith("zh-") && languageCode != "zh-tw")
                 {
                     languageCode = "zh-cn";
                 }
@@ -183,8 +188,11 @@ public class UnityUtil
         {
             // On failure timeZoneId stays empty, so the next GetTimeZoneId call reads the locale
             // again.
-            AndroidJavaObject calendar = new AndroidJavaObject("java.util.GregorianCalendar");
-            timeZoneId = calendar.Call<AndroidJavaObject>("getTimeZone").Call<string>("getID");
+            using (AndroidJavaObject calendar = new AndroidJavaObject("java.util.GregorianCalendar"))
+            using (AndroidJavaObject timeZone = calendar.Call<AndroidJavaObject>("getTimeZone"))
+            {
+                timeZoneId = timeZone.Call<string>("getID");
+            }
         }
         catch (Exception)
         {

@@ -30,7 +30,8 @@ public sealed class GameRun : IDisposable
     public string CloudDir { get; }
     public string Started { get; }
 
-    public GameRun(string dataDir = null, string cloudDir = null)
+    /// <param name="locale">The device's locale, as LC_ALL gives it; this machine's when null.</param>
+    public GameRun(string dataDir = null, string cloudDir = null, string locale = null)
     {
         DataDir = dataDir ?? NewDataDir();
         CloudDir = cloudDir ?? NewDataDir();
@@ -43,6 +44,7 @@ public sealed class GameRun : IDisposable
         };
         info.Environment["GAME_DATA_PATH"] = DataDir;
         info.Environment["GAME_CLOUD_PATH"] = CloudDir;
+        if (null != locale) info.Environment["LC_ALL"] = locale;
         process = Process.Start(info);
         process.OutputDataReceived += (s, e) => { if (null == e.Data) lines.CompleteAdding(); else lines.Add(e.Data); };
         process.BeginOutputReadLine();

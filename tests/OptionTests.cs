@@ -38,6 +38,11 @@ public class OptionTests
             Assert.Equal("ja", game.Pref("Language"));
             Assert.Null(GameRun.Top(game.Play("click btnClose")));
         }
+        // With none chosen, a device in Taiwan starts in traditional Chinese.
+        using (var game = new GameRun(GameRun.Saved("Language", ""), null, "zh_TW.UTF-8"))
+        {
+            Assert.Equal("zh-tw", game.Pref("Language"));
+        }
         // A launch in the chosen language sets up its fonts at start.
         Ntp.NtpResponder ntp = InProcess.LoadMain(true, "Language", "ja");
         try
@@ -103,8 +108,10 @@ public class OptionTests
     [Fact]
     public void SignedOutTheCloudIsClosedUntilSignedInAgain()
     {
+        string dir;
         using (var game = new GameRun(GameRun.Saved()))
         {
+            dir = game.DataDir;
             string screen = game.Play("click btnOption");
             Assert.Contains("button btnLogout", screen);
             Assert.DoesNotContain("button btnLogin", screen);
@@ -112,6 +119,12 @@ public class OptionTests
             screen = game.Play("click btnLogout");
             Assert.Contains("button btnLogin", screen);
             Assert.DoesNotContain("button btnLogout", screen);
+        }
+        // Signed out, a relaunch stays signed out.
+        using (var game = new GameRun(dir))
+        {
+            string screen = game.Play("click btnOption");
+            Assert.Contains("button btnLogin", screen);
             screen = game.Play("click btnSaveLoad", "click btnSave");
             Assert.Contains("label lblMsg: " + FlowTests.En("PS_UI_0086"), GameRun.Popup(screen, "notice"));
 

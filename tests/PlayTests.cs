@@ -82,6 +82,8 @@ public class PlayTests
         {
             string screen = game.Enter("beginner", 4);
             Assert.Null(Hint(screen));
+            // Due 3 s into the stage: the search is paced by real time, not by frames.
+            Assert.Equal(GameRun.SolvingDrags(screen)[0], Hint(game.Play("wait 3")));
             for (int i = 0; i < 3; i++)
             {
                 screen = game.Play("wait 8");

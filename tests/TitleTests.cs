@@ -104,7 +104,8 @@ public class TitleTests
         {
             string screen = game.Look();
             Assert.Contains("popup levelUp", screen);
-            Assert.Contains("label lblDesc: PS_UI_0013", screen);
+            // The level's name in the description's text.
+            Assert.Contains("label lblDesc: " + string.Format(FlowTests.En("PS_UI_0031"), FlowTests.En("PS_UI_0013")), screen);
             Assert.Equal("2", game.Pref("User.OpenLevel"));
             Assert.NotNull(game.Pref("1_1"));
             Assert.NotNull(game.Pref("2_1"));

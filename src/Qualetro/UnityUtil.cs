@@ -139,6 +139,12 @@ namespace Qualetro
 
                     countryCode = countryCode.ToUpper();
                     languageCode = languageCode.ToLower().Replace('_', '-');
+                    // getLanguage gives Chinese bare, so its country is added: "zh" in TW is
+                    // matched as "zh-tw". Chinese of any other or no country maps to "zh-cn".
+                    if (languageCode == "zh")
+                    {
+                        languageCode += "-" + countryCode.ToLower();
+                    }
                     if (
                         languageCode == "zh-rcn" ||
                         languageCode == "zh-hans" ||
@@ -163,7 +169,7 @@ namespace Qualetro
                     {
                         languageCode = "zh-tw";
                     }
-                    if (languageCode == "zh")
+                    if (languageCode.StartsWith("zh-") && languageCode != "zh-tw")
                     {
                         languageCode = "zh-cn";
                     }
@@ -172,8 +178,11 @@ namespace Qualetro
 
             try
             {
-                AndroidJavaObject calendar = new AndroidJavaObject("java.util.GregorianCalendar");
-                timeZoneId = calendar.Call<AndroidJavaObject>("getTimeZone").Call<string>("getID");
+                using (AndroidJavaObject calendar = new AndroidJavaObject("java.util.GregorianCalendar"))
+                using (AndroidJavaObject timeZone = calendar.Call<AndroidJavaObject>("getTimeZone"))
+                {
+                    timeZoneId = timeZone.Call<string>("getID");
+                }
             }
             catch (System.Exception)
             {
@@ -208,8 +217,10 @@ namespace Qualetro
             {
                 try
                 {
-                    AndroidJavaObject intent = packageManager.Call<AndroidJavaObject>("getLaunchIntentForPackage", bundleID);
-                    return (intent != null);
+                    using (AndroidJavaObject intent = packageManager.Call<AndroidJavaObject>("getLaunchIntentForPackage", bundleID))
+                    {
+                        return (intent != null);
+                    }
                 }
                 catch (System.Exception)
                 {

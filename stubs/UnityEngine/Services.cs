@@ -11,6 +11,9 @@ namespace UnityEngine
     {
         /// <summary>The frame step (scaled).</summary>
         public static float deltaTime => EngineHost.deltaTime;
+        static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        /// <summary>Real seconds since the start.</summary>
+        public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
     }
 
     public enum KeyCode { Escape = 27, Alpha1 = 49, Alpha2 = 50, Alpha9 = 57, Q = 113 }
