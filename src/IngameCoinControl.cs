@@ -11,7 +11,7 @@ public class IngameCoinControl : MonoBehaviour {
     /// The coin grid is 6 by 6, giving 36 candidate cells with indices row*6+col.
     /// </summary>
     private readonly int ROW_COUNT = 6;
-    private readonly int POW_COUNT = 6;
+    private readonly int COL_COUNT = 6;
 
     [SerializeField] private GameObject coinPrefab;
 
@@ -58,14 +58,14 @@ public class IngameCoinControl : MonoBehaviour {
 
         Vector2 tl = GameControllerBase.LeftTopPositon;
         Vector2 br = tl + new Vector2( boxSize, -boxSize );
-        Vector2 cl = ( tl + br ) / 2.0f;
+        Vector2 center = ( tl + br ) / 2.0f;
 
         coinPosList = new List<Vector2>();
-        Vector2 pos = cl;
-        for( int col = 0; col < ROW_COUNT; ++col ) {
-            pos.x = cl.x;
+        Vector2 pos = center;
+        for( int row = 0; row < ROW_COUNT; ++row ) {
+            pos.x = center.x;
 
-            for( int row = 0; row < POW_COUNT; ++row ) {
+            for( int col = 0; col < COL_COUNT; ++col ) {
                 coinPosList.Add( pos );
 
                 pos.x += boxSize;
@@ -89,13 +89,13 @@ public class IngameCoinControl : MonoBehaviour {
 
     #region CoinPlus
     private void PlayCoinPlus( IngameCoin _coin ) {
-        int unactiveIndex = coinPlusList.FindIndex( e => !e.IsActing() );
+        int inactiveIndex = coinPlusList.FindIndex( e => !e.IsActing() );
 
-        if( unactiveIndex == -1 ) {
+        if( inactiveIndex == -1 ) {
 			return;
         }
 
-        coinPlusList[unactiveIndex].Play( _coin.transform, COIN_PLUS_COUNT );
+        coinPlusList[inactiveIndex].Play( _coin.transform, COIN_PLUS_COUNT );
 	}
 	#endregion
 

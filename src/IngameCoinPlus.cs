@@ -38,10 +38,10 @@ public class IngameCoinPlus : MonoBehaviour
         acting = true;
         gameObject.SetActive(true);
 
-        Vector3 viewportPos = mainCamera.WorldToScreenPoint(_target.position);
+        Vector3 screenPos = mainCamera.WorldToScreenPoint(_target.position);
         // Converts from the game camera's world to screen, then to UI world space through the NGUI
         // camera.
-        Vector3 uiPos = uiCamera.ScreenToWorldPoint(viewportPos);
+        Vector3 uiPos = uiCamera.ScreenToWorldPoint(screenPos);
         transform.position = new Vector3(uiPos.x, uiPos.y, 0);
         lblDesc.text = string.Format("+{0}", _count);
 
