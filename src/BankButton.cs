@@ -33,10 +33,10 @@ public class BankButton : MonoBehaviour
     {
         boxCollider.enabled = true;
         gameObject.SetActive(UserStorage.BankNoFirst);
-        int stackIndex = UserStorage.PerfectNumInTime;
-        lblConditionState.text = string.Format("({0} / {1})", stackIndex, Constants.PERFECT_COUNT_FOR_REWARD);
+        int perfectCount = UserStorage.PerfectNumInTime;
+        lblConditionState.text = string.Format("({0} / {1})", perfectCount, Constants.PERFECT_COUNT_FOR_REWARD);
         // The clamp keeps counts above the goal from overfilling the bar.
-        conditionBar.value = Mathf.Clamp((float)stackIndex / (float)Constants.PERFECT_COUNT_FOR_REWARD , 0, 1);
+        conditionBar.value = Mathf.Clamp((float)perfectCount / Constants.PERFECT_COUNT_FOR_REWARD , 0, 1);
     }
 
     private void OnClick_Bank()

@@ -102,17 +102,17 @@ public class PanelAttendance : PopupBase
 
     private void SetButton_Get()
     {
-        var activated = UserStorage.AttendanceReward;
-        btnGetOn.gameObject.SetActive(!activated);
-        btnGetOff.SetActive(activated);
-        btnClose.gameObject.SetActive(activated);
+        var received = UserStorage.AttendanceReward;
+        btnGetOn.gameObject.SetActive(!received);
+        btnGetOff.SetActive(received);
+        btnClose.gameObject.SetActive(received);
     }
 
     private void SetButton_AD()
     {
-        var activated = UserStorage.AttendanceAdReward;
-        btnReward.gameObject.SetActive(!activated);
-        btnRewardReceived.SetActive(activated);
+        var received = UserStorage.AttendanceAdReward;
+        btnReward.gameObject.SetActive(!received);
+        btnRewardReceived.SetActive(received);
         // 보상 광고에 넣을 보상 수량.
         lblAdRewardCount.text = string.Format("+{0}", dayInfos[curDayIndex].adRewardCount.ToString("N0"));
     }

@@ -199,10 +199,10 @@ public class PanelBank : PopupBase
 		var _origin = transform.position;
 		_origin.z = 0;
 
-		var _forwad = _uiPos - _origin;
+		var _forward = _uiPos - _origin;
 		// Rotating the direction to the button by 90 degrees about Z gives a sideways offset, so
 		// the path bends through a point beside the midpoint instead of going straight.
-		var _dir = (Quaternion.Euler(0, 0, 90) * _forwad).normalized;
+		var _dir = (Quaternion.Euler(0, 0, 90) * _forward).normalized;
 
 		var _midPos = (closeMoveTarget.position + transform.position) * 0.5f;
 		var _middle = _midPos + _dir;

@@ -108,11 +108,11 @@ public class PanelClear : PanelClearBase
         soundsForStar = new List<UIPlayAudiotoolkit>();
         for (int i = 0; i < stars.Count; i++)
         {
-            List<UITweener> tweenTemp = new List<UITweener>(stars[i].GetComponentsInChildren<UITweener>());
-            UIPlayAudiotoolkit soundTemp = stars[i].GetComponentInChildren<UIPlayAudiotoolkit>();
+            List<UITweener> starTweens = new List<UITweener>(stars[i].GetComponentsInChildren<UITweener>());
+            UIPlayAudiotoolkit starSound = stars[i].GetComponentInChildren<UIPlayAudiotoolkit>();
 
-            tweensForStar.Add(tweenTemp);
-            soundsForStar.Add(soundTemp);
+            tweensForStar.Add(starTweens);
+            soundsForStar.Add(starSound);
         }
     }
 
@@ -155,7 +155,7 @@ public class PanelClear : PanelClearBase
 
     private float GetActEndTime()
     {
-        var tween = (UITweener)null;
+        UITweener tween = null;
         if (result == Qualetro.GameClearResult.perfect)
         {
             tween = tweensForPerfect[0];
@@ -189,7 +189,7 @@ public class PanelClear : PanelClearBase
 
         iTween.StopByName("TweenStarGauge");
         // Skipping jumps the gauge to its final value.
-        starGaugeAfter.value = (float)UserStorage.StarForReward / (float)Qualetro.Constants.STAR_FOR_COIN_REWARD;
+        starGaugeAfter.value = (float)UserStorage.StarForReward / Qualetro.Constants.STAR_FOR_COIN_REWARD;
 
         SkipTweens(tweensForPerfect);
         StopSound(soundForPerfect);
@@ -208,8 +208,7 @@ public class PanelClear : PanelClearBase
             return true;
         var levelCount = EnumUtil.GetLevelCount();
         // With 3 levels, mode index 2 or higher is max.
-        var result = levelCount - 1 <= (int)_stageType;
-        return result;
+        return levelCount - 1 <= (int)_stageType;
     }
 
     private void SetStars(int _starNum, int _addedStarNum)
@@ -234,7 +233,7 @@ public class PanelClear : PanelClearBase
         // clear. With 30 stars per reward, 12 now and 3 added, the bars go from 0.3 to 0.4.
         SetStarGauge(UserStorage.StarForReward - _addedStarNum);
 
-        var starValueTo = (float)UserStorage.StarForReward / (float)Qualetro.Constants.STAR_FOR_COIN_REWARD;
+        var starValueTo = (float)UserStorage.StarForReward / Qualetro.Constants.STAR_FOR_COIN_REWARD;
         // SkipAct stops the tween by this name. Its duration equals the act length, so the gauge
         // fills in step with the stars.
         iTween.ValueTo(gameObject, iTween.Hash("name", "TweenStarGauge", 
@@ -249,7 +248,7 @@ public class PanelClear : PanelClearBase
 
     private void SetStarGauge(int _starNum)
     {
-        var gauge = (float)_starNum / (float)Qualetro.Constants.STAR_FOR_COIN_REWARD;
+        var gauge = (float)_starNum / Qualetro.Constants.STAR_FOR_COIN_REWARD;
         starGaugeBefore.value = gauge;
         starGaugeAfter.value = gauge;
     }
