@@ -52,13 +52,11 @@ public class DailyPuzzleButton : MonoBehaviour
         {
             // The event payload must be a boxed float and the flag event a boxed bool; any other
             // type throws on the cast.
-            float sec = (float)_param;
-            SetRemain(sec);
+            SetRemain((float)_param);
         }
         else if (_e == Qualetro.GameEventType.ChangeDailyPuzzleOpenFlag)
         {
-            bool flag = (bool)_param;
-            SetButton(flag);
+            SetButton((bool)_param);
         }
     }
 }

@@ -130,9 +130,9 @@ public class InGameRewardAdButton : MonoBehaviour
 
     private bool IsNoFirstStageOfBeginner()
     {
-        int normalAreaStart = SingletonMB<TablePuzzle>.instance.GetStartStageId(GlobalData.CurStageType);
+        int startStageId = SingletonMB<TablePuzzle>.instance.GetStartStageId(GlobalData.CurStageType);
         // True unless this is the first stage of beginner mode, which is left out of the count.
-        return !(GlobalData.CurStageType == Qualetro.ModeType.beginner && normalAreaStart == GlobalData.CurStageID);
+        return !(GlobalData.CurStageType == Qualetro.ModeType.beginner && startStageId == GlobalData.CurStageID);
     }
 
     private void OnGameEvent(Qualetro.GameEventType _e)

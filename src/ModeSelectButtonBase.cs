@@ -62,9 +62,9 @@ public abstract class ModeSelectButtonBase : MonoBehaviour
 
     private void SetSelected()
     {
-        var isSeleted = IsSelected();
+        var isSelected = IsSelected();
 
-        selectedObj.SetActive(isSeleted);
+        selectedObj.SetActive(isSelected);
     }
 
     private void SetNew()

@@ -29,17 +29,17 @@ public class ModeTabBTN : TabBTN
     {
         List<ModeType> modes = GetAllModeOfGameMode();
         List<int> oldModesList = new List<int>(UserStorage.OldModes);
-        bool has = false;
+        bool hasNewMode = false;
         for(int i=0; i<modes.Count; i++)
         {
             if(oldModesList.FindIndex(id=>id==(int)modes[i]) == -1)
             {
-                has = true;
+                hasNewMode = true;
                 break;
             }
         }
 
-        newMark.SetActive(has);
+        newMark.SetActive(hasNewMode);
     }
 
     /// <summary>
