@@ -40,7 +40,7 @@ public abstract class ScrollViewBase : MonoBehaviour
 	[SerializeField]
 	private int itemPoolSize			= 5;
 
-	protected Action<ScrollViewItemBase> onFocusItem			= (ScrollViewItemBase ScrollViewItemBase) => {};
+	protected Action<ScrollViewItemBase> onFocusItem			= (ScrollViewItemBase _item) => {};
 	protected Action onBeforeCreatingItems						= () => {};
 
 	protected List<ScrollViewItemBase.DataBase> itemDataList	= null;
@@ -77,7 +77,7 @@ public abstract class ScrollViewBase : MonoBehaviour
 				if(	1.0f <	Mathf.Abs( this.oldClipRegion.z - _newClipRegion.z )	||
 					1.0f <	Mathf.Abs( this.oldClipRegion.w - _newClipRegion.w ) )
 				{
-					this.SetBeginPostion();
+					this.SetBeginPosition();
 					this.oldClipRegion	= _newClipRegion;
 				}
 			};
@@ -111,28 +111,27 @@ public abstract class ScrollViewBase : MonoBehaviour
 	/// </summary>
 	private void UpdateScrollbar( bool _directly )
 	{
-		float	_nurValue	= 0.0f;
-		UIPanel	uipanel		= this.scrollView.GetComponent<UIPanel>();
+		float	_curValue	= 0.0f;
 		float	_endPos		= this.GetScrollEndPos( this.scrollBeginPos );
 
 		if( UIScrollView.Movement.Vertical == this.scrollView.movement )
 		{
-			_nurValue	=   Mathf.Clamp( ( GetScrollViewPos().y - this.scrollBeginPos.y ) / ( _endPos - this.scrollBeginPos.y ), 0.0f, 100.0f);
+			_curValue	=   Mathf.Clamp( ( GetScrollViewPos().y - this.scrollBeginPos.y ) / ( _endPos - this.scrollBeginPos.y ), 0.0f, 100.0f);
 		}
 		else
 		if( UIScrollView.Movement.Horizontal == this.scrollView.movement )
 		{
-			_nurValue	=   Mathf.Clamp( ( GetScrollViewPos().x - this.scrollBeginPos.x ) / ( this.scrollBeginPos.x - _endPos), 0.0f, 100.0f);
+			_curValue	=   Mathf.Clamp( ( GetScrollViewPos().x - this.scrollBeginPos.x ) / ( this.scrollBeginPos.x - _endPos), 0.0f, 100.0f);
 		}
 
 		float	_setValue	= 0.0f;
 		if( true == _directly )
 		{
-			_setValue	= _nurValue;
+			_setValue	= _curValue;
 		}
 		else
 		{
-			_setValue	= Mathf.Lerp( this.scrollbar.value, _nurValue, 0.2f );
+			_setValue	= Mathf.Lerp( this.scrollbar.value, _curValue, 0.2f );
 		}
 
 		this.SetScrollbarValue( _setValue );
@@ -268,7 +267,7 @@ public abstract class ScrollViewBase : MonoBehaviour
 		// rebuilt.
 		Vector3	_posBackup		= this.GetScrollViewPos();
 		this.ResetPosition();
-		this.SetBeginPostion();
+		this.SetBeginPosition();
 		if( false == _resetPos )
 		{
 			this.Move( _posBackup );
@@ -688,13 +687,13 @@ public abstract class ScrollViewBase : MonoBehaviour
 	/// </summary>
 	private ScrollViewItemBase.DataBase GetFirstItemDataOfShownPerfectly()
 	{
-		List<ScrollViewItemBase>	_sameItemList	= this.itemList.FindAll( ( ScrollViewItemBase e ) => { return this.IsItemShownPerfectly( e.GetDataID() ); } );
-		_sameItemList.Sort( ( ScrollViewItemBase _a, ScrollViewItemBase _b ) =>
+		List<ScrollViewItemBase>	_shownItemList	= this.itemList.FindAll( ( ScrollViewItemBase e ) => { return this.IsItemShownPerfectly( e.GetDataID() ); } );
+		_shownItemList.Sort( ( ScrollViewItemBase _a, ScrollViewItemBase _b ) =>
 		{
 			return	_a.GetDataID() - _b.GetDataID();
 		} );
 
-		return	_sameItemList[0].data;
+		return	_shownItemList[0].data;
 	}
 
 	/// <summary>
@@ -867,15 +866,15 @@ public abstract class ScrollViewBase : MonoBehaviour
 
 		if( true == this.IsVertical() )
 		{
-			float	_lastItemHalf	= _lastItemLocalPos.y + this.GetItemHalfSize();
+			float	_lastItemEdge	= _lastItemLocalPos.y + this.GetItemHalfSize();
 
-			return	_itemAreaLimitMinBasedWrapContent.y <= _lastItemHalf;
+			return	_itemAreaLimitMinBasedWrapContent.y <= _lastItemEdge;
 		}
 		else
 		{
-			float	_lastItemHalf	= _lastItemLocalPos.x - this.GetItemHalfSize();
+			float	_lastItemEdge	= _lastItemLocalPos.x - this.GetItemHalfSize();
 
-			return	_lastItemHalf <= _itemAreaLimitMinBasedWrapContent.x;
+			return	_lastItemEdge <= _itemAreaLimitMinBasedWrapContent.x;
 		}
 	}
 
@@ -916,7 +915,7 @@ public abstract class ScrollViewBase : MonoBehaviour
 	/// Places the content so its top bound lines up with the clip region's center. That position
 	/// becomes the scrollbar origin, and the scrollbar is set to 0.
 	/// </summary>
-	private void SetBeginPostion()
+	private void SetBeginPosition()
 	{
 		Bounds	_bounds			= this.scrollView.bounds;
 		Vector3	_beginPosition	= Vector3.zero;

@@ -32,8 +32,8 @@ public abstract class ScrollViewItemBase : MonoBehaviour
 
     public virtual void SetScale(float _scaleFactor)
     {
-        Transform scaledObj = GetScaleTarget();
-        scaledObj.transform.localScale = Vector3.one * _scaleFactor;
+        Transform scaleTarget = GetScaleTarget();
+        scaleTarget.transform.localScale = Vector3.one * _scaleFactor;
     }
 
     /// <summary>

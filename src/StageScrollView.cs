@@ -38,7 +38,7 @@ public class StageScrollView : ScrollViewBase
     /// </summary>
     private List<ScrollViewItemBase.DataBase> GetDatas()
     {
-        List<ScrollViewItemBase.DataBase> itemList = new List<ScrollViewItemBase.DataBase>();
+        List<ScrollViewItemBase.DataBase> dataList = new List<ScrollViewItemBase.DataBase>();
         Qualetro.ModeType mode = GlobalData.CurStageType;
         TablePuzzle tablePuzzle = SingletonMB<TablePuzzle>.instance;
         TableStage tableStage = SingletonMB<TableStage>.instance;
@@ -53,9 +53,9 @@ public class StageScrollView : ScrollViewBase
             data.locked = tableStage.IsLocked(mode, stageID);
             data.starNum = tableStage.GetStarNum(mode, stageID);
 
-            itemList.Add(data);
+            dataList.Add(data);
         }
 
-        return itemList;
+        return dataList;
     }
 }
