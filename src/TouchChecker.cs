@@ -155,14 +155,14 @@ public class TouchChecker : SingletonMB<TouchChecker>
             var touchPos = GetTouchPos();
             // World units per second. For example, a move of 0.1 in a frame with deltaTime 0.02
             // gives 5.
-            var move = (Vector2)((Vector2)touchPos - (Vector2)touchPosOld) / (float)(Time.deltaTime);
+            var velocity = ((Vector2)touchPos - (Vector2)touchPosOld) / Time.deltaTime;
 
             if (forceQueueCount <= dragForceQueue.Count)
             {
                 dragForceQueue.Dequeue();
             }
 
-            dragForceQueue.Enqueue(move);
+            dragForceQueue.Enqueue(velocity);
             touchPosOld = touchPos;
         }
     }
@@ -189,7 +189,7 @@ public class TouchChecker : SingletonMB<TouchChecker>
         {
             dragForceSum += dragForceArray[i];
         }
-        return (Vector2)((Vector2)dragForceSum / (float)dragForceArray.Length);
+        return dragForceSum / dragForceArray.Length;
     }
     bool IsTurnOff()
     {
