@@ -52,7 +52,7 @@ public class RewardAdButton : MonoBehaviour
     public void SetRemainTime(int _min)
     {
         // Minutes to seconds; SetRemainTime(5) gives a 300-second cooldown.
-        maxRemainSec = _min * 60;
+        maxRemainSec = _min * TimeUtil.DT_MINUTE;
         SetTargetTimeForReward();
     }
 
@@ -178,22 +178,22 @@ public class RewardAdButton : MonoBehaviour
 
     IEnumerator CheckState()
     {
-        bool _available = false;
-        float _remainSec = 0;
+        bool available = false;
+        float remainSec = 0;
 
         while (true)
         {
             if (Application.internetReachability != NetworkReachability.NotReachable
                 && SingletonMB<HeyzapControl>.instance.IsRewardVideoAvailable())
             {
-                _available = true;
+                available = true;
             }
             else
             {
-                _available = false;
+                available = false;
             }
 
-            if (_available)
+            if (available)
             {
                 SetButtonState(true);
             }
@@ -206,10 +206,10 @@ public class RewardAdButton : MonoBehaviour
             // just set.
             if(showRemain)
             {
-                if(_available)
+                if(available)
                 {
-                    _remainSec = GetRemainSec();
-                    if (_remainSec < 0)
+                    remainSec = GetRemainSec();
+                    if (remainSec < 0)
                     {
                         SetButtonState(true);
                         lblRemainTime.gameObject.SetActive(false);
@@ -220,7 +220,7 @@ public class RewardAdButton : MonoBehaviour
                     else
                     {
                         SetButtonState(false);
-                        lblRemainTime.text = TimeUtil.ConvertTime(_remainSec);
+                        lblRemainTime.text = TimeUtil.ConvertTime(remainSec);
                     }
                 }
                 else

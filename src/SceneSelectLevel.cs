@@ -96,7 +96,7 @@ public class SceneSelectLevel : SceneBase
             return GameModeType.Theme;
         }
 
-        if ((int)ModeType.hard_001 <= (int)_modeType)
+        if (ModeType.hard_001 <= _modeType)
         {
             return GameModeType.Hard;
         }

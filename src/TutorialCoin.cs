@@ -25,8 +25,8 @@ public class TutorialCoin : TutorialBase
 
         // Goes from world to screen through the game camera, then from screen to world through the
         // NGUI camera, and flattens z to 0.
-        Vector3 viewportPos = Camera.main.WorldToScreenPoint(coinList[coinIndex].transform.position);
-        Vector3 tutorialPos = UICamera.mainCamera.ScreenToWorldPoint(viewportPos);
+        Vector3 screenPos = Camera.main.WorldToScreenPoint(coinList[coinIndex].transform.position);
+        Vector3 tutorialPos = UICamera.mainCamera.ScreenToWorldPoint(screenPos);
         transform.position = new Vector3(tutorialPos.x, tutorialPos.y, 0);
     }
 

@@ -41,15 +41,15 @@ public class TweenAct : MonoBehaviour
     private UITweener GetLongestTweener(List<UITweener> _tweeners)
     {
         UITweener longestTweener = _tweeners[0];
-        float lastDurationSum = 0;
+        float longestDurationSum = 0;
         float durationSum = 0;
         for(int i=0; i<_tweeners.Count; i++)
         {
             durationSum = _tweeners[i].duration + _tweeners[i].delay;
-            if(lastDurationSum < durationSum)
+            if(longestDurationSum < durationSum)
             {
                 longestTweener = _tweeners[i];
-                lastDurationSum = durationSum;
+                longestDurationSum = durationSum;
             }
         }
         return longestTweener;
