@@ -80,7 +80,7 @@ public class PanelShop : PopupBase
     /// <summary>
     /// Decides which balance is shown; changed by SetTab and by tab clicks.
     /// </summary>
-    private TabType curTapType = TabType.hint;
+    private TabType curTabType = TabType.hint;
 
     public override void Init(PopupType _popupType)
     {
@@ -137,8 +137,8 @@ public class PanelShop : PopupBase
 
     public void SetTab(TabType _tabType)
     {
-        this.curTapType = _tabType;
-        this.tabView.Click_Tab((int)this.curTapType);
+        this.curTabType = _tabType;
+        this.tabView.Click_Tab((int)this.curTabType);
     }
 
     private void InitScrollViews()
@@ -226,7 +226,7 @@ public class PanelShop : PopupBase
         this.curHintRoot.SetActive(false);
         this.curCoinRoot.SetActive(false);
 
-        if (this.curTapType == TabType.hint)
+        if (this.curTabType == TabType.hint)
         {
             this.curHintRoot.SetActive(true);
         }
@@ -288,7 +288,7 @@ public class PanelShop : PopupBase
     private void OnClick_Tab(int _tabID)
     {
         // The tab id is cast straight to TabType, so the tabs must follow the enum order.
-        this.curTapType = (TabType)_tabID;
+        this.curTabType = (TabType)_tabID;
 
         SetCurGoodsInfo();
     }
