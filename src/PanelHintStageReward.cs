@@ -78,13 +78,13 @@ public class PanelHintStageReward : PopupBase
 
 			// Expects exactly two TweenPosition and two TweenScale on the root, start first then
 			// end, in component order.
-			var tween	= _root.GetComponents<TweenPosition>();
-			tweenStart	= tween[0];
-			tweenEnd	= tween[1];			
+			var tweenPositions	= _root.GetComponents<TweenPosition>();
+			tweenStart	= tweenPositions[0];
+			tweenEnd	= tweenPositions[1];			
 
-			var scale	= _root.GetComponents<TweenScale>();
-			tweenStartScale	= scale[0];
-			tweenEndScale	= scale[1];
+			var tweenScales	= _root.GetComponents<TweenScale>();
+			tweenStartScale	= tweenScales[0];
+			tweenEndScale	= tweenScales[1];
 
 			tweenStart.from	= Vector3.zero;
 			// The prefab's laid-out position becomes the start tween's target, so it must be read
@@ -191,8 +191,8 @@ public class PanelHintStageReward : PopupBase
 	[SerializeField]
 	private List<GameObject>	openedBoxes;
 
-	private int			remainHintNumForAct;
-	private int			hintNumPerReward;
+	private int			remainRewardNumForAct;
+	private int			rewardNumPerIcon;
 
 	private int			rewardNum;
 	private PuzzleRewardType	rewardType;
@@ -231,8 +231,7 @@ public class PanelHintStageReward : PopupBase
 
 	public void SetDailyReward(PuzzleRewardType _rewardType, int _rewardNum, DailyClearType _clearType)
 	{
-		GiftBoxType boxType	= (GiftBoxType)_clearType;
-		Set(_rewardType, _rewardNum, Mode.Bonus, boxType);
+		Set(_rewardType, _rewardNum, Mode.Bonus, (GiftBoxType)_clearType);
 	}
 
 	/// <summary>
@@ -306,9 +305,9 @@ public class PanelHintStageReward : PopupBase
 	private void OnRewardActEnd()
 	{
 		// The last icon may carry less; e.g. 7 over 3 icons with 3 each gives 3, 3, 1.
-		int		rewardNum	= Mathf.Min(remainHintNumForAct, hintNumPerReward);
-		hintNumActor.Plus(rewardNum, TWEEN_DELAY, () => { });
-		remainHintNumForAct-=rewardNum;
+		int		plusNum	= Mathf.Min(remainRewardNumForAct, rewardNumPerIcon);
+		hintNumActor.Plus(plusNum, TWEEN_DELAY, () => { });
+		remainRewardNumForAct-=plusNum;
 	}
 
 	public override void Open(System.Action _onFinishOpening, System.Action _onClose)
@@ -326,13 +325,13 @@ public class PanelHintStageReward : PopupBase
 
 		actSteps[0].Play();
 
-		remainHintNumForAct	= rewardNum;
+		remainRewardNumForAct	= rewardNum;
 
 		// Never more icons than rewards or than rewardList has; e.g. 2 rewards with 5 slots shows
 		// 2.
-		var	rewardActCount	= remainHintNumForAct < rewardList.Count ? remainHintNumForAct : rewardList.Count;
+		var	rewardActCount	= remainRewardNumForAct < rewardList.Count ? remainRewardNumForAct : rewardList.Count;
 
-		hintNumPerReward	= (int)Mathf.Ceil(remainHintNumForAct / (float)rewardActCount);
+		rewardNumPerIcon	= (int)Mathf.Ceil(remainRewardNumForAct / (float)rewardActCount);
 
 		SetClosingTimer(rewardActCount);
 		SetStep(ActStep.Step_1);
