@@ -17,7 +17,7 @@ public class PanelLevelup : PopupBase
 	private List<GameObject>	levelImages;
 
 	private List<string>	levelNames;
-	string	_descFormat = string.Empty;
+	string	descFormat = string.Empty;
 
 	#region --- methods ---
 	public override void Init(PopupType _popupType)
@@ -25,7 +25,7 @@ public class PanelLevelup : PopupBase
 		base.Init(_popupType);
 
 		EventDelegate.Set(btnClose.onClick, OnClick_OK);
-		_descFormat	= Localization.Get("PS_UI_0031");
+		descFormat	= Localization.Get("PS_UI_0031");
 
 		InitLevelNames();
 	}
@@ -63,7 +63,7 @@ public class PanelLevelup : PopupBase
 
 	private void SetLevelName(ModeType _level)
 	{
-		lblDesc.text	= string.Format(_descFormat, Localization.Get(levelNames[ConvertToIndex(_level)]));
+		lblDesc.text	= string.Format(descFormat, Localization.Get(levelNames[ConvertToIndex(_level)]));
 	}
 
 	private int ConvertToIndex(ModeType _level)

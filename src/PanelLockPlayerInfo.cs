@@ -107,22 +107,21 @@ public class PanelLockPlayerInfo : PopupBase
 		}
 
 		// The stored count may be negative, so it is shown as 0 and the ad button hides.
-		int	value	= UserStorage.AdCountForCoin;
+		int	adCount	= UserStorage.AdCountForCoin;
 
-		if (value < 0)
+		if (adCount < 0)
 		{
-			value	= 0;
+			adCount	= 0;
 		}
 
-		lblAdCount.text	= value.ToString();
-		btnReward.gameObject.SetActive(0 < value);
+		lblAdCount.text	= adCount.ToString();
+		btnReward.gameObject.SetActive(0 < adCount);
 	}
 
 	private void SetCondition(int _playerID)
 	{
 		lblCondition.text	= GameManager.instance.GetPlayerRewardCondition(_playerID);
 
-		var getType	= GameManager.instance.GetPlayerGetType(_playerID);
 		int	value	= GameManager.instance.GetPlayerGetValue(_playerID);
 		int	curValue	= GameManager.instance.GetPlayerCurGetValue(_playerID);
 

@@ -91,21 +91,21 @@ public class PanelMoveReward : PopupBase
 
 	private IEnumerator PlayAct_Coroutine()
 	{
-		int	_moveCount	= 0;
+		int	moveCount	= 0;
 
 		while (true)
 		{
-			SetMoveCount(_moveCount);
+			SetMoveCount(moveCount);
 			AudioController.Play("SFX_SpinClick");
 
 			// Loops every 0.05 s until OnActEnd stops it.
 			yield return new WaitForSeconds(0.05f);
 
-			++_moveCount;
+			++moveCount;
 
-			if (maxRewardMoveCount < _moveCount)
+			if (maxRewardMoveCount < moveCount)
 			{
-				_moveCount	= 0;
+				moveCount	= 0;
 			}
 		}
 	}

@@ -109,10 +109,10 @@ public class PanelThemePurchase : PopupBase
     {
         int price = GameManager.instance.GetThemePrice(_stageType);
         // Buy shows only when coins cover the price; otherwise the shop link (buyOff) shows.
-        bool isBuy = price <= UserStorage.Coin;
+        bool canBuy = price <= UserStorage.Coin;
 
-        btnBuy.gameObject.SetActive(isBuy);
-        buyOff.SetActive(!isBuy);
+        btnBuy.gameObject.SetActive(canBuy);
+        buyOff.SetActive(!canBuy);
     }
 
     private void SetMarks(ModeType _modeType)

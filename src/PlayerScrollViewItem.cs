@@ -7,7 +7,7 @@ public class PlayerScrollViewItem : ScrollViewItemBase
     {
         public PlayerScrollView scrollView;
         public List<int> playerIdList = new List<int>();
-        public System.Action<PlayerSelectButton> onSelect = (PlayerSelectButton PlayerSelectButton) => { };
+        public System.Action<PlayerSelectButton> onSelect = (PlayerSelectButton _button) => { };
 
         public Data(int _dataID) : base(_dataID)
         {

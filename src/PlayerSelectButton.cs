@@ -18,7 +18,7 @@ public class PlayerSelectButton : MonoBehaviour
     [SerializeField] private UISprite getTypeMark;
 
     private int playerID = -1;
-    private System.Action<PlayerSelectButton> onSelect = (PlayerSelectButton PlayerSelectButton) => { };
+    private System.Action<PlayerSelectButton> onSelect = (PlayerSelectButton _button) => { };
 
     public void Set(int _id, int _curPlayerID, System.Action<PlayerSelectButton> _onSelect)
     {
@@ -154,8 +154,8 @@ public class PlayerSelectButton : MonoBehaviour
             // After a coin purchase only the matching button redraws; it re-marks against the
             // stored current player, not the scroll view's pending one.
             case GameEventType.GetPlayerByCoin:
-            int playerID = (int)_param;
-            if(this.playerID == playerID)
+            int boughtPlayerID = (int)_param;
+            if(this.playerID == boughtPlayerID)
             {
                 SetImage(this.playerID);
                 SetLockInfo(this.playerID);

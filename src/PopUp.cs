@@ -11,10 +11,10 @@ public class PopUp : MonoBehaviour
     private void OnEnable()
     {
         TransBG.transform.position = new Vector3(0, 0, 0);
-        BoxCollider2D[] listColi = GameObject.FindObjectsOfType<BoxCollider2D>();
-        foreach (BoxCollider2D coli in listColi)
+        BoxCollider2D[] colliders = GameObject.FindObjectsOfType<BoxCollider2D>();
+        foreach (BoxCollider2D boxCollider in colliders)
         {
-            coli.enabled = false;
+            boxCollider.enabled = false;
         }
     }
     private void OnDisable()
@@ -22,10 +22,10 @@ public class PopUp : MonoBehaviour
         TransBG.transform.position = new Vector3(500, 500, 0);
         // FindObjectsOfType returns only active objects, and every found collider is re-enabled,
         // even ones that were disabled beforehand.
-        BoxCollider2D[] listColi = GameObject.FindObjectsOfType<BoxCollider2D>();
-        foreach (BoxCollider2D coli in listColi)
+        BoxCollider2D[] colliders = GameObject.FindObjectsOfType<BoxCollider2D>();
+        foreach (BoxCollider2D boxCollider in colliders)
         {
-            coli.enabled = true;
+            boxCollider.enabled = true;
         }
     }
     // Update is called once per frame
