@@ -48,8 +48,7 @@ public class PanelPlayerSelect : PopupBase
         int _totalPlayerNum = GameManager.instance.GetPlayerIdListForSelectOrder().Count;
 
         // One entry in the select-order list is taken off the total, e.g. 8 ids give "3 / 7".
-        string _num = string.Format("{0} / {1}", _ownPlayerNum, _totalPlayerNum - 1);
-        lblNum.text = _num;
+        lblNum.text = string.Format("{0} / {1}", _ownPlayerNum, _totalPlayerNum - 1);
     }
 
     private void OnClick_Close()

@@ -56,9 +56,7 @@ public class PanelSubscription : PopupBase
 
     private void SetGuide()
     {
-        string guide = string.Empty;
-
-        guide = Localization.Get("PS_UI_0175", true);
+        string guide = Localization.Get("PS_UI_0175", true);
 
         string originWeekPrice = GameManager.instance.GetProductLocalizedPrice(Constants.PID_SUBS_W_1);
 
