@@ -97,10 +97,8 @@ public class GameManager : MonoBehaviour {
 	/// callback.
 	/// </summary>
 	public PopupBase OpenPopup(PopupType _type) {
-		PopupBase popupBase = this.popupControl.Open(_type, delegate() {
+		return this.popupControl.Open(_type, delegate() {
 		});
-
-		return popupBase;
 	}
 
 	public PopupBase OpenPopup(PopupType _type, Action _onClose) {
@@ -232,7 +230,7 @@ public class GameManager : MonoBehaviour {
 			return;
 		}
 		int totalStar = UserStorage.TotalStar;
-		List<ModeType> list = new List<ModeType>();
+		List<ModeType> openedLevels = new List<ModeType>();
 		// Every level whose star threshold is met and that is above the stored open level is
 		// unlocked in this pass. For example, with thresholds {10, 30, 60}, 35 stars and open
 		// level 0, levels 1 and 2 unlock together.
@@ -241,17 +239,17 @@ public class GameManager : MonoBehaviour {
 				ModeType modeType = (ModeType)(i + 1);
 				if (openLevel < (int)modeType) {
 					SingletonMB<TableStage>.instance.UnlockLevel(modeType);
-					list.Add(modeType);
+					openedLevels.Add(modeType);
 				}
 			}
 		}
 		// The list is filled in ascending level order, so the popup shows the highest level opened
 		// in this pass. _onEnd runs only when that popup closes.
-		if (0 != list.Count) {
+		if (0 != openedLevels.Count) {
 			PanelLevelup panelLevelup = (OpenPopup(PopupType.levelUp, delegate {
 				_onEnd();
 			}) as PanelLevelup);
-			panelLevelup.Set(list[list.Count - 1]);
+			panelLevelup.Set(openedLevels[openedLevels.Count - 1]);
 		} else {
 			_onEnd();
 		}
@@ -294,12 +292,12 @@ public class GameManager : MonoBehaviour {
     /// sprite. All other players get an empty string.
     /// </summary>
     public string GetPlayerGetMarkName(int _playerID) {
-        string text = string.Empty;
+        string markName = string.Empty;
 		if (GetPlayerGetType(_playerID) == PlayerGetType.modeStageClear) {
 			ModeType mode = this.playerInfos.GetPlayerGetType_Mode(_playerID);
-			text = gameModeControl.GetSpriteName_Plate(mode);
+			markName = gameModeControl.GetSpriteName_Plate(mode);
 		}
-		return text;
+		return markName;
 	}
 
 	public List<int> GetBuyablePlayerIdList() {
@@ -409,40 +407,40 @@ public class GameManager : MonoBehaviour {
 	}
 
 	public string GetLevelString(ModeType _level) {
-		string text = string.Empty;
+		string key = string.Empty;
 		switch (_level) {
 		case ModeType.beginner: {
-			text = "PS_UI_0011";
+			key = "PS_UI_0011";
 			break;
 		}
 		case ModeType.advanced: {
-			text = "PS_UI_0012";
+			key = "PS_UI_0012";
 			break;
 		}
 		case ModeType.master: {
-			text = "PS_UI_0013";
+			key = "PS_UI_0013";
 			break;
 		}
 		case ModeType.super: {
-			text = "PS_UI_0014";
+			key = "PS_UI_0014";
 			break;
 		}
 		case ModeType.ultimate: {
-			text = "PS_UI_0015";
+			key = "PS_UI_0015";
 			break;
 		}
 		}
-		return Localization.Get(text, true);
+		return Localization.Get(key, true);
 	}
 
 	public void OpenPausePanel() {
-		GameControllerBase gameControllerBase = gameController;
+		GameControllerBase controller = gameController;
 		// In the daily puzzle scene, pause goes to the daily puzzle controller, and in every other
 		// scene to the regular game controller.
 		if (sceneChanger.GetCurSceneType() == SceneType.DailyPuzzle) {
-			gameControllerBase = dailyPuzzleController;
+			controller = dailyPuzzleController;
 		}
-		gameControllerBase.OpenPausePanel();
+		controller.OpenPausePanel();
 	}
 
 	/// <summary>
@@ -489,8 +487,8 @@ public class GameManager : MonoBehaviour {
 		}
 		// SubsPopupOpenDate is a stored string, and Convert.ToDateTime throws if it cannot be
 		// parsed.
-		DateTime time_lastClear = Convert.ToDateTime(UserStorage.SubsPopupOpenDate);
-		if (TimeUtil.Diff(TimeUtil.Now, time_lastClear) < 3600f) {
+		DateTime lastOpenDate = Convert.ToDateTime(UserStorage.SubsPopupOpenDate);
+		if (TimeUtil.Diff(TimeUtil.Now, lastOpenDate) < 3600f) {
 			_onClose();
 			return;
 		}
@@ -576,14 +574,14 @@ public class GameManager : MonoBehaviour {
 		// Each value is added to the pool as many times as its weight. Both weight tables sum to
 		// 100, so each weight is a percentage. Hints give 1 (60%), 2 (30%) or 3 (10%). Coins give
 		// 15 to 25, and 19 and 20 are the most likely at 19% each.
-		List<int> list2 = new List<int>();
+		List<int> pool = new List<int>();
 		for (int i = 0; i < probabilities.Count; i++) {
 			for (int j = 0; j < probabilities[i]; j++) {
-				list2.Add(i + minValue);
+				pool.Add(i + minValue);
 			}
 		}
-		int index = MathUtil.GetRandom(0, list2.Count);
-		return list2[index];
+		int index = MathUtil.GetRandom(0, pool.Count);
+		return pool[index];
 	}
 
 	public BlockTheme GetBlockTheme(ModeType _modeType, int _stageID) {
@@ -800,7 +798,7 @@ public class GameManager : MonoBehaviour {
 		}
 
 		// On an upgrade from a build that stored no old-mode list, a fixed set is recorded
-		// instead: all level modes, the listed city and holiday modes, and custom modes 1001 to
+		// instead: all level modes, the listed city and holiday modes, and hard modes 1001 to
 		// 1009.
 		if (UserStorage.BundleVersion != this.bundleVersion) {
 			if (UserStorage.OldModes.Length == 0) {
@@ -816,16 +814,16 @@ public class GameManager : MonoBehaviour {
 					ModeType.rio
 				};
 
-				List<ModeType> customModes = new List<ModeType>();
+				List<ModeType> hardModes = new List<ModeType>();
 				// The loop runs inclusive of both ends, giving nine values.
-				for (int i = 1001; i <= 1009; i++) {
-					customModes.Add((ModeType)(int)i);
+				for (int i = (int)ModeType.hard_001; i <= (int)ModeType.hard_009; i++) {
+					hardModes.Add((ModeType)i);
 				}
 
 				List<ModeType> modeTypes = new List<ModeType>();
 				modeTypes.AddRange(EnumUtil.GetAllLevelType());
 				modeTypes.AddRange(oldModes);
-				modeTypes.AddRange(customModes);
+				modeTypes.AddRange(hardModes);
 
 				UserStorage.OldModes = EnumUtil.ConvertToNumberArray(modeTypes);
 
@@ -870,12 +868,12 @@ public class GameManager : MonoBehaviour {
 	}
 
 	private void OnProcessPurchase(Product _product) {
-		string text = _product.definition.id;
+		string productId = _product.definition.id;
 		// Buying no-ads hides the banner at once instead of waiting for the next scene.
-		if (string.Equals(text, Constants.PID_NO_ADS)) {
+		if (string.Equals(productId, Constants.PID_NO_ADS)) {
 			UserStorage.NoAds = true;
 			HideBanner();
-		} else if (string.Equals(text, Constants.PID_SUBS_W_1) || string.Equals(text, Constants.PID_SUBS_M_1) || string.Equals(text, Constants.PID_SUBS_Y_1)) {
+		} else if (string.Equals(productId, Constants.PID_SUBS_W_1) || string.Equals(productId, Constants.PID_SUBS_M_1) || string.Equals(productId, Constants.PID_SUBS_Y_1)) {
 			// Membership follows the receipt on the purchased product. Only gaining membership
 			// turns ads off here, and a missing receipt leaves NoAds as it was.
 			UserStorage.IsMembership = _product.hasReceipt;
@@ -1041,14 +1039,14 @@ public class GameManager : MonoBehaviour {
 			30,
 			10
 		};
-		List<int> list2 = new List<int>();
+		List<int> pool = new List<int>();
 		for (int i = 0; i < probabilities.Length; i++) {
 			for (int j = 0; j < probabilities[i]; j++) {
-				list2.Add(i + 1);
+				pool.Add(i + 1);
 			}
 		}
-		int index = MathUtil.GetRandom(0, list2.Count);
-		return list2[index];
+		int index = MathUtil.GetRandom(0, pool.Count);
+		return pool[index];
 	}
 
 	private void Update() {
