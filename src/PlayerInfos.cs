@@ -41,9 +41,9 @@ public class PlayerInfos : MonoBehaviour
         /// </summary>
         string GetPlayerNumberString()
         {
-            var spriteNames = sprite.name.Split('_');
+            var nameParts = sprite.name.Split('_');
 
-            return spriteNames[1];
+            return nameParts[1];
         }
     }
 
@@ -95,9 +95,9 @@ public class PlayerInfos : MonoBehaviour
         if (playerGetType == PlayerGetType.modeStageClear)
         {
             var playerGetType_Mode = GetPlayerGetType_Mode(_playerID);
-            var modString = GameManager.instance.GetModeName(playerGetType_Mode);
+            var modeName = GameManager.instance.GetModeName(playerGetType_Mode);
 
-            return string.Format(conditionString, modString, playerGetValue);
+            return string.Format(conditionString, modeName, playerGetValue);
         }
         else
         {
@@ -163,17 +163,16 @@ public class PlayerInfos : MonoBehaviour
         var playerIndex = _id;
         if (_id == -1)
         {
-            var hasPlayers = UserStorage.MyPlayers;
-            var hasPlayerCount = hasPlayers.Length;
+            var myPlayers = UserStorage.MyPlayers;
+            var myPlayerCount = myPlayers.Length;
             
-            var randomIndex = UnityEngine.Random.Range(0, hasPlayerCount);
-            playerIndex = hasPlayers[randomIndex];
+            var randomIndex = UnityEngine.Random.Range(0, myPlayerCount);
+            playerIndex = myPlayers[randomIndex];
         }
 
         var path = playerFixableInfos[playerIndex].GetPrefabPath();
-        var prefab = Resources.Load<GameObject>(path);
 
-        return prefab;
+        return Resources.Load<GameObject>(path);
     }
 
     public bool HasPlayer(int _id)
@@ -187,16 +186,12 @@ public class PlayerInfos : MonoBehaviour
         var maxValue = GetPlayerGetValue(_playerID);
 
         // Clamped to 0 to 1; a zero get value gives infinity or NaN before clamping.
-        var rate = Mathf.Clamp((float)curValue / maxValue, 0.0f, 1.0f);
-
-        return rate;
+        return Mathf.Clamp((float)curValue / maxValue, 0.0f, 1.0f);
     }
 
     public int GetPlayerGetValue(int _playerID)
     {
-        var playerInfo = playerFixableInfos[_playerID];
-
-        return playerInfo.getValue;
+        return playerFixableInfos[_playerID].getValue;
     }
 
     /// <summary>
@@ -229,9 +224,9 @@ public class PlayerInfos : MonoBehaviour
             playerIdList.Add(playerFixableInfos[i].ID);
         }
 
-        var hasPlayerCount = UserStorage.MyPlayers.Length;
-        var getPlayerCount = playerIdList.Count;
-        var sumPlayerCount = hasPlayerCount + getPlayerCount;
+        var myPlayerCount = UserStorage.MyPlayers.Length;
+        var earnedPlayerCount = playerIdList.Count;
+        var sumPlayerCount = myPlayerCount + earnedPlayerCount;
         for (int i = 0; i < playerFixableInfos.Count; i++)
         {
             if (!playerFixableInfos[i].IsUsed) continue;
