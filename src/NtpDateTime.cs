@@ -57,19 +57,19 @@ public class NtpDateTime : SingletonMB<NtpDateTime>
 
     void Awake()
     {
-        string _server = Environment.GetEnvironmentVariable("GAME_NTP_SERVER");
-        if (string.IsNullOrEmpty(_server))
-            _server = DEFAULT_SERVER;
+        string server = Environment.GetEnvironmentVariable("GAME_NTP_SERVER");
+        if (string.IsNullOrEmpty(server))
+            server = DEFAULT_SERVER;
 
         try
         {
-            if (Ask(_server))
+            if (Ask(server))
                 return;
         }
         catch (Exception)
         {
         }
-        new Thread(() => AskUntilAnswered(_server)) { IsBackground = true, Name = "NtpDateTime" }.Start();
+        new Thread(() => AskUntilAnswered(server)) { IsBackground = true, Name = "NtpDateTime" }.Start();
     }
 
     void OnDestroy()
@@ -100,38 +100,38 @@ public class NtpDateTime : SingletonMB<NtpDateTime>
     /// </summary>
     private bool Ask(string _server)
     {
-        string _host = _server;
-        int _port = NTP_PORT;
-        int _colon = _server.LastIndexOf(':');
-        if (0 <= _colon)
+        string host = _server;
+        int port = NTP_PORT;
+        int colon = _server.LastIndexOf(':');
+        if (0 <= colon)
         {
-            _host = _server.Substring(0, _colon);
-            _port = int.Parse(_server.Substring(_colon + 1));
+            host = _server.Substring(0, colon);
+            port = int.Parse(_server.Substring(colon + 1));
         }
 
-        using (UdpClient _udp = new UdpClient())
+        using (UdpClient udp = new UdpClient())
         {
-            _udp.Client.ReceiveTimeout = TIMEOUT_MS;
-            _udp.Connect(_host, _port);
+            udp.Client.ReceiveTimeout = TIMEOUT_MS;
+            udp.Connect(host, port);
 
-            byte[] _request = new byte[48];
-            _request[0] = 0x23; // version 4, mode 3 (client)
-            System.Random.Shared.NextBytes(_request.AsSpan(40, 8));
-            _udp.Send(_request, _request.Length);
+            byte[] request = new byte[48];
+            request[0] = 0x23; // version 4, mode 3 (client)
+            System.Random.Shared.NextBytes(request.AsSpan(40, 8));
+            udp.Send(request, request.Length);
 
-            IPEndPoint _from = null;
-            byte[] _reply = _udp.Receive(ref _from);
-            if (_reply.Length < 48 || (_reply[0] & 7) != 4 || _reply[1] == 0 || !_reply.AsSpan(24, 8).SequenceEqual(_request.AsSpan(40, 8)))
+            IPEndPoint sender = null;
+            byte[] reply = udp.Receive(ref sender);
+            if (reply.Length < 48 || (reply[0] & 7) != 4 || reply[1] == 0 || !reply.AsSpan(24, 8).SequenceEqual(request.AsSpan(40, 8)))
                 return false;
 
             // Transmit timestamp: seconds since 1900 and a 32-bit binary fraction, big-endian.
-            long _seconds = BinaryPrimitives.ReadUInt32BigEndian(_reply.AsSpan(40));
-            long _fraction = BinaryPrimitives.ReadUInt32BigEndian(_reply.AsSpan(44));
-            long _ticks = _seconds * TimeSpan.TicksPerSecond + (_fraction * TimeSpan.TicksPerSecond >> 32);
+            long seconds = BinaryPrimitives.ReadUInt32BigEndian(reply.AsSpan(40));
+            long fraction = BinaryPrimitives.ReadUInt32BigEndian(reply.AsSpan(44));
+            long ticks = seconds * TimeSpan.TicksPerSecond + (fraction * TimeSpan.TicksPerSecond >> 32);
 
             lock (sync)
             {
-                answerUtc = ntpEpoch.AddTicks(_ticks);
+                answerUtc = ntpEpoch.AddTicks(ticks);
                 sinceAnswer.Restart();
                 curServer = _server;
             }
