@@ -62,7 +62,7 @@ public class GameServiceMgr : MonoBehaviour {
 		// 75.0. Passing the full step count, as CompleteAchievement does, gives exactly 100. A
 		// step count of zero divides a double by zero, which gives infinity or NaN rather than
 		// throwing.
-		double progress			= (((double)_curStep)/((double)noOfStepRequired)) * 100D;
+		double progress			= ((double)_curStep / noOfStepRequired) * 100D;
 
 
 		// The callback result is passed through unchanged, so callers see the service's own
@@ -95,7 +95,7 @@ public class GameServiceMgr : MonoBehaviour {
 	// 리더보드에 스코어 레포트 
 	public void ReportScore(string _leaderboardGID, int _score, System.Action<bool> _onEnd) {
 		NPBinding.GameServices.ReportScoreWithGlobalID(_leaderboardGID, _score, (_success, _error) => {
-			_onEnd((bool)_success);
+			_onEnd(_success);
 		});
 	}
 

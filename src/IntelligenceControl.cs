@@ -58,18 +58,18 @@ public class IntelligenceControl : MonoBehaviour
         /// </summary>
         List<int> CreateSteps(int _min, int _max, int _stepCount)
         {
-            var arr = new List<int>();
+            var steps = new List<int>();
 
             var gap = (int)Math.Truncate((float)(_max - _min) / _stepCount);
             var start = _min;
 
             for (int i = 0; i < _stepCount; i++)
             {
-                arr.Add(start);
+                steps.Add(start);
                 start += gap;
             }
 
-            return arr;
+            return steps;
         }
 
         int GetMin(int _stageID)

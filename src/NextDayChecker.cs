@@ -18,8 +18,8 @@ public class NextDayChecker : SingletonMB<NextDayChecker>
         // used.
         if (!NtpDateTime.instance.DateSynchronized) return;
 
-        var hasNextDay = TimeUtil.IsToday(UserStorage.RunTimeYear, UserStorage.RunTimeDay);
-        if(!hasNextDay)
+        var isToday = TimeUtil.IsToday(UserStorage.RunTimeYear, UserStorage.RunTimeDay);
+        if(!isToday)
         {
             EventBusSystem.EventBus.Dispatch(GameEventType.NextDay);
         }

@@ -38,9 +38,7 @@ namespace Qualetro
         /// no-op base, never FacebookImpl or UnityImpl.
         /// </summary>
         public static AnalyticsImpl Make() {
-            AnalyticsImpl result = new AnalyticsImpl ();
-           
-            return result;
+            return new AnalyticsImpl ();
         }
 
         /// <summary>
