@@ -58,7 +58,7 @@ public class PanelStageAllClear : PopupBase
     private void SetStage()
     {
         // Cleared count equals the total here, e.g. 120 stages gives "120 / 120".
-        int _stageCount = SingletonMB<TablePuzzle>.instance.GetPuzzelCount(GlobalData.CurStageType);
+        int _stageCount = SingletonMB<TablePuzzle>.instance.GetPuzzleCount(GlobalData.CurStageType);
         this.lblStage.text = string.Format("{0} / {1}", _stageCount, _stageCount);
     }
 

@@ -77,7 +77,7 @@ public class PanelThemePurchase : PopupBase
 
         imgTheme.spriteName = GameManager.instance.GetSpriteName_Plate(stageType);
         lblThemeName.text = GameManager.instance.GetModeName(_stageType);
-        lblStageCount.text = TablePuzzle.instance.GetPuzzelCount(_stageType).ToString();
+        lblStageCount.text = TablePuzzle.instance.GetPuzzleCount(_stageType).ToString();
 
         SetMode(stageType);
         SetMarks(stageType);

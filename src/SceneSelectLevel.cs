@@ -81,7 +81,7 @@ public class SceneSelectLevel : SceneBase
         for (int i = 0; i < _buttons.Count; i++)
         {
             int cleared = SingletonMB<TableStage>.instance.GetClearedStageNum(_modes[i]);
-            int total = SingletonMB<TablePuzzle>.instance.GetPuzzelCount(_modes[i]);
+            int total = SingletonMB<TablePuzzle>.instance.GetPuzzleCount(_modes[i]);
             _buttons[i].Set(cleared, total);
         }
     }

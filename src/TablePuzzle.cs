@@ -370,7 +370,7 @@ public class TablePuzzle : SingletonMB<TablePuzzle> {
         return GetDailyPuzzleInfo(_day, _index).rewardNum;
     }
 
-    public int GetPuzzelCount(ModeType _level) {
+    public int GetPuzzleCount(ModeType _level) {
         return puzzles[(int)_level].Count;
     }
 
@@ -380,7 +380,7 @@ public class TablePuzzle : SingletonMB<TablePuzzle> {
 
     public int GetEndStageID(ModeType _level) {
         // Example: start id 101 with 20 puzzles gives 120.
-        return GetStartStageId(_level) + instance.GetPuzzelCount(_level) - 1;
+        return GetStartStageId(_level) + instance.GetPuzzleCount(_level) - 1;
     }
 
     public int GetStageNumber(ModeType _level, int _id) {

@@ -128,7 +128,7 @@ public class TableStage : SingletonMB<TableStage>
 	{
 		var total = 0;
 		// パズルの数取得
-		total = SingletonMB<TablePuzzle>.instance.GetPuzzelCount(_level) * 3;
+		total = SingletonMB<TablePuzzle>.instance.GetPuzzleCount(_level) * 3;
 		return total;
 	}
 
