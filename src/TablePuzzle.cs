@@ -52,9 +52,9 @@ public class TablePuzzle : SingletonMB<TablePuzzle> {
             // The player block is moved to index 0 while the others keep their order. With no
             // player block, playerIndex stays -1 and this throws; with several, only the last one
             // is moved.
-            var temp = blocks[playerIndex];
+            var playerBlock = blocks[playerIndex];
             blocks.RemoveAt(playerIndex);
-            blocks.Insert(0, temp);
+            blocks.Insert(0, playerBlock);
 
             return new Board(blocks.ToArray());
         }
@@ -151,7 +151,6 @@ public class TablePuzzle : SingletonMB<TablePuzzle> {
         IDataReader reader = dbcmd.ExecuteReader();
 
         ModeType modeType = ModeType.none;
-        int level = 0;
         int id = 0;
         int minMove = 0;
         string map = string.Empty;
@@ -160,11 +159,10 @@ public class TablePuzzle : SingletonMB<TablePuzzle> {
             // Rows whose column 4 is 0 are skipped, and that column also serves as the stage id.
             // Ids within a mode must rise by one in row order, since GetPuzzleInfo turns an id
             // into a list index by subtraction.
-            level = reader.GetInt32(4);
-            if (level == 0) {
+            id = reader.GetInt32(4);
+            if (id == 0) {
                 continue;
             }
-            id = level;
             modeType = (ModeType)reader.GetInt32(1);
             minMove = reader.GetInt32(2);
             map = reader.GetString(3);
@@ -222,17 +220,17 @@ public class TablePuzzle : SingletonMB<TablePuzzle> {
         IDataReader reader = dbcmd.ExecuteReader();
 
         ModeType modeType = ModeType.none;
-        int level = 0;
+        int id = 0;
         int minMove = 0;
         string map = string.Empty;
         int rewardNum = 0;
         while (reader.Read ()) {
-            level = reader.GetInt32(4);
+            id = reader.GetInt32(4);
             modeType = (ModeType)reader.GetInt32(1);
             minMove = reader.GetInt32(2);
             rewardNum = reader.GetInt32(5);
             map = ConvertHardPuzzleFormat(reader.GetString(3));
-            AddPuzzle (modeType, level, map, minMove, rewardNum);
+            AddPuzzle (modeType, id, map, minMove, rewardNum);
         }
 
         reader.Close ();

@@ -126,10 +126,8 @@ public class TableStage : SingletonMB<TableStage>
 	/// </summary>
 	public int GetTotalStarNum(Qualetro.ModeType _level)
 	{
-		var total = 0;
 		// パズルの数取得
-		total = SingletonMB<TablePuzzle>.instance.GetPuzzleCount(_level) * 3;
-		return total;
+		return SingletonMB<TablePuzzle>.instance.GetPuzzleCount(_level) * 3;
 	}
 
 	/// <summary>
@@ -319,7 +317,7 @@ public class TableStage : SingletonMB<TableStage>
 			if(Qualetro.EnumUtil.IsLevel(_level)){
 				// New data leaves only stage 1 of level 0 unlocked; for other mode types stage 1
 				// of each is open.
-				this.locked = !((int)_level == 0 && 1 == _stageID);
+				this.locked = !(_level == Qualetro.ModeType.beginner && 1 == _stageID);
 			}else{
 				this.locked = !(1 == _stageID);
 			}
