@@ -10,13 +10,13 @@ namespace Qualetro
 	{
 		public static bool IsLevel(ModeType _stageType)
 		{
-			return 0 <= (int)_stageType && (int)_stageType <= 4;
+			return ModeType.beginner <= _stageType && _stageType <= ModeType.ultimate;
 		}
 
 		public static bool IsTheme(ModeType _stageType)
 		{
 			// Assumes theme values have no gaps from 101 up to THEME_MODE_END.
-			return 101 <= (int)_stageType && (int)_stageType <= (int)Constants.THEME_MODE_END;
+			return ModeType.paris <= _stageType && _stageType <= Constants.THEME_MODE_END;
 		}
 
 		/// <summary>
@@ -34,7 +34,7 @@ namespace Qualetro
 
 		public static List<ModeType> GetAllLevelType() {
 			List<ModeType> list = new List<ModeType>();
-			for (int i = 0; i <= 4; i++) {
+			for (int i = (int)ModeType.beginner; i <= (int)ModeType.ultimate; i++) {
 				list.Add((ModeType)i);
 			}
 			return list;
@@ -42,7 +42,7 @@ namespace Qualetro
 
 		public static List<ModeType> GetAllThemeType() {
 			List<ModeType> list = new List<ModeType>();
-			for (int i = 101; i <= (int)Constants.THEME_MODE_END; i++) {
+			for (int i = (int)ModeType.paris; i <= (int)Constants.THEME_MODE_END; i++) {
 				list.Add((ModeType)i);
 			}
 			return list;
@@ -52,7 +52,7 @@ namespace Qualetro
 			List<ModeType> list = new List<ModeType>();
 			// Every int in the range is cast to ModeType even if no named value exists for it, so
 			// any gap in the enum would add a nameless entry.
-			for (int i = 1001; i <= (int)Constants.HARD_MODE_END; i++) {
+			for (int i = (int)ModeType.hard_001; i <= (int)Constants.HARD_MODE_END; i++) {
 				list.Add((ModeType)i);
 			}
 			return list;
