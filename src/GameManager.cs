@@ -901,7 +901,7 @@ public class GameManager : MonoBehaviour {
 	private void LoginCheckSocial() {
 		GameServiceMgr gsm = base.GetComponent<GameServiceMgr>();
 		SingletonMB<SocialControl>.instance.Init(gsm);
-		SingletonMB<SocialControl>.instance.RegistLoginHandle(delegate {
+		SingletonMB<SocialControl>.instance.RegisterLoginHandle(delegate {
 		}, delegate(bool success) {
 		});
 		SingletonMB<SocialControl>.instance.Check(delegate(bool _success) {

@@ -23,8 +23,8 @@ public sealed class SocialControl : SingletonMB<SocialControl>
 	/// <summary>
 	/// Gets a value indicating whether this game is logged in to social services.
 	/// </summary>
-	/// <value><c>true</c> if this is log in successed; otherwise, <c>false</c>.</value>
-	public bool isLogInSuccessed {
+	/// <value><c>true</c> if this is log in succeeded; otherwise, <c>false</c>.</value>
+	public bool isLogInSucceeded {
 		get {
 			return EncryptedPlayerPrefs.GetInt (LOGGED_IN, 0) == 1;
 		}
@@ -55,7 +55,7 @@ public sealed class SocialControl : SingletonMB<SocialControl>
 	/// </summary>
 	/// <param name="onStartLogin">On start login.</param>
 	/// <param name="onFinishLogin">On finish login.</param>
-	public void RegistLoginHandle(System.Action onStartLogin, System.Action<bool> onFinishLogin)
+	public void RegisterLoginHandle(System.Action onStartLogin, System.Action<bool> onFinishLogin)
 	{
 		this.onStartLogin = onStartLogin;
 		this.onFinishLogin = onFinishLogin;
@@ -81,7 +81,7 @@ public sealed class SocialControl : SingletonMB<SocialControl>
 		if(this.isFirstAccess){
 			EncryptedPlayerPrefs.SetInt (ACCESSED, 1);
 			this.Login(callback);
-		}else if(this.isLogInSuccessed){
+		}else if(this.isLogInSucceeded){
 			this.Login(callback);
 		}else{
 			// Handlers are cleared here too because no sign-in will fire them on this path.
@@ -191,14 +191,14 @@ public sealed class SocialControl : SingletonMB<SocialControl>
 		achievementCompletedInfos.Clear();
 
 		for (int i = 0; i < _achievements.Length; i++) {
-			SetAchievementComleteInfo(_achievements[i].GlobalIdentifier,_achievements[i].Completed);
+			SetAchievementCompleteInfo(_achievements[i].GlobalIdentifier,_achievements[i].Completed);
 		}
 	}
 
 	/// <summary>
-	/// Sets the achievement comlete info.
+	/// Sets the achievement complete info.
 	/// </summary>
-	private void SetAchievementComleteInfo(string _id, bool _completed)
+	private void SetAchievementCompleteInfo(string _id, bool _completed)
 	{
 		if(achievementCompletedInfos.ContainsKey(_id)){
 			achievementCompletedInfos[_id] = _completed;
@@ -212,8 +212,7 @@ public sealed class SocialControl : SingletonMB<SocialControl>
     /// </summary>
 	public bool IsAuthenticated()
 	{
-        var result = this.gameServiceMgr.IsAuthenticated();
-        return result;
+        return this.gameServiceMgr.IsAuthenticated();
     }
 
     /// <summary>
@@ -287,7 +286,7 @@ public sealed class SocialControl : SingletonMB<SocialControl>
 			}
 		);
 		// The local cache is marked completed right away, whatever the report's outcome.
-		SetAchievementComleteInfo(_id,true);
+		SetAchievementCompleteInfo(_id,true);
 	}
 
 	/// <summary>
