@@ -94,7 +94,7 @@ public class TimeUtil
         string suffix = string.Empty;
         if (sec > DT_DAY)
         {
-            suffix = string.Format("{0}{1}", Mathf.RoundToInt((float)(sec / DT_DAY)), Localization.Get("@UI_0002", true));
+            suffix = string.Format("{0}{1}", Mathf.RoundToInt(sec / DT_DAY), Localization.Get("@UI_0002", true));
         }
         else
         {
@@ -110,9 +110,9 @@ public class TimeUtil
     public static string ConvertTime(float _sec)
     {
         // For example, 3725 gives "01:02:05". Under an hour only mm:ss is shown.
-        int hour = Mathf.FloorToInt(_sec / 60f / 60f);
-        int minute = Mathf.FloorToInt((_sec / 60f) % 60);
-        float second = Mathf.Floor(_sec % 60);
+        int hour = Mathf.FloorToInt(_sec / DT_MINUTE / DT_MINUTE);
+        int minute = Mathf.FloorToInt((_sec / DT_MINUTE) % DT_MINUTE);
+        float second = Mathf.Floor(_sec % DT_MINUTE);
         if (hour > 0)
             return string.Format("{0:00}:{1:00}:{2:00}", hour, minute, second);
         else
@@ -169,7 +169,7 @@ public class TimeUtil
     public static string ConvertLapTime(float _sec)
     {
         // For example, 75.5 gives "01:15.50".
-        return (Mathf.Floor(_sec / 60).ToString("00") + ":" + (_sec % 60).ToString("00.00"));
+        return (Mathf.Floor(_sec / DT_MINUTE).ToString("00") + ":" + (_sec % DT_MINUTE).ToString("00.00"));
     }
 
     /// <summary>
