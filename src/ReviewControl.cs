@@ -33,8 +33,6 @@ public class ReviewControl : MonoBehaviour
 
     private bool CanReviewOpen()
     {
-        int playerRewardTotalCount = UserStorage.PlayerRewardTotalCount;
-
-        return UserStorage.ReviewIndex <= playerRewardTotalCount;
+        return UserStorage.ReviewIndex <= UserStorage.PlayerRewardTotalCount;
     }
 }

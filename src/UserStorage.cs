@@ -1141,9 +1141,7 @@ public class UserStorage
     static int GetGameEventValue_Subs()
     {
         List<int> subsPlayerIdList = GameManager.instance.GetSubscriptionPlayerIdList();
-        List<int> find = subsPlayerIdList.FindAll(HasPlayer);
-        
-        return find.Count;
+        return subsPlayerIdList.FindAll(HasPlayer).Count;
     }
 
     /// <summary>
