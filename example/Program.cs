@@ -236,7 +236,7 @@ public static class Program
         // The coins on the board (scene roots) that a finger can still pick, by the cell they sit on.
         foreach (IngameCoin coin in UnityEngine.Object.FindObjectsOfType<IngameCoin>().Where(c => Clickable(c.gameObject)))
         {
-            Vector3 at = coin.transform.position - (Vector3)GameControllerBase.LeftTopPositon;
+            Vector3 at = coin.transform.position - (Vector3)GameControllerBase.LeftTopPosition;
             float size = GameControllerBase.BoxSize / 100f;
             sb.AppendLine("  coin " + coin.name + " on row " + Mathf.FloorToInt(-at.y / size) + ", column " + Mathf.FloorToInt(at.x / size));
         }
@@ -247,7 +247,7 @@ public static class Program
         {
             Block from = board._blocks[hinted.thisblockId];
             float cell = GameControllerBase.BoxSize / 100f;
-            int col = Mathf.RoundToInt((ghost.transform.position.x - GameControllerBase.LeftTopPositon.x) / cell), row = Mathf.RoundToInt((GameControllerBase.LeftTopPositon.y - ghost.transform.position.y) / cell);
+            int col = Mathf.RoundToInt((ghost.transform.position.x - GameControllerBase.LeftTopPosition.x) / cell), row = Mathf.RoundToInt((GameControllerBase.LeftTopPosition.y - ghost.transform.position.y) / cell);
             sb.AppendLine("  hint: drag " + hinted.thisblockId + " " + (BlockOrientation.Orientation.Horizontal == from.Orientation ? col - from.Column : row - from.Row));
         }
     }

@@ -8,25 +8,25 @@ public struct Block : System.IEquatable<Block> {
     private readonly BlockOrientation.Orientation orientation;
     private readonly BlockType blockType;
     private readonly int row;
-    public readonly int _col;
+    public readonly int col;
     private readonly int length;
 
     public Block(BlockOrientation.Orientation _orientation, BlockType _blockType, int _row, int _col, int _length) {
         orientation = _orientation;
         blockType = _blockType;
         row = _row;
-        this._col = _col;
+        col = _col;
         length = _length;
     }
 
     public BlockOrientation.Orientation Orientation { get { return orientation; } }
     public BlockType BlockType { get { return blockType; } }
     public int Row { get { return row; } }
-    public int Column { get { return _col; } }
+    public int Column { get { return col; } }
     public int Length { get { return length; } }
 
     public bool Equals(Block _other) {
-        return orientation == _other.orientation && blockType == _other.blockType && row == _other.row && _col == _other._col && length == _other.length;
+        return orientation == _other.orientation && blockType == _other.blockType && row == _other.row && col == _other.col && length == _other.length;
     }
 
     public override bool Equals(object _other) {
@@ -34,6 +34,6 @@ public struct Block : System.IEquatable<Block> {
     }
 
     public override int GetHashCode() {
-        return ((((int)orientation * 3 + (int)blockType) * 8 + row) * 8 + _col) * 8 + length;
+        return ((((int)orientation * 3 + (int)blockType) * 8 + row) * 8 + col) * 8 + length;
     }
 }

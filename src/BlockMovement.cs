@@ -169,7 +169,7 @@ public class BlockMovement : MonoBehaviour
         return retValue > 5 ? 5 : retValue;
     }
 
-    private int GetTargetPow(float _start, float _target)
+    private int GetTargetCol(float _start, float _target)
     {
         int retValue = Mathf.RoundToInt(Mathf.Abs(_start - Mathf.Clamp(_target, Left, Right)) / (GameControllerBase.BoxSize / 100f));
         return retValue > 5 ? 5 : retValue;
@@ -181,30 +181,30 @@ public class BlockMovement : MonoBehaviour
     /// </summary>
     IEnumerator DragBlock(float _targetPos, BlockOrientation.Orientation _orientation, float _strength, System.Action _onEnd)
     {
-        float _curPos = 0;
+        float curPos = 0;
         if (_orientation == BlockOrientation.Orientation.Horizontal)
         {
-            _curPos = transform.position.x;
+            curPos = transform.position.x;
         }
         else
         {
-            _curPos = transform.position.y;
+            curPos = transform.position.y;
         }
-        float _nextPos = 0;
+        float nextPos = 0;
         while (true)
         {
-            _nextPos = NGUIMath.SpringLerp(_curPos, _targetPos, _strength, Time.deltaTime);
+            nextPos = NGUIMath.SpringLerp(curPos, _targetPos, _strength, Time.deltaTime);
             // Without this snap the spring only approaches the target and the loop would not end
             // promptly.
-            if (Mathf.Abs(_targetPos - _nextPos) < 0.01f)
+            if (Mathf.Abs(_targetPos - nextPos) < 0.01f)
             {
-                _nextPos = _targetPos;
+                nextPos = _targetPos;
             }
-            SetBlockPos(_orientation, _nextPos);
+            SetBlockPos(_orientation, nextPos);
 
-            float _deltaPos = (_nextPos - _curPos);
-            _curPos += _deltaPos;
-            if (Mathf.Abs(_curPos - _targetPos) < 0.01f)
+            float deltaPos = (nextPos - curPos);
+            curPos += deltaPos;
+            if (Mathf.Abs(curPos - _targetPos) < 0.01f)
             {
                 SetBlockPos(_orientation, _targetPos);
                 break;
@@ -276,8 +276,8 @@ public class BlockMovement : MonoBehaviour
     {
         if (thisBlock.Orientation == BlockOrientation.Orientation.Horizontal)
         {
-            int pow = GetTargetPow(startPos.x, transform.position.x);
-            thisBlock = GameControllerBase.GameBoard.AddNewValue(thisblockId, pow);
+            int col = GetTargetCol(startPos.x, transform.position.x);
+            thisBlock = GameControllerBase.GameBoard.AddNewValue(thisblockId, col);
         }
         else
         {
@@ -298,7 +298,7 @@ public class BlockMovement : MonoBehaviour
         int bodyEdgeDown = GameControllerBase.GameBoard.CalculateMovement(thisblockId).Down;
 
         Vector3 currentPos = transform.position;
-        Vector2 leftTopPos = GameControllerBase.LeftTopPositon;
+        Vector2 leftTopPos = GameControllerBase.LeftTopPosition;
         if (thisBlock.Orientation == BlockOrientation.Orientation.Horizontal)
         {
             Up = currentPos.y + (bodyEdgeUp * GameControllerBase.BoxSize / 100f);
@@ -354,12 +354,12 @@ public class BlockMovement : MonoBehaviour
 
     private bool CheckNoTouchStart()
     {
-        return null == touchTarget ? true : false;
+        return null == touchTarget;
     }
 
     private bool IsDragging()
     {
-        return null != dragTarget ? true : false;
+        return null != dragTarget;
     }
 
     private void PlayClearFX()
@@ -458,15 +458,15 @@ public class BlockMovement : MonoBehaviour
         }
         if (thisBlock.Orientation == BlockOrientation.Orientation.Horizontal)
         {
-            int boardNewValue = GetTargetPow(startPos.x, transform.position.x);
+            int boardNewValue = GetTargetCol(startPos.x, transform.position.x);
             thisBlock = GameControllerBase.GameBoard.AddNewValue(thisblockId, boardNewValue > 5 ? 5 : boardNewValue);
             if (GameControllerBase.HintMode)
             {
                 endTweenTime = 0.05f;
                 // In hint mode the release point is replaced by the hint marker's cell, so the
                 // block always lands on the hinted target.
-                int boardNewValue_new = GetTargetPow(startPos.x, GameControllerBase.hintBlock.Get(thisBlock.Length).transform.position.x);
-                thisBlock = GameControllerBase.GameBoard.AddNewValue(thisblockId, boardNewValue_new);
+                int hintBoardValue = GetTargetCol(startPos.x, GameControllerBase.hintBlock.Get(thisBlock.Length).transform.position.x);
+                thisBlock = GameControllerBase.GameBoard.AddNewValue(thisblockId, hintBoardValue);
             }
         }
         else
@@ -476,15 +476,15 @@ public class BlockMovement : MonoBehaviour
             if (GameControllerBase.HintMode)
             {
                 endTweenTime = 0.05f;
-                int boardNewValue_new = GetTargetRow(startPos.y, GameControllerBase.hintBlock.Get(thisBlock.Length).transform.position.y);
-                thisBlock = GameControllerBase.GameBoard.AddNewValue(thisblockId, boardNewValue_new);
+                int hintBoardValue = GetTargetRow(startPos.y, GameControllerBase.hintBlock.Get(thisBlock.Length).transform.position.y);
+                thisBlock = GameControllerBase.GameBoard.AddNewValue(thisblockId, hintBoardValue);
             }
         }
         Vector3 targetPos = GameControllerBase.GetBlockPosition(thisBlock);
         if (GameControllerBase.HintMode)
         {
             // A key block that reaches the exit column in hint mode slides out to the exit.
-            if (IsPlayer() && gameController.IsCleared(thisBlock._col))
+            if (IsPlayer() && gameController.IsCleared(thisBlock.col))
             {
                 endTweenTime = 0.1f;
                 targetPos = new Vector3(GameControllerBase.GetExitPosition().x, targetPos.y, targetPos.z);
@@ -543,8 +543,8 @@ public class BlockMovement : MonoBehaviour
         Vector2 mulDragForce = _dragForce * gameController.DragFactor;
         if (thisBlock.Orientation == BlockOrientation.Orientation.Horizontal)
         {
-            int pow = GetTargetPow(startPos.x, transform.position.x + mulDragForce.x);
-            thisBlock = GameControllerBase.GameBoard.AddNewValue(thisblockId, pow > 5 ? 5 : pow);
+            int col = GetTargetCol(startPos.x, transform.position.x + mulDragForce.x);
+            thisBlock = GameControllerBase.GameBoard.AddNewValue(thisblockId, col > 5 ? 5 : col);
             dragTargetPos = GameControllerBase.GetBlockPosition(thisBlock).x;
         }
         else
@@ -557,7 +557,7 @@ public class BlockMovement : MonoBehaviour
         float strength = DRAG_STRENGTH;
         // The key block reaching the exit column jumps the board to its exit value and uses the
         // softer spring.
-        if (IsPlayer() && GameControllerBase.GameBoard.IsCleared(thisBlock._col))
+        if (IsPlayer() && GameControllerBase.GameBoard.IsCleared(thisBlock.col))
         {
             thisBlock = GameControllerBase.GameBoard.SetExitValue();
             dragTargetPos = GameControllerBase.GetExitPosition().x;

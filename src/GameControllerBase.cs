@@ -12,12 +12,12 @@ using UnityEngine;
 public abstract class GameControllerBase : MonoBehaviour {
 	#region Static
 	public static bool HintMode = false;
-	public static Vector2 LeftTopPositon;
+	public static Vector2 LeftTopPosition;
 	public static float BoxSize;
 	public static Board GameBoard;
 	public static GameObject[] gameObjs;
 	public static List<blockdata> blockpositionList = new List<blockdata>();
-	public static BoardSolution sln = null;
+	public static BoardSolution solution = null;
 	public static HintBlock hintBlock = null;
 	#endregion
 
@@ -30,13 +30,13 @@ public abstract class GameControllerBase : MonoBehaviour {
 		public int index;
 		public int order;
 		public Block block;
-		public int SolutionBoardNo;
+		public int moveCount;
 
-		public blockdata( int _index, int _order, Block _block, int _SolutionBoardNo ) {
+		public blockdata( int _index, int _order, Block _block, int _moveCount ) {
 			index = _index;
 			order = _order;
 			block = _block;
-			SolutionBoardNo = _SolutionBoardNo;
+			moveCount = _moveCount;
 		}
 	}
 
@@ -143,11 +143,11 @@ public abstract class GameControllerBase : MonoBehaviour {
 
 	/// <summary>
 	/// Must run before any puzzle is laid out, because block placement and coin positions read the
-	/// static BoxSize and LeftTopPositon copied here.
+	/// static BoxSize and LeftTopPosition copied here.
 	/// </summary>
 	public virtual void Init() {
 		BoxSize = boxSize;
-		LeftTopPositon = LeftTopPos;
+		LeftTopPosition = LeftTopPos;
 		InitDragFactor();
 
 		btnHint.Init( OnUseHint, OnPauseHint );
@@ -266,9 +266,7 @@ public abstract class GameControllerBase : MonoBehaviour {
 	}
 
 	protected virtual bool IsFirstStageInFirstLevel() {
-		bool isFirstStage = false;
-
-		return isFirstStage;
+		return false;
 	}
 
 	protected virtual void SetUI() {
@@ -308,20 +306,14 @@ public abstract class GameControllerBase : MonoBehaviour {
     }
 
     public static Vector3 GetBlockPosition( Block _block ) {
-        Vector3 positionTemp;
-
         // Column and row are in cells, and BoxSize is in hundredths of a world unit. With BoxSize
         // 77 and column 2 this gives x = left + 1.54.
-        positionTemp = new Vector3( LeftTopPositon.x + _block.Column * ( BoxSize / 100f ), LeftTopPositon.y - _block.Row * ( BoxSize / 100f ), 0 );
-
-        return positionTemp;
+        return new Vector3( LeftTopPosition.x + _block.Column * ( BoxSize / 100f ), LeftTopPosition.y - _block.Row * ( BoxSize / 100f ), 0 );
     }
 
     public static Vector3 GetExitPosition() {
         // Places the exit three cells to the right of the clear column, at y 0.
-        Vector3 positionTemp = new Vector3( LeftTopPositon.x + ( Board.GetClearCol() + 3 ) * ( BoxSize / 100f ), 0, 0 );
-
-        return positionTemp;
+        return new Vector3( LeftTopPosition.x + ( Board.GetClearCol() + 3 ) * ( BoxSize / 100f ), 0, 0 );
     }
         
     private void SetTransformBlock( GameObject _block, Block _blockInfo ) {
@@ -344,7 +336,7 @@ public abstract class GameControllerBase : MonoBehaviour {
     private void SetTransformHintBlock(GameObject _block, Block _blockInfo)
     {
         SetTransformBlock(_block, _blockInfo);
-        if (IsCleared(GameBoard._blocks[0]._col))
+        if (IsCleared(GameBoard._blocks[0].col))
         {
             _block.transform.position = GetExitPosition();
         }
@@ -352,13 +344,13 @@ public abstract class GameControllerBase : MonoBehaviour {
 
     /// <summary>
     /// Waits two frames so the solving popup can draw before the blocking search runs on the main
-    /// thread. If the search finds no solution, sln stays null and SetHint will throw.
+    /// thread. If the search finds no solution, solution stays null and SetHint will throw.
     /// </summary>
     public IEnumerator GetSolution()
 	{
 		yield return null;
 		yield return null;
-        sln = Puzzle.FindSolutionBFS( GameBoard );
+        solution = Puzzle.FindSolutionBFS( GameBoard );
 		
 		Solvingobj.SetActive(false);
 		HideTransObj();
@@ -440,7 +432,7 @@ public abstract class GameControllerBase : MonoBehaviour {
             // In hint mode the move count is set back to the one stored with the entry, the hint
             // goes back one solution step, and the arrow is recomputed for it.
             if( HintMode ) {
-                TotalMove = blockBefore.SolutionBoardNo;
+                TotalMove = blockBefore.moveCount;
                 hintMove--;
                 SetHint();
                 btnHint.SetPause();
@@ -528,7 +520,7 @@ public abstract class GameControllerBase : MonoBehaviour {
 	#region Blocks Color and Hint
 	public void SetHint()
 	{
-		SetHint( sln, hintMove );
+		SetHint( solution, hintMove );
 	}
 
 	/// <summary>
@@ -542,9 +534,9 @@ public abstract class GameControllerBase : MonoBehaviour {
 
 		// Moves is a stack with the start board on top, so ToArray puts the start board at index 0
 		// and step n at index n.
-		List<Block> compareA = ListUtil.Except( _solution.Moves.ToArray()[_hintMove]._blocks, GameBoard._blocks );
-		if( 0 < compareA.Count ) {
-			newBlockSolution = compareA[0];
+		List<Block> changedBlocks = ListUtil.Except( _solution.Moves.ToArray()[_hintMove]._blocks, GameBoard._blocks );
+		if( 0 < changedBlocks.Count ) {
+			newBlockSolution = changedBlocks[0];
 			oldBlockSolution = ListUtil.Except( GameBoard._blocks, _solution.Moves.ToArray()[_hintMove]._blocks )[0];
 			SetHintObjArrows( newBlockSolution, oldBlockSolution );
 		}
@@ -552,11 +544,11 @@ public abstract class GameControllerBase : MonoBehaviour {
 
 	public bool IsCleared() {
 		// This check hardcodes column 4, while the solver stops at column 5 or more.
-		return GameBoard._blocks[0]._col > 4;
+		return GameBoard._blocks[0].col > 4;
 	}
 
-	public bool IsCleared( int _playerPow ) {
-		return GameBoard.IsCleared( _playerPow );
+	public bool IsCleared( int _playerCol ) {
+		return GameBoard.IsCleared( _playerCol );
 	}
 
     private Animation hintArrowAnim;

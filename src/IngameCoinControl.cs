@@ -56,7 +56,7 @@ public class IngameCoinControl : MonoBehaviour {
         // stepping one cell each time.
         float boxSize = GameControllerBase.BoxSize * 0.01f;
 
-        Vector2 tl = GameControllerBase.LeftTopPositon;
+        Vector2 tl = GameControllerBase.LeftTopPosition;
         Vector2 br = tl + new Vector2( boxSize, -boxSize );
         Vector2 cl = ( tl + br ) / 2.0f;
 
