@@ -62,17 +62,17 @@ public class DailyPuzzleChecker : MonoBehaviour
 
         while (true)
         {
-            DateTime _now = GetNow();
-            SendEventRemainTime(nextOpenDate, _now);
+            DateTime now = GetNow();
+            SendEventRemainTime(nextOpenDate, now);
 
             // Advancing nextOpenDate in the same step means each passed date opens only one new
             // day.
-            if (TimeUtil.IsOver(_now, nextOpenDate))
+            if (TimeUtil.IsOver(now, nextOpenDate))
             {
                 UserStorage.DailyPuzzleOpen = true;
                 UserStorage.CurDailyDay++;
                 UserStorage.CurDailyIndex = DailyPuzzleController.DAILY_FIRST_INDEX;
-                nextOpenDate = GetNextOpenDate(_now);
+                nextOpenDate = GetNextOpenDate(now);
                 // With test on, the ten-second step is lost here because only the date part is
                 // saved.
                 UserStorage.NextDailyPuzzleOpenDate = nextOpenDate.ToShortDateString();

@@ -51,25 +51,25 @@ public class FlurryControl : SingletonMB<FlurryControl>
     {
         playCount++;
 
-        Dictionary<string, string> _param = new Dictionary<string, string>();
-        _param.Add("level", GlobalData.CurStageType.ToString());
+        Dictionary<string, string> param = new Dictionary<string, string>();
+        param.Add("level", GlobalData.CurStageType.ToString());
         if(GlobalData.CurStageType == ModeType.daily)
         {
-            _param.Add("stage", UserStorage.CurDailyIndex.ToString());
-            _param.Add("day", UserStorage.CurDailyDay.ToString());
+            param.Add("stage", UserStorage.CurDailyIndex.ToString());
+            param.Add("day", UserStorage.CurDailyDay.ToString());
         }
         else
         {
-            _param.Add("stage", GlobalData.CurStageID.ToString());
+            param.Add("stage", GlobalData.CurStageID.ToString());
         }
-        LogEvent("PLAY_GAME", _param);
+        LogEvent("PLAY_GAME", param);
 
         // Example: in beginner stages 1-5 the threshold is 1, so START_STAGE goes with every
         // PLAY_GAME; elsewhere it goes on every 5th play. The counter is shared across modes, so
         // changing mode mid-count carries the count over.
         if (GetBasePlayCount() <= playCount)
         {
-            LogEvent("START_STAGE", _param);
+            LogEvent("START_STAGE", param);
             playCount = 0;
         }
     }
@@ -108,14 +108,14 @@ public class FlurryControl : SingletonMB<FlurryControl>
         {
             // The hard cast throws if a ClickProduct sender posts anything other than
             // Dictionary<string,string>; a null payload passes and is forwarded as null.
-            Dictionary<string, string> _data = (Dictionary<string, string>)_param;
-            LogEvent("CLICK_BUY", _data);
+            Dictionary<string, string> data = (Dictionary<string, string>)_param;
+            LogEvent("CLICK_BUY", data);
         }
         else if(_e == GameEventType.ChangeScene)
         {
             // Unboxing throws if the payload is null or not a SceneType.
-            var _scene = (SceneType)_param;
-            if(_scene == SceneType.Option)
+            var scene = (SceneType)_param;
+            if(scene == SceneType.Option)
             {
                 LogWrapper.Log("****OPEN_SETTING*****");
                 LogEvent("OPEN_SETTING");
@@ -124,27 +124,27 @@ public class FlurryControl : SingletonMB<FlurryControl>
         else if(_e == GameEventType.ClickIngameButton)
         {
             // A null name is added as a dictionary value, which Dictionary allows.
-            string _name = (string)_param;
+            string name = (string)_param;
 
-            Dictionary<string, string> _data = new Dictionary<string, string>();
-            _data.Add("name", _name);
-            LogEvent("CLICK_BUTTONS", _data);
+            Dictionary<string, string> data = new Dictionary<string, string>();
+            data.Add("name", name);
+            LogEvent("CLICK_BUTTONS", data);
         }
         else if(_e == GameEventType.CLICK_AD)
         {
-            string _param2 = (string)_param;
+            string name = (string)_param;
 
-            Dictionary<string, string> _data = new Dictionary<string, string>();
-            _data.Add("name", _param2);
-            LogEvent("CLICK_AD", _data);
+            Dictionary<string, string> data = new Dictionary<string, string>();
+            data.Add("name", name);
+            LogEvent("CLICK_AD", data);
         }
         else if(_e == GameEventType.AD_END)
         {
-            string _param2 = (string)_param;
+            string name = (string)_param;
 
-            Dictionary<string, string> _data = new Dictionary<string, string>();
-            _data.Add("name", _param2);
-            LogEvent("AD_END", _data);
+            Dictionary<string, string> data = new Dictionary<string, string>();
+            data.Add("name", name);
+            LogEvent("AD_END", data);
         }
     }
 

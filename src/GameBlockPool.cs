@@ -65,21 +65,21 @@ public class GameBlockPool : MonoBehaviour
     /// </summary>
     public GameObject GetObstacleFixedBlock( ObstacleFixedType _type )
     {
-        GameObject obj = null;
+        GameObject block = null;
         var index = blockFixedList.FindIndex(e => false == e.activeSelf);
         if (-1 == index)
         {
-            obj = CreateObstacleFixed(_type);
-            blockFixedList.Add(obj);
+            block = CreateObstacleFixed(_type);
+            blockFixedList.Add(block);
         }
         else
         {
-            obj = blockFixedList[index];
+            block = blockFixedList[index];
         }
 
-        obj.SetActive(true);
+        block.SetActive(true);
 
-        return obj;
+        return block;
     }
 
     /// <summary>
@@ -170,8 +170,8 @@ public class GameBlockPool : MonoBehaviour
 
     void CreatePlayerBlock()
     {
-        GameObject obj = GameManager.instance.GetPlayerPrefab(UserStorage.CurPlayer);
-        player = Instantiate(obj);
+        GameObject prefab = GameManager.instance.GetPlayerPrefab(UserStorage.CurPlayer);
+        player = Instantiate(prefab);
 
         player.SetActive(false);
     }
@@ -217,9 +217,9 @@ public class GameBlockPool : MonoBehaviour
 
     GameObject CreateBlock(BlockOrientation.Orientation _orientation, BlockType _blockType, int _length)
     {
-        GameObject blockObj = null;
-        blockObj = GameManager.instance.GetBlockPrefab(blockTheme, _orientation, _blockType, _length);
-        GameObject block = Instantiate(blockObj);
+        GameObject prefab = null;
+        prefab = GameManager.instance.GetBlockPrefab(blockTheme, _orientation, _blockType, _length);
+        GameObject block = Instantiate(prefab);
 
         block.SetActive(false);
         return block;

@@ -295,7 +295,7 @@ public class GameController : GameControllerBase {
             // last stage is unlocked; beginner and modes that are not levels have nothing before
             // them.
             if(EnumUtil.IsLevel(GlobalData.CurStageType)) {
-                if((int)Qualetro.ModeType.beginner == (int)GlobalData.CurStageType) {
+                if(Qualetro.ModeType.beginner == GlobalData.CurStageType) {
                     isDisabled = true;
                 } else {
                     var prevLevel = (ModeType)((int)GlobalData.CurStageType - 1);
@@ -356,19 +356,19 @@ public class GameController : GameControllerBase {
     }
 
     void OnClick_StagePrev() {
-        Action _stageMover = null;
+        Action stageMover = null;
 
         var stageStartId = SingletonMB<TablePuzzle>.instance.GetStartStageId(GlobalData.CurStageType);
         if(stageStartId != curStageID) {
-            _stageMover = () =>
+            stageMover = () =>
             {
                 curStageID--;
                 SetNewLevel();
             };
         }
-        else if((int)Qualetro.ModeType.beginner != (int)GlobalData.CurStageType)
+        else if(Qualetro.ModeType.beginner != GlobalData.CurStageType)
         {
-            _stageMover = () =>
+            stageMover = () =>
             {
                 GlobalData.CurStageType = (Qualetro.ModeType)((int)GlobalData.CurStageType - 1);
                 UserStorage.CurStageType = (int)GlobalData.CurStageType;
@@ -377,17 +377,17 @@ public class GameController : GameControllerBase {
             };
         }
 
-        if(null != _stageMover) {
+        if(null != stageMover) {
             // A move is asked to be confirmed only when progress would be lost, meaning moves were
             // made or hint mode is on.
             if (TotalMove == 0 && !HintMode)
-                _stageMover.Invoke();
+                stageMover.Invoke();
 
             else
             {
                 var stageMoveConfirm = GameManager.instance.OpenPopup(Qualetro.PopupType.stageMoveConfirm) as PanelStageMoveConfirm;
                 if (null == stageMoveConfirm) return;
-                stageMoveConfirm.Set(() => _stageMover.Invoke());
+                stageMoveConfirm.Set(() => stageMover.Invoke());
             }
         }
         Qualetro.EventBusSystem.EventBus.Dispatch<Qualetro.GameEventType>(Qualetro.GameEventType.ClickIngameButton, "PrevStage");
@@ -395,11 +395,11 @@ public class GameController : GameControllerBase {
     }
 
     void OnClick_StageNext() {
-        Action _stageMover = null;
+        Action stageMover = null;
 
         var endStageId = SingletonMB<TablePuzzle>.instance.GetEndStageID(GlobalData.CurStageType);
         if(endStageId != curStageID) {
-            _stageMover = () => {
+            stageMover = () => {
                 // Lock state is checked when the move runs, which can be after the confirm popup,
                 // not when the button is clicked.
                 var isLocked = SingletonMB<TableStage>.instance.IsLocked(GlobalData.CurStageType, curStageID + 1);
@@ -412,7 +412,7 @@ public class GameController : GameControllerBase {
             };
         } else {
             if(EnumUtil.IsLevel(GlobalData.CurStageType) && (int)GlobalData.CurStageType != EnumUtil.GetLevelCount() - 1) {
-                _stageMover = () => {
+                stageMover = () => {
                     var nextLevel = (ModeType)((int)GlobalData.CurStageType + 1);
                     var nextLevelStartStageId = SingletonMB<TablePuzzle>.instance.GetStartStageId(nextLevel);
                     var isLocked = SingletonMB<TableStage>.instance.IsLocked(nextLevel, nextLevelStartStageId);
@@ -428,14 +428,14 @@ public class GameController : GameControllerBase {
             }
         }
 
-        if(null != _stageMover) {
+        if(null != stageMover) {
             if (TotalMove == 0)
             {
                 // On the first tutorial stage hint mode is always on, so that check is skipped
                 // there and the player is not asked to confirm.
                 if (IsFirstStageInFirstLevel() || !HintMode)
                 {
-                    _stageMover.Invoke();
+                    stageMover.Invoke();
                     // The event is dispatched here because the return below skips the shared
                     // dispatch at the end.
                     Qualetro.EventBusSystem.EventBus.Dispatch<Qualetro.GameEventType>(Qualetro.GameEventType.ClickIngameButton, "NextStage");
@@ -445,7 +445,7 @@ public class GameController : GameControllerBase {
             
             var stageMoveConfirm = GameManager.instance.OpenPopup(Qualetro.PopupType.stageMoveConfirm) as PanelStageMoveConfirm;
             if (null == stageMoveConfirm) return;
-            stageMoveConfirm.Set(() => _stageMover.Invoke());
+            stageMoveConfirm.Set(() => stageMover.Invoke());
              
         }
         Qualetro.EventBusSystem.EventBus.Dispatch<Qualetro.GameEventType>(Qualetro.GameEventType.ClickIngameButton, "NextStage");
