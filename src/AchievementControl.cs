@@ -241,8 +241,7 @@ public class AchievementControl : SingletonMB<AchievementControl>
         // The parameter must be a boxed int, since unboxing a float, long or null throws.
         // UpdateInfo treats the value as the current total and compares it directly with each
         // target, so it is not added to anything.
-        int paramValue = (int)_param;
-        infos[_e].UpdateInfo(paramValue);
+        infos[_e].UpdateInfo((int)_param);
     }
 
 }

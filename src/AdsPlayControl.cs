@@ -42,8 +42,7 @@ public class AdsPlayControl : MonoBehaviour
             return false;
         }
 
-        int baseStage = GetBaseStage();
-        return baseStage <= clearStageNum;
+        return GetBaseStage() <= clearStageNum;
     }
 
     private void PlayInterstitial(System.Action _onEnd)

@@ -33,9 +33,7 @@ public class CloudControl : SingletonMB<CloudControl>
 
     public bool IsInitialised()
     {
-        var _result =  NPBinding.CloudServices.IsInitialised();
-
-        return _result;
+        return NPBinding.CloudServices.IsInitialised();
     }
 
     public bool GetBool(string _key)

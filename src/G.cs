@@ -44,8 +44,8 @@ public static class G
 
     private static void InitUnitySetting_Mobile_iOS()
     {
-        float height = UnityEngine.Screen.height * 1.0f;
-        float width = UnityEngine.Screen.width * 1.0f;
+        float height = UnityEngine.Screen.height;
+        float width = UnityEngine.Screen.width;
         // Screen height divided by width: above 2 means a tall screen, for example 2436/1125 is
         // about 2.17. Below 1.34 means a near 4:3 tablet screen, for example 2048/1536 is about
         // 1.33.
@@ -56,8 +56,8 @@ public static class G
 
     private static void InitUnitySetting_Mobile_Android()
     {
-        float height = UnityEngine.Screen.height * 1.0f;
-        float width = UnityEngine.Screen.width * 1.0f;
+        float height = UnityEngine.Screen.height;
+        float width = UnityEngine.Screen.width;
         // Any screen taller than 2:1 sets this flag, not only one particular phone model, for
         // example 2960/1440 is about 2.06.
         isGalaxyS8 = ((height / width) > 2f);
