@@ -217,8 +217,7 @@ public class GameBlockPool : MonoBehaviour
 
     GameObject CreateBlock(BlockOrientation.Orientation _orientation, BlockType _blockType, int _length)
     {
-        GameObject prefab = null;
-        prefab = GameManager.instance.GetBlockPrefab(blockTheme, _orientation, _blockType, _length);
+        GameObject prefab = GameManager.instance.GetBlockPrefab(blockTheme, _orientation, _blockType, _length);
         GameObject block = Instantiate(prefab);
 
         block.SetActive(false);

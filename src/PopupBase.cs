@@ -143,11 +143,7 @@ public abstract class PopupBase : MonoBehaviour
     private void InitOpeningTweeners()
     {
         Transform tr = transform;
-        UITweener[] rootTweeners = tr.GetComponents<UITweener>();
-        if (null != rootTweeners)
-        {
-            openingTweeners.AddRange(rootTweeners);
-        }
+        openingTweeners.AddRange(tr.GetComponents<UITweener>());
 
         int childCount = transform.childCount;
         for (int i = 0; i < childCount; i++)
